@@ -1,0 +1,61 @@
+using System;
+
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+
+using Fragment = AndroidX.Fragment.App.Fragment;
+
+using MvvmCross.Plugin.WebBrowser.Platforms.Android;
+using MvvmCross.Plugin.WebBrowser;
+using BRIRENEX.Mobile.UI.Droid.Presenters;
+
+namespace BRIRENEX.Mobile.UI.Droid
+{
+	/// <summary>
+	/// Opens the store page in a browser, then swaps itself for the general feedback fragment as
+	/// soon as it resumes.
+	/// </summary>
+	[Activity (Label = "Feedback Rate BRIRENEX", NoHistory = false, Icon = "@drawable/icon", ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize )]			
+	public class FeedbackRateFragment : MvvmCross.Droid.Support.V4.MvxFragment
+	{
+		private AndroidX.Fragment.App.FragmentTransaction ft;
+
+		public override void OnCreate(Bundle savedInstanceState)
+		{
+			base.OnCreate(savedInstanceState);
+			RetainInstance = true;
+		}
+		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+		{
+			base.OnCreateView(inflater, container, savedInstanceState);
+
+			IMvxWebBrowserTask ics = new MvxWebBrowserTask();
+			// The browser is opened on every view creation, including when a retained instance is
+			// recreated.
+			ics.ShowWebPage("https://play.google.com/store/apps/details?id=garveno.brirenex.notification&hl=en");
+
+			return base.OnCreateView(inflater, container, savedInstanceState);
+		}
+
+		public override void OnResume()
+		{
+			var vt2 = new FeedbackGeneralFragment();
+			vt2.ViewModel = ViewModel;
+
+
+			// Replacing the fragment in OnResume means this screen is never left showing. The user
+			// returns to the general feedback view.
+			ft = FragmentManager.BeginTransaction();
+			ft.Replace(Resource.Id.feedback_container, vt2);
+			ft.Commit();
+
+			var spinner = FeedbackView.spinner;
+			spinner.SetSelection(Resource.Array.feedback_fragment_array);
+			base.OnResume();
+		}
+
+	}
+}

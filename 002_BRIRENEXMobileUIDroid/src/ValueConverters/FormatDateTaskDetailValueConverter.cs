@@ -1,0 +1,22 @@
+using System;
+using Android.Graphics;
+using MvvmCross.Converters;
+using System.Globalization;
+using BRIRENEX.Mobile.Helpers;
+
+namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
+{
+    /// <summary>
+    /// Date and time as MM/dd/yyyy HH:mm:ss tt, with separators and designator taken from the
+    /// current culture.
+    /// </summary>
+    public class FormatDateTaskDetailValueConverter : MvxValueConverter<DateTime,string>
+    {
+        protected override string Convert(DateTime value, Type targetType, object parameter, CultureInfo culture)
+        {
+            String formatedString = string.Empty;
+            formatedString = String.Format("{0:MM/dd/yyyy HH:mm:ss tt}", value);
+            return formatedString;
+        }
+    }
+}
