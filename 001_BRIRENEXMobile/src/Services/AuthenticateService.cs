@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Microsoft.AppCenter.Crashes;
 using MvvmCross.Plugin.Json;
 using Newtonsoft.Json;

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Newtonsoft.Json;
 using BRIRENEX.Mobile.Helpers;
 using BRIRENEX.Mobile.Core.Services;

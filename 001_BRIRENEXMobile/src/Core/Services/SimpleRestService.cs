@@ -38,7 +38,7 @@ namespace BRIRENEX.Mobile.Core.Services
 				};
 
 				var _ourClient = new HttpClient(httpClientHandler);
-				_ourClient.BaseAddress = new Uri("https://brirenex.example/api/v0/");
+				_ourClient.BaseAddress = new Uri(ApplicationSettings.BaseServiceUrl);
 				_ourClient.Timeout = TimeSpan.FromMilliseconds(30000);
 				return _client = _ourClient;
 			}
@@ -62,7 +62,7 @@ namespace BRIRENEX.Mobile.Core.Services
 				};
 
 				var _ourClient = new HttpClient(httpClientHandler);
-				_ourClient.BaseAddress = new Uri("https://brirenex.example/api/v0/");
+				_ourClient.BaseAddress = new Uri(ApplicationSettings.BaseServiceUrl);
 				_ourClient.Timeout = TimeSpan.FromMilliseconds(30000);
 				return _client = _ourClient;
 			}
@@ -83,7 +83,7 @@ namespace BRIRENEX.Mobile.Core.Services
 				};
 
 				var _ourClient = new HttpClient(httpClientHandler);
-				_ourClient.BaseAddress = new Uri("https://tmsvdbservice.example/api/");
+				_ourClient.BaseAddress = new Uri(ApplicationSettings.BaseVDBCalendarServiceUrl);
 				_ourClient.Timeout = TimeSpan.FromMilliseconds(30000);
 				_ourClient.DefaultRequestHeaders.Add("Accept", "application/json");
 				return _azureclient = _ourClient;
@@ -105,7 +105,7 @@ namespace BRIRENEX.Mobile.Core.Services
 				};
 
 				var _ourClient = new HttpClient(httpClientHandler);
-				_ourClient.BaseAddress = new Uri("https://tmsvdbservice.example/api/");
+				_ourClient.BaseAddress = new Uri(ApplicationSettings.BaseVDBCalendarServiceUrl);
 				_ourClient.Timeout = TimeSpan.FromMilliseconds(30000);
 				_ourClient.DefaultRequestHeaders.Add("Accept", "application/json");
 				string param = "application/json";

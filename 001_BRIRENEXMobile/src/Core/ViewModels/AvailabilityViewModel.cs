@@ -8,12 +8,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using BRIRENEX.Mobile.Core.Models;
-using BRIRENEX.Mobile.Core.AbstractClasses;
 using BRIRENEX.Mobile.DataSaver;
 using BRIRENEX.Mobile.Helpers;
 using BRIRENEX.Mobile.Services;
-using BRIRENEXMobileApp.Core;
 
 namespace BRIRENEX.Mobile.Core.ViewModels
 {

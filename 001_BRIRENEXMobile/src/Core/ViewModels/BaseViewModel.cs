@@ -6,7 +6,6 @@ using MvvmCross.ViewModels;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Input;
-using BRIRENEX.Mobile.Common;
 using BRIRENEX.Mobile.Core.Helpers;
 using BRIRENEX.Mobile.Core.Models;
 using BRIRENEX.Mobile.Core.Resources;
@@ -17,7 +16,7 @@ using BRIRENEX.Mobile.Models;
 using BRIRENEX.Mobile.PresentationHints;
 using BRIRENEX.Mobile.Services;
 using System.Net;
-using static BRIRENEX.Mobile.Common.Constants;
+using static BRIRENEX.Mobile.Constants;
 using System.Globalization;
 using Microsoft.AppCenter.Analytics;
 

@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Globalization;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using BRIRENEX.Mobile.Core.Helpers;
 using BRIRENEX.Mobile.Core.Models;
 using BRIRENEX.Mobile.Interfaces;

@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Windows.Input;
 using BRIRENEX.Mobile.Core.Models;
 using BRIRENEX.Mobile.Core.Resources;
@@ -16,7 +17,7 @@ using BRIRENEX.Mobile.DataSaver;
 using BRIRENEX.Mobile.Interfaces;
 using BRIRENEX.Mobile.Services;
 using Xamarin;
-using static BRIRENEX.Mobile.Common.Constants;
+using static BRIRENEX.Mobile.Constants;
 
 namespace BRIRENEX.Mobile.Core.ViewModels
 {

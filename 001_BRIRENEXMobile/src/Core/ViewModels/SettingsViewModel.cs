@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Windows.Input;
 using BRIRENEX.Mobile.Core.Models;
 using BRIRENEX.Mobile.DataSaver;
@@ -261,7 +262,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
 
                         ReportError($"Service Error: '{error.Message}'.");
 
-                        LogoutCommand.Execute();
+                        LogoutCommand.Execute(null);
 
                         IsDroidNavigation = true;
 
