@@ -23,7 +23,8 @@ namespace BRIRENEX.Mobile.Tests
             new CredentialSaver().RequestAsyncSave(new UserCredential { Username = "vendor1", Token = "saved-token", DeviceType = "Phone" });
             CoreHost.WaitFor(() => host.Resolve<MvvmCross.Plugin.File.IMvxFileStore>().Exists("user.credential.xml"));
             host.Start();
-            var main = Assert.IsType<MainViewModel>(host.Top);
+            // The server refuses this token later, which sends the user to the login screen.
+            var main = Assert.IsType<MainViewModel>(host.Shown[0]);
             Assert.Equal("saved-token", main.CurrentUserCredential.Token);
             Assert.NotNull(main.TaskView);
         }
