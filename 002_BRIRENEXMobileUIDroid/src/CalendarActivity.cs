@@ -24,7 +24,7 @@ using BRIRENEX.Mobile.Core.Helpers;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Views;
-using BRIRENEX.Mobile.UI.Droid.Base;
+using BRIRENEX.Mobile.UI.Droid.Views;
 using BRIRENEX.Mobile.UI.Droid.Utilities;
 
 namespace BRIRENEX.Mobile.UI.Droid
