@@ -27,6 +27,7 @@ namespace BRIRENEX.Mobile.Tests
             var main = Assert.IsType<MainViewModel>(host.Shown[0]);
             Assert.Equal("saved-token", main.CurrentUserCredential.Token);
             Assert.NotNull(main.TaskView);
+            CoreHost.WaitFor(() => host.Top is LoginViewModel);
         }
 
         [Fact]

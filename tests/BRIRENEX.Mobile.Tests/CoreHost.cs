@@ -49,7 +49,22 @@ namespace BRIRENEX.Mobile.Tests
 
         public T Resolve<T>() where T : class => Mvx.IoCProvider.Resolve<T>();
 
-        public void Start() => Resolve<IMvxAppStart>().Start();
+        /// <summary>
+        /// Starts the app and waits until the credential that the start saves in the background
+        /// has stayed the same for a moment, so that no late write reaches the next test's folder.
+        /// </summary>
+        public void Start()
+        {
+            Resolve<IMvxAppStart>().Start();
+            string last = null;
+            var stableSince = DateTime.UtcNow;
+            WaitFor(() =>
+            {
+                Resolve<IMvxFileStore>().TryReadTextFile("user.credential.xml", out var saved);
+                if (saved != last) { last = saved; stableSince = DateTime.UtcNow; }
+                return saved != null && DateTime.UtcNow - stableSince > TimeSpan.FromMilliseconds(300);
+            });
+        }
 
         public IMvxViewModel Top => Shown.Count == 0 ? null : Shown[Shown.Count - 1];
 

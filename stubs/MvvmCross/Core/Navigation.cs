@@ -28,13 +28,15 @@ namespace MvvmCross.Navigation
     public class MvxNavigationService : IMvxNavigationService
     {
         private readonly IMvxViewModelLoader _viewModelLoader;
+        private readonly MvvmCross.IoC.IMvxIoCProvider _ioc = Mvx.IoCProvider;
 
         public MvxNavigationService(IMvxViewModelLoader viewModelLoader)
         {
             _viewModelLoader = viewModelLoader;
         }
 
-        private static IMvxViewPresenter Presenter => Mvx.IoCProvider.Resolve<IMvxViewPresenter>();
+        /// <summary>The presenter of the container this service was made in.</summary>
+        private IMvxViewPresenter Presenter => _ioc.Resolve<IMvxViewPresenter>();
 
         public Task<bool> Navigate<TViewModel, TParameter>(TParameter param) where TViewModel : IMvxViewModel<TParameter> =>
             Show(_viewModelLoader.LoadViewModel(new MvxViewModelRequest(typeof(TViewModel)), null, param));
@@ -42,7 +44,7 @@ namespace MvvmCross.Navigation
         public Task<bool> Navigate<TViewModel>() where TViewModel : IMvxViewModel =>
             Show(_viewModelLoader.LoadViewModel(new MvxViewModelRequest(typeof(TViewModel)), null));
 
-        private static Task<bool> Show(IMvxViewModel viewModel) => Presenter.Show(new MvxViewModelInstanceRequest(viewModel));
+        private Task<bool> Show(IMvxViewModel viewModel) => Presenter.Show(new MvxViewModelInstanceRequest(viewModel));
 
         public Task<bool> Close(IMvxViewModel viewModel) => Presenter.Close(viewModel);
 

@@ -51,6 +51,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         private bool _isAppRateShowPopup;
         private bool _showRejectPopup;
         private bool IsReauthenticateCallDone;
+        private readonly List<Func<Task>> _callsAfterSignIn = new List<Func<Task>>();
         private string _encryptedPassword;
         #endregion
 
@@ -362,15 +363,21 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         }
 
         /// <summary>
-        /// Signs in with the saved credential, stores the new token and repeats the call; after
-        /// Retry.Count failed sign-ins the user is logged out.
+        /// Signs in with the saved credential, stores the new token and repeats every call that
+        /// met the expired session meanwhile; after Retry.Count failed sign-ins the user is logged
+        /// out.
         /// </summary>
         public async Task ReAuthenticateUser(Func<Task> FunctionToCallAsync)
         {
-            if (IsReauthenticateCallDone)
-                return;
+            lock (_callsAfterSignIn)
+            {
+                if (FunctionToCallAsync != null)
+                    _callsAfterSignIn.Add(FunctionToCallAsync);
+                if (IsReauthenticateCallDone)
+                    return;
+                IsReauthenticateCallDone = true;
+            }
             UserCredential userCredentialSaved;
-            IsReauthenticateCallDone = true;
             _credentialSaver.RequestAsyncLoad(out userCredentialSaved);
             userCredentialSaved.Password = DecryptPassword(userCredentialSaved.Password);
             await AuthenticateService.AuthenticateAsync(userCredentialSaved, result =>
@@ -380,14 +387,21 @@ namespace BRIRENEX.Mobile.Core.ViewModels
                 _encryptedPassword = EncryptPassword(userCredentialSaved.Password);
                 userCredentialSaved.Password = _encryptedPassword;
                 _credentialSaver.RequestAsyncSave(userCredentialSaved);
-                IsReauthenticateCallDone = false;
-                FunctionToCallAsync();
+                List<Func<Task>> calls;
+                lock (_callsAfterSignIn)
+                {
+                    calls = new List<Func<Task>>(_callsAfterSignIn);
+                    _callsAfterSignIn.Clear();
+                    IsReauthenticateCallDone = false;
+                }
+                calls.ForEach(call => call());
             }, error =>
             {
-                IsReauthenticateCallDone = false;
+                lock (_callsAfterSignIn) IsReauthenticateCallDone = false;
                 RetryCount += 1;
                 if (RetryCount == Convert.ToInt32(Retry.Count))
                 {
+                    lock (_callsAfterSignIn) _callsAfterSignIn.Clear();
                     IsLoading = false;
                     ReportError(string.Format("Service Error: '{0}'.", error.Message));
                     LogoutCommand.Execute(null);
@@ -395,7 +409,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
                 }
                 else
                 {
-                    ReAuthenticateUser(FunctionToCallAsync);
+                    ReAuthenticateUser(null);
                 }
             });
         }
