@@ -58,7 +58,7 @@ namespace BRIRENEX.Mobile.UI.Droid
         public bool saveEndValidation = true;
         public int itemclicked = -1;
         private Button bt_delete;
-        public static List<CalendarEntry> mItems;
+        public static List<VendorAvailability> mItems;
         private ListView mListView;
         public static Java.Util.Calendar mycal;
         public static DateTime currently;

@@ -26,7 +26,6 @@ using BRIRENEX.Mobile.Core;
 using BRIRENEX.Mobile.Core.Models;
 using BRIRENEX.Mobile.Core.ViewModels;
 using BRIRENEX.Mobile.Interfaces;
-using BRIRENEX.Mobile.UI.Droid.Presenters;
 using BRIRENEX.Mobile.UI.Droid.Utilities;
 
 namespace BRIRENEX.Mobile.UI.Droid
@@ -347,11 +346,11 @@ namespace BRIRENEX.Mobile.UI.Droid
 			{
 				var email = new Intent(Android.Content.Intent.ActionSend);
 				email.PutExtra(Android.Content.Intent.ExtraEmail, new[] { "servicedesk@support.example" });
-				email.PutExtra(Android.Content.Intent.ExtraSubject, string.Format("BRIRENEX Mobile App feedback: {0}", FeedbackTypeEnum.Question));
+				email.PutExtra(Android.Content.Intent.ExtraSubject, string.Format("BRIRENEX Mobile App feedback: {0}", FeedbackTypeEnum.Problem));
 
 				var sbody = new StringBuilder();
 				sbody.Append(string.Format(
-						"BRIRENEX Tasks in-app feedback \nType: {0} \nCreated by: {1} \nCreated: {2}", FeedbackTypeEnum.Question,
+						"BRIRENEX Tasks in-app feedback \nType: {0} \nCreated by: {1} \nCreated: {2}", FeedbackTypeEnum.Problem,
 						      username, System.DateTime.Now + "\n" + tz.GetDisplayName(false, Java.Util.TimeZoneStyle.Short) + " - " + tz.DisplayName));
 				// System data is appended only while the checkbox is ticked.
 				if (AttachedData)
@@ -379,9 +378,9 @@ namespace BRIRENEX.Mobile.UI.Droid
 				const string eventName = "Feedback mail send";
 				Dictionary<string, string> properties = new Dictionary<string, string>
 				{
-					{"User Name - Feedback Type", username + " - " + FeedbackTypeEnum.Question},
+					{"User Name - Feedback Type", username + " - " + FeedbackTypeEnum.Problem},
 					{"User Name", username},
-					{"Platform", Platform.Android.ToString()}
+					{"Platform", Platform.Droid.ToString()}
 				};
 
 				Analytics.TrackEvent(eventName, properties);

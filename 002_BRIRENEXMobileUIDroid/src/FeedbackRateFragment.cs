@@ -10,7 +10,6 @@ using Fragment = AndroidX.Fragment.App.Fragment;
 
 using MvvmCross.Plugin.WebBrowser.Platforms.Android;
 using MvvmCross.Plugin.WebBrowser;
-using BRIRENEX.Mobile.UI.Droid.Presenters;
 
 namespace BRIRENEX.Mobile.UI.Droid
 {

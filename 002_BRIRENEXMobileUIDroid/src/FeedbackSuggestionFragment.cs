@@ -24,7 +24,6 @@ using BRIRENEX.Mobile.Core;
 using BRIRENEX.Mobile.Core.Models;
 using BRIRENEX.Mobile.Core.ViewModels;
 using BRIRENEX.Mobile.Interfaces;
-using BRIRENEX.Mobile.UI.Droid.Presenters;
 using BRIRENEX.Mobile.UI.Droid.Utilities;
 
 namespace BRIRENEX.Mobile.UI.Droid
@@ -232,11 +231,11 @@ namespace BRIRENEX.Mobile.UI.Droid
 		{
 			var email = new Intent(Android.Content.Intent.ActionSend);
 			email.PutExtra(Android.Content.Intent.ExtraEmail, new[] { "servicedesk@support.example" });
-			email.PutExtra(Android.Content.Intent.ExtraSubject, string.Format("BRIRENEX Mobile App feedback: {0}", FeedbackTypeEnum.Sugestion));
+			email.PutExtra(Android.Content.Intent.ExtraSubject, string.Format("BRIRENEX Mobile App feedback: {0}", FeedbackTypeEnum.Suggestion));
 
 			var sbody = new StringBuilder();
 			sbody.Append(string.Format(
-					"BRIRENEX Tasks in-app feedback \nType: {0} \nCreated by: {1} \nCreated: {2}", FeedbackTypeEnum.Sugestion,
+					"BRIRENEX Tasks in-app feedback \nType: {0} \nCreated by: {1} \nCreated: {2}", FeedbackTypeEnum.Suggestion,
 					username, System.DateTime.Now));
 			//System Data
 			sbody.Append("\n\nTime Zone: " + tz.GetDisplayName(false, Java.Util.TimeZoneStyle.Short) + "\n" + tz.DisplayName);
@@ -257,9 +256,9 @@ namespace BRIRENEX.Mobile.UI.Droid
 			const string eventName = "Feedback mail send";
 			Dictionary<string, string> properties = new Dictionary<string, string>
 			{
-				{"User Name - Feedback Type", username + " - " + FeedbackTypeEnum.Sugestion},
+				{"User Name - Feedback Type", username + " - " + FeedbackTypeEnum.Suggestion},
 				{"User Name", username},
-				{"Platform", Platform.Android.ToString()}
+				{"Platform", Platform.Droid.ToString()}
 			};
 
 			Analytics.TrackEvent(eventName, properties);

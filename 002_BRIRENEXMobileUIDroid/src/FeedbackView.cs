@@ -20,7 +20,6 @@ using System.IO;
 using System.Text;
 using BRIRENEX.Mobile.Core;
 using BRIRENEX.Mobile.Core.Models;
-using BRIRENEX.Mobile.Core.Utilities;
 using BRIRENEX.Mobile.Core.ViewModels;
 using BRIRENEX.Mobile.Interfaces;
 using BRIRENEX.Mobile.UI.Droid.Utilities;
@@ -135,7 +134,7 @@ namespace BRIRENEX.Mobile.UI.Droid
                     callRateApp = true;
                     // The overlay status is recorded through the view model before the store page
                     // opens.
-                    SetAppRateStatus(AppRateStausEnum.Overlay);
+                    SetAppRateStatus(AppRateStausEnum.RateNow);
                     {
                         IMvxWebBrowserTask task = new MvvmCross.Plugin.WebBrowser.Platforms.Android.MvxWebBrowserTask();
                         task.ShowWebPage("https://play.google.com/store/apps/details?id=garveno.brirenex.notification&hl=en");
@@ -403,7 +402,7 @@ namespace BRIRENEX.Mobile.UI.Droid
             // The combined user and type key lets both be grouped as one value in analytics.
             att.Add("User Name - Feedback Type", username+" - "+FeedbackTypeEnum.Compliment.ToString());
             att.Add("User Name", username);
-            att.Add("Platform", Platform.Android.ToString());
+            att.Add("Platform", Platform.Droid.ToString());
 
             Microsoft.AppCenter.Analytics.Analytics.TrackEvent(eventName, att);
         }
@@ -534,11 +533,11 @@ namespace BRIRENEX.Mobile.UI.Droid
                 }
                 var email = new Android.Content.Intent(Android.Content.Intent.ActionSend);
                 email.PutExtra(Android.Content.Intent.ExtraEmail, new string[] { "servicedesk@garveno.com" });
-                email.PutExtra(Android.Content.Intent.ExtraSubject, string.Format("BRIRENEX Mobile App feedback: {0}", FeedbackTypeEnum.Generalfeedback.ToString()));
+                email.PutExtra(Android.Content.Intent.ExtraSubject, string.Format("BRIRENEX Mobile App feedback: {0}", FeedbackTypeEnum.General.ToString()));
                 StringBuilder messageText = new StringBuilder();
                 // The body uses the same layout as the compliment form, so support mails can be
                 // read the same way whatever their type.
-                messageText.Append(string.Format("BRIRENEX Tasks in-app feedback \nType: {0} \nCreated by: {1} \nCreated: {2}", FeedbackTypeEnum.Generalfeedback.ToString(), username, DateTime.Now));
+                messageText.Append(string.Format("BRIRENEX Tasks in-app feedback \nType: {0} \nCreated by: {1} \nCreated: {2}", FeedbackTypeEnum.General.ToString(), username, DateTime.Now));
 
                 messageText.Append("\n\nTime Zone: " + tz.GetDisplayName(false, Java.Util.TimeZoneStyle.Short) + "\n" + tz.DisplayName);
                 messageText.Append(string.Format("\n\nDescription:\n{0}", ((TextView)edittext).Text.ToString()));
@@ -550,9 +549,9 @@ namespace BRIRENEX.Mobile.UI.Droid
                 // sent mails.
                 string eventName = "Feedback mail send";
                 var att = new Dictionary<string, string>();
-                att.Add("User Name - Feedback Type", username+" - "+FeedbackTypeEnum.Generalfeedback.ToString());
+                att.Add("User Name - Feedback Type", username+" - "+FeedbackTypeEnum.General.ToString());
                 att.Add("User Name", username);
-                att.Add("Platform", Platform.Android.ToString());
+                att.Add("Platform", Platform.Droid.ToString());
 
                 Microsoft.AppCenter.Analytics.Analytics.TrackEvent(eventName, att);
             };

@@ -22,11 +22,8 @@ using MvvmCross.ViewModels;
 using System.Collections.Generic;
 using BRIRENEX.Mobile.Core;
 using BRIRENEX.Mobile.Interfaces;
-using BRIRENEX.Mobile.UI.Droid.BackgroundServices;
 using BRIRENEX.Mobile.UI.Droid.Bindings;
-using BRIRENEX.Mobile.UI.Droid.Firebase.Messaging;
 using BRIRENEX.Mobile.UI.Droid.Views;
-using BRIRENEX.Mobile.UI.Droid.Views.DroidActivities;
 using BRIRENEX.Mobile.UI.Droid.Views.ViewPresenters;
 using Xamarin;
 

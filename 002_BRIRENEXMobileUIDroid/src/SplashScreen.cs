@@ -1,5 +1,6 @@
 using Android.App;
 using Android.Content;
+using Android.Content.Res;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
@@ -16,6 +17,7 @@ using BRIRENEX.Mobile.Core;
 using BRIRENEX.Mobile.Interfaces;
 using BRIRENEX.Mobile.UI.Droid.Utilities;
 using Xamarin.Essentials;
+using Platform = Xamarin.Essentials.Platform;
 
 namespace BRIRENEX.Mobile.UI.Droid
 {

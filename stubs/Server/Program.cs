@@ -1,6 +1,7 @@
 // Stand-in for the BRIRENEX web service: identity, tasks, eproc, VDB calendar and push registration, served from data.json in memory.
 using System.Reflection;
 using System.Security.Cryptography;
+using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 
@@ -150,8 +151,8 @@ app.MapPost("/api/register_notifications", async (HttpContext ctx) =>
 });
 // ---- the CTE editor link of CteHuman tasks, and controls for tests ----
 app.MapGet("/cte/editor/{id:long}", (long id) => Results.Content($"<html><body><h1>CTE editor</h1><p>Task {id}</p></body></html>", "text/html"));
-app.MapPost("/_stub/expire-tokens", () => { lock (store) store.Tokens.Clear(); return Results.Ok(); });
-app.MapPost("/_stub/reset", () => { store.Load(); return Results.Ok(); });
+app.MapPost("/_stub/expire-tokens", () => { lock (store) store.ValidAfter = DateTime.UtcNow; return Results.Ok(); });
+app.MapPost("/_stub/reset", () => { store.Load(); lock (store) store.ValidAfter = DateTime.UtcNow; return Results.Ok(); });
 app.MapGet("/_stub/registrations", () => { lock (store) return Results.Json(store.Registrations.Values.ToList()); });
 app.Run();
 
@@ -161,7 +162,9 @@ class Store
     static readonly JsonSerializerOptions Json = Configure(new JsonSerializerOptions());
     readonly string path; readonly int lifetime;
     public Data Data;
-    public readonly Dictionary<string, (int User, DateTime Expires)> Tokens = new();
+    /// <summary>Tokens are signed rather than stored, so a token stays good when the service is started again.</summary>
+    static readonly byte[] TokenKey = SHA256.HashData(Encoding.UTF8.GetBytes("BRIRENEX service stand-in"));
+    public DateTime ValidAfter;
     public readonly Dictionary<string, Dictionary<string, object>> Registrations = new();
     public Store(string path, int lifetimeSeconds) { this.path = path; lifetime = lifetimeSeconds; Load(); }
     public string Summary => $"{Data.Users.Count} users, {Data.Tasks.Count} tasks, {Data.Events.Count} events from {Path.GetFullPath(path)}";
@@ -194,7 +197,7 @@ class Store
                 t.StatusId = t.AcceptedBy != null ? Data.AcceptedStatusId : Data.OfferedStatusId;
             }
             foreach (var e in Data.Events) { e.EventStart = DateTime.Today.AddDays(e.StartIn); e.EventEnd = DateTime.Today.AddDays(e.EndIn); }
-            Tokens.Clear(); Registrations.Clear();
+            Registrations.Clear();
         }
     }
 
@@ -205,9 +208,11 @@ class Store
             var u = Data.Users.FirstOrDefault(x => (username.Contains('\\') ? x.Username : Short(x.Username)).Equals(username, StringComparison.OrdinalIgnoreCase)
                 && x.Password == password && x.Tenant.Equals(tenant ?? "", StringComparison.OrdinalIgnoreCase));
             if (u == null) return (null, null);
-            var token = Convert.ToBase64String(RandomNumberGenerator.GetBytes(24));
-            Tokens[token] = (u.UserId, lifetime > 0 ? DateTime.UtcNow.AddSeconds(lifetime) : DateTime.MaxValue);
-            return (u, token);
+            var body = new byte[20];
+            BitConverter.TryWriteBytes(body.AsSpan(0, 4), u.UserId);
+            BitConverter.TryWriteBytes(body.AsSpan(4, 8), DateTime.UtcNow.Ticks);
+            RandomNumberGenerator.Fill(body.AsSpan(12));
+            return (u, Convert.ToBase64String(body.Concat(HMACSHA256.HashData(TokenKey, body).Take(16)).ToArray()));
         }
     }
 
@@ -218,14 +223,25 @@ class Store
         User u = null;
         if (h != null && h.StartsWith(Prefix + " ", StringComparison.OrdinalIgnoreCase))
             lock (this)
-                if (Tokens.TryGetValue(Uri.UnescapeDataString(h.Substring(Prefix.Length + 1).Trim()), out var t) && t.Expires > DateTime.UtcNow)
-                    u = Data.Users.First(x => x.UserId == t.User);
+                if (TokenUser(Uri.UnescapeDataString(h.Substring(Prefix.Length + 1).Trim())) is int id)
+                    u = Data.Users.FirstOrDefault(x => x.UserId == id);
         if (u == null)
         {
             ctx.Response.Headers.WWWAuthenticate = Prefix;
             return Results.Json(new { Message = "Authorization has been denied for this request." }, statusCode: 401);
         }
         return handler(u);
+    }
+
+    /// <summary>The user of a token this service signed, issued after the last reset and within its lifetime.</summary>
+    int? TokenUser(string token)
+    {
+        var bytes = new byte[36];
+        if (!Convert.TryFromBase64String(token, bytes, out var n) || n != 36) return null;
+        if (!HMACSHA256.HashData(TokenKey, bytes.AsSpan(0, 20)).AsSpan(0, 16).SequenceEqual(bytes.AsSpan(20, 16))) return null;
+        var issued = new DateTime(BitConverter.ToInt64(bytes, 4), DateTimeKind.Utc);
+        if (issued < ValidAfter || (lifetime > 0 && issued.AddSeconds(lifetime) < DateTime.UtcNow)) return null;
+        return BitConverter.ToInt32(bytes, 0);
     }
 
     public User ByShort(string name) => Data.Users.FirstOrDefault(x => Short(x.Username).Equals(Short(name ?? ""), StringComparison.OrdinalIgnoreCase));
@@ -298,7 +314,7 @@ class Store
 
 class Data
 {
-    public int OfferedStatusId { get; set; } = 703;
+    public int OfferedStatusId { get; set; } = 701;
     public int AcceptedStatusId { get; set; } = 704;
     public List<User> Users { get; set; } = new();
     public List<TaskRec> Tasks { get; set; } = new();

@@ -21,25 +21,18 @@ using Java.Lang;
 using MvvmCross.Plugin.WebBrowser.Platforms.Android;
 using System.Runtime;
 using System.Threading.Tasks;
-using BRIRENEX.ApiCommunication.Client.Core.Api;
 using BRIRENEX.Mobile.Core.Models;
 using BRIRENEX.Mobile.Core.Services;
-using BRIRENEX.Mobile.Core.Utilities;
 using BRIRENEX.Mobile.Core.ViewModels;
 using BRIRENEX.Mobile.UI.Droid.Adapters;
-using BRIRENEX.Mobile.UI.Droid.Listener;
 using BRIRENEX.Mobile.UI.Droid.Utilities;
 using AndroidX.Fragment.App;
 using MvvmCross.Platforms.Android.Views;
 using AndroidX.Legacy.App;
 using AndroidX.Legacy.Content;
 using AndroidX.Core.App;
-using BrirenexConstants = BRIRENEX.Mobile.Core.Utilities.Constants;
-using static BRIRENEX.Mobile.UI.Droid.Adapters.CustomDialog;
 using static BRIRENEX.Mobile.Core.ViewModels.TaskDetailViewModel;
-using static BRIRENEX.Mobile.UI.Droid.Utilities.CompleteAlertDialogFragment;
 using AndroidX.SwipeRefreshLayout.Widget;
-using LionButtom = BRIRENEX.Mobile.UI.Droid.Domain.LionButtom;
 
 namespace BRIRENEX.Mobile.UI.Droid.Views
 {

@@ -1,5 +1,5 @@
 using BRIRENEX.Mobile.Core.ViewModels;
-using MvvmCross.Droid.Support.V4;
+using MvvmCross.Droid.Support.V7.AppCompat;
 
 namespace BRIRENEX.Mobile.UI.Droid.Views
 {
@@ -7,7 +7,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
     /// Base of the screens whose view model takes a navigation parameter: gives the typed
     /// ViewModel, as BaseActivityView does for parameterless ones.
     /// </summary>
-    public abstract class BaseView<TViewModel, TParameter> : MvxFragmentActivity
+    public abstract class BaseView<TViewModel, TParameter> : MvxAppCompatActivity
         where TViewModel : BaseViewModel<TParameter> where TParameter : class, new()
     {
         public new TViewModel ViewModel

@@ -1,5 +1,6 @@
 using Android.App;
 using Android.Content;
+using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -19,6 +20,7 @@ using Firebase.Messaging;
 using BRIRENEX.Mobile.UI.Droid.PushNotification;
 using System.Threading;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Android.Graphics;
 using AndroidHUD;
 using Java.IO;
@@ -470,12 +472,12 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 
                 alert.SetNeutralButton(Resource.String.RateNeutral, (s, e) =>
                 {
-                    SetAppRateStatus(AppRateStausEnum.RateLater);
+                    SetAppRateStatus(AppRateStausEnum.RemindMeLater);
 
                 });
                 alert.SetPositiveButton(Resource.String.RatePositive, (s, e) =>
                 {
-                    SetAppRateStatus(AppRateStausEnum.RateNever);
+                    SetAppRateStatus(AppRateStausEnum.Never);
                 });
             }
             catch (System.Exception ex)

@@ -14,6 +14,7 @@ using BRIRENEX.Mobile.UI.Droid.Utilities;
 using MvvmCross;
 using MvvmCross.Plugin.Messenger;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using BRIRENEX.Mobile.Core.Models;
 using BRIRENEX.Mobile.Models;
 using Android.Runtime;

@@ -125,6 +125,12 @@ namespace MvvmCross.IoC
         }
     }
 
+    /// <summary>Keeps a class out of CreatableTypes.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public class MvxUnconventionalAttribute : Attribute
+    {
+    }
+
     public class MvxIoCResolveException : MvxException
     {
         public MvxIoCResolveException(string message, params object[] args) : base(message, args) { }
@@ -144,9 +150,10 @@ namespace MvvmCross.IoC
 
     public static class MvxTypeExtensions
     {
-        /// <summary>Public, non-abstract classes with a public constructor.</summary>
+        /// <summary>Public, non-abstract classes with a public constructor, not marked unconventional.</summary>
         public static IEnumerable<Type> CreatableTypes(this Assembly assembly) =>
             assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && !t.IsGenericTypeDefinition
+                                           && !t.IsDefined(typeof(MvxUnconventionalAttribute), true)
                                            && t.GetConstructors(BindingFlags.Public | BindingFlags.Instance).Any());
 
         public static IEnumerable<Type> EndingWith(this IEnumerable<Type> types, string endingWith) =>

@@ -341,7 +341,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 // choice.
                 builder.SetNegativeButton(Resource.String.Rate, (s, e) =>
                 {
-                    SetAppRateStatus(AppRateStausEnum.Yes);
+                    SetAppRateStatus(AppRateStausEnum.RateNow);
                     IMvxWebBrowserTask webBrowserTask = new MvxWebBrowserTask();
                     webBrowserTask.ShowWebPage("https://play.google.com/store/apps/details?id=garveno.brirenex.notification&hl=en");
                     OrientationPopup = false;
@@ -350,13 +350,13 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
 
                 builder.SetNeutralButton(Resource.String.RemindLater, (s, e) =>
                 {
-                    SetAppRateStatus(AppRateStausEnum.Later);
+                    SetAppRateStatus(AppRateStausEnum.RemindMeLater);
                     OrientationPopup = false;
                 });
 
                 builder.SetPositiveButton(Resource.String.No, (s, e) =>
                 {
-                    SetAppRateStatus(AppRateStausEnum.No);
+                    SetAppRateStatus(AppRateStausEnum.Never);
                     OrientationPopup = false;
                     DismissPopup = true;
                 });
@@ -371,7 +371,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                         // is recorded as Remind Later.
                         if (!DismissPopup)
                         {
-                            SetAppRateStatus(AppRateStausEnum.Later);
+                            SetAppRateStatus(AppRateStausEnum.RemindMeLater);
                         }
                         OrientationPopup = false;
                     }));

@@ -16,7 +16,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.ViewPresenters
     /// </summary>
     public class CustomDroidDetails : IDeviceDetails
     {
-        public Platform Platform => Platform.Android;
+        public Platform Platform => Platform.Droid;
 
         public DeviceType DeviceType => DeviceType.Phone;
     }

@@ -1,0 +1,96 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Http;
+using Xunit;
+
+namespace BRIRENEX.Mobile.Tests
+{
+    /// <summary>
+    /// The app as a user runs it: the device stand-in boots it against the service stand-in, takes
+    /// typed commands and prints each screen.
+    /// </summary>
+    [Collection("app")]
+    public class DeviceTests
+    {
+        private readonly string _data = Directory.CreateTempSubdirectory("brirenex-device-").FullName;
+
+        public DeviceTests()
+        {
+            StandInServer.EnsureStarted();
+            using (var http = new HttpClient())
+                http.PostAsync(new Uri(StandInServer.BaseAddress, "_stub/reset"), null).Result.EnsureSuccessStatusCode();
+        }
+
+        /// <summary>Runs the device with these commands and returns all it printed.</summary>
+        private string Run(params string[] commands)
+        {
+            var configuration = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
+            var device = Path.Combine(StandInServer.RepoRoot, "stubs", "Device", "bin", configuration, "net10.0", "BRIRENEX.Device.dll");
+            var start = new ProcessStartInfo("dotnet", $"\"{device}\" --data \"{_data}\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            using (var process = Process.Start(start))
+            {
+                foreach (var command in commands) process.StandardInput.WriteLine(command);
+                process.StandardInput.WriteLine("quit");
+                var output = process.StandardOutput.ReadToEndAsync();
+                Assert.True(process.WaitForExit(120000), "the device did not quit");
+                Assert.Equal(0, process.ExitCode);
+                return output.Result;
+            }
+        }
+
+        private const string SignIn = "type txtUsername Fabnet\\anna.rossi";
+
+        [Fact]
+        public void WithNothingSavedTheLoginScreenShowsItsFields()
+        {
+            var screen = Run();
+            Assert.StartsWith("[LoginView]", screen.Substring(screen.IndexOf("[LoginView]")));
+            Assert.Contains("EditText#txtUsername \"Fabnet\\\"", screen);
+            Assert.Contains("EditText#txtTenant \"Fabrikam\"", screen);
+            Assert.Contains("CheckBox#cbSavePassword \"Save password\" [ ]", screen);
+            Assert.Contains("Button#btnSignIn \"Sign in\"", screen);
+            Assert.Contains("TextView#txtInstruction", screen);
+            Assert.Contains("TextView#txtClickHere \"Don't have an account? Click here\"", screen);
+        }
+
+        [Fact]
+        public void SigningInChecksThePasswordAndOpensTheNewTasks()
+        {
+            var screen = Run(SignIn, "tap btnSignIn", "button positive",
+                             "type txtPassword wrong", "tap btnSignIn", "button positive",
+                             "type txtPassword Lingua2024", "tap btnSignIn");
+            Assert.Contains("[dialog] Validation", screen);
+            Assert.Contains("[dialog] Authentication Failed", screen);
+            var main = screen.Substring(screen.LastIndexOf("[MainView]"));
+            Assert.Contains("TextView \"New\" (selected)", main);
+            Assert.Contains("TextView \"Accepted\"", main);
+            Assert.Contains("TextView \"Rejected\"", main);
+            Assert.Contains("MvxSwipeListView#listView_frontview 26 items", main);
+            Assert.Contains("TextView \"WWI Web - Release notes (it-IT)\"", main);
+            Assert.Contains("TextView \"en-US ► it-IT\"", main);
+        }
+
+        [Fact]
+        public void StartingAgainAfterSigningInGoesStraightToTheMainScreen()
+        {
+            Run(SignIn, "type txtPassword Lingua2024", "tap btnSignIn");
+            var screen = Run();
+            Assert.DoesNotContain("[LoginView]", screen);
+            Assert.Contains("MvxSwipeListView#listView_frontview 26 items", screen.Substring(screen.IndexOf("[MainView]")));
+        }
+
+        [Fact]
+        public void HelpAndClickHereOpenTheirPages()
+        {
+            var screen = Run("tap btnInstruction", "back", "tap txtClickHere");
+            Assert.Contains("[browser] https://mobileapps.vendor.example/AndroidInstructionManual.html", screen);
+            Assert.Contains("[browser] https://partners.vendor.example/WorkWithUs/Introduction.aspx", screen);
+        }
+    }
+}
