@@ -1,6 +1,7 @@
 using BRIRENEX.Mobile.Core.Models;
 using BRIRENEX.Mobile.Core.ViewModels;
 using BRIRENEX.Mobile.DataSaver;
+using System.Linq;
 using Xunit;
 
 namespace BRIRENEX.Mobile.Tests
@@ -8,6 +9,12 @@ namespace BRIRENEX.Mobile.Tests
     [Collection("app")]
     public class AppStartTests
     {
+        private static void SaveCredential(string deviceType)
+        {
+            new CredentialSaver().RequestAsyncSave(new UserCredential { Username = "vendor1", Token = "saved-token", DeviceType = deviceType });
+            CoreHost.WaitFor(() => { new CredentialSaver().RequestAsyncLoad(out var saved); return saved.Token == "saved-token"; });
+        }
+
         [Fact]
         public void WithNothingSavedTheLoginScreenComesFirst()
         {
@@ -20,14 +27,25 @@ namespace BRIRENEX.Mobile.Tests
         public void ASavedTokenOnAPhoneOpensTheMainScreen()
         {
             var host = new CoreHost();
-            new CredentialSaver().RequestAsyncSave(new UserCredential { Username = "vendor1", Token = "saved-token", DeviceType = "Phone" });
-            CoreHost.WaitFor(() => host.Resolve<MvvmCross.Plugin.File.IMvxFileStore>().Exists("user.credential.xml"));
+            SaveCredential("Phone");
             host.Start();
-            // The server refuses this token later, which sends the user to the login screen.
-            var main = Assert.IsType<MainViewModel>(host.Shown[0]);
+            // The server refuses this token, which then sends the user to the login screen.
+            var main = host.Shown.OfType<MainViewModel>().Single();
             Assert.Equal("saved-token", main.CurrentUserCredential.Token);
             Assert.NotNull(main.TaskView);
             CoreHost.WaitFor(() => host.Top is LoginViewModel);
+        }
+
+        [Theory]
+        [InlineData("Tablet", typeof(TaskTypeListViewModel))]
+        [InlineData(null, typeof(LoginViewModel))]
+        public void ASavedTokenElsewhereOpensTheTaskTypesAndWithoutADeviceTheLogin(string deviceType, System.Type firstScreen)
+        {
+            var host = new CoreHost();
+            SaveCredential(deviceType);
+            host.Start();
+            Assert.Contains(firstScreen, host.Shown.Select(v => v.GetType()));
+            Assert.DoesNotContain(host.Shown, v => v is MainViewModel);
         }
 
         [Fact]

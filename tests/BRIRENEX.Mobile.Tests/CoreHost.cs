@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using BRIRENEX.Mobile.Interfaces;
 using MvvmCross;
@@ -27,9 +28,13 @@ namespace BRIRENEX.Mobile.Tests
         public readonly List<string> WebPages = new List<string>();
         public readonly List<string> Errors = new List<string>();
 
+        private static CoreHost _previous;
+
         public CoreHost(DeviceType deviceType = DeviceType.Phone)
         {
             StandInServer.EnsureStarted();
+            _previous?.WaitUntilQuiet();
+            _previous = this;
             Mvx.Reset();
             var ioc = Mvx.IoCProvider;
             ioc.RegisterSingleton<IMvxJsonConverter>(new MvxJsonConverter());
@@ -48,6 +53,16 @@ namespace BRIRENEX.Mobile.Tests
         }
 
         public T Resolve<T>() where T : class => Mvx.IoCProvider.Resolve<T>();
+
+        /// <summary>
+        /// Waits until the app has written nothing to its folder for a moment, so that work it
+        /// left running does not write into the next test's folder.
+        /// </summary>
+        private void WaitUntilQuiet()
+        {
+            var folder = new DirectoryInfo(DataFolder);
+            WaitFor(() => folder.GetFiles().Select(f => f.LastWriteTimeUtc).DefaultIfEmpty().Max() < DateTime.UtcNow.AddMilliseconds(-400));
+        }
 
         /// <summary>
         /// Starts the app and waits until the credential that the start saves in the background
