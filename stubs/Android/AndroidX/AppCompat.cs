@@ -1,9 +1,7 @@
 // Stand-in for Xamarin.AndroidX AppCompat and Core: AppCompatActivity and its support action bar, the AppCompat AlertDialog, NotificationCompat, ContextCompat, ViewCompat.
 using System;
-using System.Linq;
 using Android.App;
 using Android.Content;
-using Android.Emulation;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Runtime;
@@ -71,49 +69,12 @@ namespace AndroidX.AppCompat.App
 
         public void SetView(View view) => SetContentView(view);
 
-        public class Builder : Java.Lang.Object
+        public class Builder : AlertDialogBuilderBase<Builder, AlertDialog>
         {
-            private readonly AlertParams _p = new AlertParams();
-            private readonly int _theme;
+            public Builder(Context context) : base(context, 0) { }
+            public Builder(Context context, int themeResId) : base(context, themeResId) { }
 
-            public Builder(Context context) { Context = context; }
-            public Builder(Context context, int themeResId) { Context = context; _theme = themeResId; }
-
-            public Context Context { get; }
-
-            private string Text(int id) => Context.GetString(id);
-
-            public Builder SetTitle(string title) { _p.Title = title; return this; }
-            public Builder SetTitle(int titleId) { _p.Title = Text(titleId); return this; }
-            public Builder SetMessage(string message) { _p.Message = message; return this; }
-            public Builder SetMessage(int messageId) { _p.Message = Text(messageId); return this; }
-            public Builder SetIcon(int iconId) { _p.Icon = new NamedDrawable(ResourceTable.GetName(iconId)); return this; }
-            public Builder SetCancelable(bool cancelable) { _p.Cancelable = cancelable; return this; }
-            public Builder SetView(View view) { _p.View = view; return this; }
-            public Builder SetView(int layoutResId) { _p.ViewLayout = layoutResId; return this; }
-            public Builder SetOnDismissListener(IDialogInterfaceOnDismissListener listener) { _p.DismissListener = listener; return this; }
-            public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) { _p.CancelListener = listener; return this; }
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _p.Buttons[DialogButtonType.Positive] = (text, handler); return this; }
-            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(Text(textId), handler);
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _p.Buttons[DialogButtonType.Negative] = (text, handler); return this; }
-            public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(Text(textId), handler);
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { _p.Buttons[DialogButtonType.Neutral] = (text, handler); return this; }
-            public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(Text(textId), handler);
-            public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) { _p.Items = items?.ToList(); _p.ItemsHandler = handler; return this; }
-
-            public AlertDialog Create()
-            {
-                var dialog = new AlertDialog(Context, _theme);
-                _p.Apply(dialog);
-                return dialog;
-            }
-
-            public AlertDialog Show()
-            {
-                var dialog = Create();
-                dialog.Show();
-                return dialog;
-            }
+            private protected override AlertDialog NewDialog(Context context, int themeResId) => new AlertDialog(context, themeResId);
         }
     }
 }

@@ -1,10 +1,12 @@
-// Stand-in for the fragment manager machinery shared by android.app and AndroidX fragments: transactions, back stack and fragment life cycle.
+// Stand-in for the fragment manager machinery shared by android.app and AndroidX fragments: their common base, transactions, back stack and fragment life cycle.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Content;
+using Android.Content.Res;
 using Android.OS;
+using Android.Runtime;
 using Android.Views;
 
 namespace Android.Emulation
@@ -50,6 +52,104 @@ namespace Android.Emulation
         bool PerformOptionsItemSelected(IMenuItem item);
     }
 
+    /// <summary>
+    /// What the platform and the AndroidX Fragment share: their state, options menu, resources and
+    /// the life-cycle callbacks that the fragment manager drives.
+    /// </summary>
+    public abstract class FragmentBase<TActivity> : Java.Lang.Object, IFragmentImpl where TActivity : Activity
+    {
+        private bool _hasOptionsMenu;
+        private bool _menuVisible = true;
+
+        private protected FragmentBase() { }
+
+        public TActivity Activity { get; private set; }
+        public Context Context => Activity;
+        public Resources Resources => Activity?.Resources ?? Resources.System;
+        public View View { get; private set; }
+        public string Tag => ((IFragmentImpl)this).FragmentTag;
+        public int Id => ((IFragmentImpl)this).ContainerId;
+        public Bundle Arguments { get; set; }
+        public bool RetainInstance { get; set; }
+        public bool IsAdded => ((IFragmentImpl)this).IsAddedFlag;
+        public bool IsHidden => ((IFragmentImpl)this).IsHiddenFlag;
+        public bool IsVisible => IsAdded && !IsHidden && View != null && View.Visibility == ViewStates.Visible;
+        public bool IsResumed => ((IFragmentImpl)this).State == FragmentState.Resumed;
+        public bool UserVisibleHint { get; set; } = true;
+
+        public bool HasOptionsMenu
+        {
+            get => _hasOptionsMenu;
+            set { if (_hasOptionsMenu != value) { _hasOptionsMenu = value; if (IsAdded && !IsHidden) Activity?.InvalidateOptionsMenu(); } }
+        }
+
+        public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
+
+        public virtual void SetMenuVisibility(bool menuVisible)
+        {
+            if (_menuVisible == menuVisible) return;
+            _menuVisible = menuVisible;
+            if (HasOptionsMenu && IsAdded && !IsHidden) Activity?.InvalidateOptionsMenu();
+        }
+
+        public string GetString(int resId) => Resources.GetString(resId);
+        public string GetString(int resId, params object[] formatArgs) => Resources.GetString(resId, formatArgs);
+
+        public void StartActivity(Intent intent) => ActivityManager.StartActivity(intent, Activity, -1, null);
+        public void StartActivityForResult(Intent intent, int requestCode) => ActivityManager.StartActivity(intent, Activity, requestCode, this);
+
+        public virtual void OnAttach(Context context) { if (context is Activity activity) OnAttach(activity); }
+        public virtual void OnAttach(Activity activity) { }
+        public virtual void OnCreate(Bundle savedInstanceState) { }
+        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
+        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
+        public virtual void OnActivityCreated(Bundle savedInstanceState) { }
+        public virtual void OnStart() { }
+        public virtual void OnResume() { }
+        public virtual void OnPause() { }
+        public virtual void OnStop() { }
+        public virtual void OnDestroyView() { }
+        public virtual void OnDestroy() { }
+        public virtual void OnDetach() { }
+        public virtual void OnHiddenChanged(bool hidden) { }
+        public virtual void OnSaveInstanceState(Bundle outState) { }
+        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
+        public virtual void OnPrepareOptionsMenu(IMenu menu) { }
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+        public virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
+
+        internal virtual void DeliverActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
+
+        // ------------------------------------------------------------- IFragmentImpl
+        FragmentManagerCore IFragmentImpl.Manager { get; set; }
+        FragmentState IFragmentImpl.State { get; set; }
+        int IFragmentImpl.ContainerId { get; set; }
+        string IFragmentImpl.FragmentTag { get; set; }
+        bool IFragmentImpl.IsAddedFlag { get; set; }
+        bool IFragmentImpl.IsHiddenFlag { get; set; }
+        bool IFragmentImpl.IsDetachedFlag { get; set; }
+        bool IFragmentImpl.FromLayout { get; set; }
+        View IFragmentImpl.ViewInstance => View;
+        bool IFragmentImpl.HasMenu => HasOptionsMenu;
+        bool IFragmentImpl.MenuVisible => _menuVisible;
+        void IFragmentImpl.PerformAttach(Activity activity) { Activity = activity as TActivity; OnAttach((Context)activity); }
+        void IFragmentImpl.PerformCreate(Bundle b) => OnCreate(b);
+        View IFragmentImpl.PerformCreateView(LayoutInflater inflater, ViewGroup container, Bundle b) { View = OnCreateView(inflater, container, b); return View; }
+        void IFragmentImpl.PerformViewCreated(View view, Bundle b) => OnViewCreated(view, b);
+        void IFragmentImpl.PerformActivityCreated(Bundle b) => OnActivityCreated(b);
+        void IFragmentImpl.PerformStart() => OnStart();
+        void IFragmentImpl.PerformResume() => OnResume();
+        void IFragmentImpl.PerformPause() => OnPause();
+        void IFragmentImpl.PerformStop() => OnStop();
+        void IFragmentImpl.PerformDestroyView() { OnDestroyView(); View = null; }
+        void IFragmentImpl.PerformDestroy() => OnDestroy();
+        void IFragmentImpl.PerformDetach() { OnDetach(); Activity = null; }
+        void IFragmentImpl.PerformHiddenChanged(bool hidden) => OnHiddenChanged(hidden);
+        void IFragmentImpl.PerformCreateOptionsMenu(IMenu menu, MenuInflater inflater) => OnCreateOptionsMenu(menu, inflater);
+        void IFragmentImpl.PerformPrepareOptionsMenu(IMenu menu) => OnPrepareOptionsMenu(menu);
+        bool IFragmentImpl.PerformOptionsItemSelected(IMenuItem item) => OnOptionsItemSelected(item);
+    }
+
     internal enum FragmentOpKind
     {
         Add,
@@ -78,6 +178,40 @@ namespace Android.Emulation
         public bool Committed;
     }
 
+    /// <summary>The FragmentTransaction of the platform and of AndroidX: each call records an op that the core runs on commit.</summary>
+    public abstract class FragmentTransactionBase<TTransaction, TFragment> : Java.Lang.Object where TTransaction : FragmentTransactionBase<TTransaction, TFragment>
+    {
+        private readonly FragmentManagerCore _core;
+        private readonly FragmentTransactionRecord _record = new FragmentTransactionRecord();
+
+        private protected FragmentTransactionBase(FragmentManagerCore core) { _core = core; }
+
+        private TTransaction Op(FragmentOpKind kind, TFragment fragment, int containerId = 0, string tag = null)
+        {
+            _record.Ops.Add(new FragmentOp { Kind = kind, Fragment = (IFragmentImpl)fragment, ContainerId = containerId, Tag = tag });
+            return (TTransaction)this;
+        }
+
+        public TTransaction Add(TFragment fragment, string tag) => Op(FragmentOpKind.Add, fragment, 0, tag);
+        public TTransaction Add(int containerViewId, TFragment fragment) => Op(FragmentOpKind.Add, fragment, containerViewId);
+        public TTransaction Add(int containerViewId, TFragment fragment, string tag) => Op(FragmentOpKind.Add, fragment, containerViewId, tag);
+        public TTransaction Replace(int containerViewId, TFragment fragment) => Op(FragmentOpKind.Replace, fragment, containerViewId);
+        public TTransaction Replace(int containerViewId, TFragment fragment, string tag) => Op(FragmentOpKind.Replace, fragment, containerViewId, tag);
+        public TTransaction Remove(TFragment fragment) => Op(FragmentOpKind.Remove, fragment);
+        public TTransaction Show(TFragment fragment) => Op(FragmentOpKind.Show, fragment);
+        public TTransaction Hide(TFragment fragment) => Op(FragmentOpKind.Hide, fragment);
+        public TTransaction Attach(TFragment fragment) => Op(FragmentOpKind.Attach, fragment);
+        public TTransaction Detach(TFragment fragment) => Op(FragmentOpKind.Detach, fragment);
+        public TTransaction AddToBackStack(string name) { _record.AddToBackStack = true; _record.Name = name; return (TTransaction)this; }
+        public TTransaction SetTransition(int transit) => (TTransaction)this;
+        public TTransaction SetCustomAnimations(int enter, int exit) => (TTransaction)this;
+
+        public int Commit() { _core.Commit(_record, false); return 0; }
+        public int CommitAllowingStateLoss() => Commit();
+        public void CommitNow() => _core.Commit(_record, true);
+        public void CommitNowAllowingStateLoss() => CommitNow();
+    }
+
     /// <summary>
     /// Fragments of one activity: runs transactions (posted on commit, executed at the latest when the
     /// activity starts), keeps the back stack, moves fragments through their life cycle with the
@@ -104,19 +238,19 @@ namespace Android.Emulation
 
         public int BackStackEntryCount => _backStack.Count;
 
-        private FragmentState HostLevel
+        private FragmentState HostLevel => LevelFor(Host.State);
+
+        /// <summary>The state the fragments of an activity in the given state move to.</summary>
+        private static FragmentState LevelFor(ActivityState state)
         {
-            get
+            switch (state)
             {
-                switch (Host.State)
-                {
-                    case ActivityState.Created: return FragmentState.Created;
-                    case ActivityState.Started: return FragmentState.Started;
-                    case ActivityState.Resumed: return FragmentState.Resumed;
-                    case ActivityState.Paused: return FragmentState.Started;
-                    case ActivityState.Stopped: return FragmentState.ActivityCreated;
-                    default: return FragmentState.Initializing;
-                }
+                case ActivityState.Created: return FragmentState.Created;
+                case ActivityState.Started: return FragmentState.Started;
+                case ActivityState.Resumed: return FragmentState.Resumed;
+                case ActivityState.Paused: return FragmentState.Started;
+                case ActivityState.Stopped: return FragmentState.ActivityCreated;
+                default: return FragmentState.Initializing;
             }
         }
 
@@ -381,16 +515,6 @@ namespace Android.Emulation
 
         public void DispatchState(ActivityState state)
         {
-            FragmentState target;
-            switch (state)
-            {
-                case ActivityState.Created: target = FragmentState.Created; break;
-                case ActivityState.Started: target = FragmentState.Started; break;
-                case ActivityState.Resumed: target = FragmentState.Resumed; break;
-                case ActivityState.Paused: target = FragmentState.Started; break;
-                case ActivityState.Stopped: target = FragmentState.ActivityCreated; break;
-                default: target = FragmentState.Initializing; break;
-            }
             if (state == ActivityState.Destroyed)
             {
                 foreach (var f in _active.ToList()) MoveToState(f, FragmentState.Initializing);
@@ -399,7 +523,7 @@ namespace Android.Emulation
                 _pending.Clear();
                 return;
             }
-            foreach (var f in _added.ToList()) MoveToState(f, target);
+            foreach (var f in _added.ToList()) MoveToState(f, LevelFor(state));
         }
 
         private IEnumerable<IFragmentImpl> MenuFragments =>

@@ -155,12 +155,15 @@ namespace MvvmCross.Platforms.Android.Views
         }
     }
 
-    /// <summary>What every MvvmCross activity does: set up MvvmCross, load its view model, bind, and clean up.</summary>
-    internal sealed class MvxActivityHelper
+    /// <summary>
+    /// What every MvvmCross activity and fragment does: own a binding context and its view model; for an
+    /// activity, also set up MvvmCross, load its view model, bind its layout, and clean up.
+    /// </summary>
+    internal sealed class MvxViewHelper
     {
         private readonly Activity _activity;
 
-        public MvxActivityHelper(Activity activity, IMvxLayoutInflaterHolder holder)
+        public MvxViewHelper(Activity activity, IMvxLayoutInflaterHolder holder)
         {
             _activity = activity;
             BindingContext = new MvxAndroidBindingContext(activity, holder);
@@ -180,15 +183,19 @@ namespace MvvmCross.Platforms.Android.Views
             set => DataContext = value;
         }
 
-        public void EnsureSetup()
+        /// <summary>The activity's OnCreate: MvvmCross set up before its own OnCreate, its view model loaded after it.</summary>
+        public void OnCreate(Action baseOnCreate, Action onViewModelSet, bool setsUpMvvmCross = true)
         {
-            MvxAndroidSetupSingleton.EnsureSingletonAvailable(_activity.ApplicationContext).EnsureInitialized();
+            if (setsUpMvvmCross) MvxAndroidSetupSingleton.EnsureSingletonAvailable(_activity.ApplicationContext).EnsureInitialized();
+            baseOnCreate();
+            if (!setsUpMvvmCross || ViewModel != null) return;
+            LoadViewModel();
+            onViewModelSet();
         }
 
         /// <summary>The view model from the intent's request, else a new one of the view's view-model type.</summary>
-        public void LoadViewModel()
+        private void LoadViewModel()
         {
-            if (ViewModel != null) return;
             var request = MvxAndroidViewModelRequests.Get(_activity.Intent);
             if (request == null)
             {
@@ -212,9 +219,9 @@ namespace MvvmCross.Platforms.Android.Views
     /// <summary>An activity that owns a view model and a binding context; SetContentView(int) binds the layout.</summary>
     public abstract class MvxActivity : Activity, IMvxBindingContextOwner, IMvxLayoutInflaterHolder
     {
-        private readonly MvxActivityHelper _mvx;
+        private readonly MvxViewHelper _mvx;
 
-        protected MvxActivity() { _mvx = new MvxActivityHelper(this, this); }
+        protected MvxActivity() { _mvx = new MvxViewHelper(this, this); }
         protected MvxActivity(IntPtr javaReference, JniHandleOwnership transfer) : this() { }
 
         internal virtual bool SetsUpMvvmCross => true;
@@ -233,16 +240,7 @@ namespace MvvmCross.Platforms.Android.Views
 
         LayoutInflater IMvxLayoutInflaterHolder.LayoutInflater => LayoutInflater;
 
-        protected override void OnCreate(Bundle savedInstanceState)
-        {
-            if (SetsUpMvvmCross) _mvx.EnsureSetup();
-            base.OnCreate(savedInstanceState);
-            if (SetsUpMvvmCross && ViewModel == null)
-            {
-                _mvx.LoadViewModel();
-                OnViewModelSet();
-            }
-        }
+        protected override void OnCreate(Bundle savedInstanceState) => _mvx.OnCreate(() => base.OnCreate(savedInstanceState), OnViewModelSet, SetsUpMvvmCross);
 
         public override void SetContentView(int layoutResID)
         {
@@ -300,9 +298,9 @@ namespace MvvmCross.Droid.Support.V4
     /// <summary>An MvvmCross activity that hosts AndroidX fragments.</summary>
     public abstract class MvxFragmentActivity : AndroidX.Fragment.App.FragmentActivity, IMvxBindingContextOwner, IMvxLayoutInflaterHolder
     {
-        private readonly MvxActivityHelper _mvx;
+        private readonly MvxViewHelper _mvx;
 
-        protected MvxFragmentActivity() { _mvx = new MvxActivityHelper(this, this); }
+        protected MvxFragmentActivity() { _mvx = new MvxViewHelper(this, this); }
         protected MvxFragmentActivity(IntPtr javaReference, JniHandleOwnership transfer) : this() { }
 
         public IMvxBindingContext BindingContext { get => _mvx.BindingContext; set => _mvx.BindingContext = value; }
@@ -319,16 +317,7 @@ namespace MvvmCross.Droid.Support.V4
 
         LayoutInflater IMvxLayoutInflaterHolder.LayoutInflater => LayoutInflater;
 
-        protected override void OnCreate(Bundle savedInstanceState)
-        {
-            _mvx.EnsureSetup();
-            base.OnCreate(savedInstanceState);
-            if (ViewModel == null)
-            {
-                _mvx.LoadViewModel();
-                OnViewModelSet();
-            }
-        }
+        protected override void OnCreate(Bundle savedInstanceState) => _mvx.OnCreate(() => base.OnCreate(savedInstanceState), OnViewModelSet);
 
         public override void SetContentView(int layoutResID) => SetContentView(_mvx.BindingInflateContent(layoutResID));
 
@@ -342,25 +331,19 @@ namespace MvvmCross.Droid.Support.V4
     /// <summary>A fragment that owns a view model (its DataContext) and a binding context for BindingInflate.</summary>
     public class MvxFragment : AndroidX.Fragment.App.Fragment, IMvxBindingContextOwner, IMvxLayoutInflaterHolder
     {
-        public MvxFragment()
-        {
-            BindingContext = new MvxAndroidBindingContext(null, this);
-        }
+        private readonly MvxViewHelper _mvx;
 
+        public MvxFragment() { _mvx = new MvxViewHelper(null, this); }
         protected MvxFragment(IntPtr javaReference, JniHandleOwnership transfer) : this() { }
 
-        public IMvxBindingContext BindingContext { get; set; }
+        public IMvxBindingContext BindingContext { get => _mvx.BindingContext; set => _mvx.BindingContext = value; }
 
-        public object DataContext
-        {
-            get => BindingContext?.DataContext;
-            set { if (BindingContext != null) BindingContext.DataContext = value; }
-        }
+        public object DataContext { get => _mvx.DataContext; set => _mvx.DataContext = value; }
 
         public IMvxViewModel ViewModel
         {
-            get => DataContext as IMvxViewModel;
-            set { DataContext = value; OnViewModelSet(); }
+            get => _mvx.ViewModel;
+            set { _mvx.ViewModel = value; OnViewModelSet(); }
         }
 
         public string UniqueImmutableCacheTag => Tag;
@@ -384,9 +367,9 @@ namespace MvvmCross.Droid.Support.V7.AppCompat
     /// <summary>An MvvmCross AppCompat activity (support action bar, AndroidX fragments).</summary>
     public abstract class MvxAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity, IMvxBindingContextOwner, IMvxLayoutInflaterHolder
     {
-        private readonly MvxActivityHelper _mvx;
+        private readonly MvxViewHelper _mvx;
 
-        protected MvxAppCompatActivity() { _mvx = new MvxActivityHelper(this, this); }
+        protected MvxAppCompatActivity() { _mvx = new MvxViewHelper(this, this); }
         protected MvxAppCompatActivity(IntPtr javaReference, JniHandleOwnership transfer) : this() { }
 
         public IMvxBindingContext BindingContext { get => _mvx.BindingContext; set => _mvx.BindingContext = value; }
@@ -403,16 +386,7 @@ namespace MvvmCross.Droid.Support.V7.AppCompat
 
         LayoutInflater IMvxLayoutInflaterHolder.LayoutInflater => LayoutInflater;
 
-        protected override void OnCreate(Bundle savedInstanceState)
-        {
-            _mvx.EnsureSetup();
-            base.OnCreate(savedInstanceState);
-            if (ViewModel == null)
-            {
-                _mvx.LoadViewModel();
-                OnViewModelSet();
-            }
-        }
+        protected override void OnCreate(Bundle savedInstanceState) => _mvx.OnCreate(() => base.OnCreate(savedInstanceState), OnViewModelSet);
 
         public override void SetContentView(int layoutResID) => SetContentView(_mvx.BindingInflateContent(layoutResID));
 

@@ -212,6 +212,57 @@ namespace Android.App
         }
     }
 
+    /// <summary>The AlertDialog.Builder of the platform and of AppCompat: it collects the dialog's parts, then makes the dialog (NewDialog) and applies them.</summary>
+    public abstract class AlertDialogBuilderBase<TBuilder, TDialog> : Java.Lang.Object where TBuilder : AlertDialogBuilderBase<TBuilder, TDialog> where TDialog : Dialog
+    {
+        private readonly AlertParams _p = new AlertParams();
+        private readonly int _theme;
+
+        private protected AlertDialogBuilderBase(Context context, int themeResId) { Context = context; _theme = themeResId; }
+
+        public Context Context { get; }
+
+        private protected abstract TDialog NewDialog(Context context, int themeResId);
+
+        private protected TBuilder With(Action<AlertParams> set) { set(_p); return (TBuilder)this; }
+
+        private string Text(int id) => Context.GetString(id);
+
+        public TBuilder SetTitle(string title) => With(p => p.Title = title);
+        public TBuilder SetTitle(int titleId) => SetTitle(Text(titleId));
+        public TBuilder SetMessage(string message) => With(p => p.Message = message);
+        public TBuilder SetMessage(int messageId) => SetMessage(Text(messageId));
+        public TBuilder SetIcon(int iconId) => With(p => p.Icon = new NamedDrawable(ResourceTable.GetName(iconId)));
+        public TBuilder SetCancelable(bool cancelable) => With(p => p.Cancelable = cancelable);
+        public TBuilder SetView(View view) => With(p => p.View = view);
+        public TBuilder SetView(int layoutResId) => With(p => p.ViewLayout = layoutResId);
+        public TBuilder SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => With(p => p.DismissListener = listener);
+        public TBuilder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => With(p => p.CancelListener = listener);
+
+        public TBuilder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => With(p => p.Buttons[DialogButtonType.Positive] = (text, handler));
+        public TBuilder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(Text(textId), handler);
+        public TBuilder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => With(p => p.Buttons[DialogButtonType.Negative] = (text, handler));
+        public TBuilder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(Text(textId), handler);
+        public TBuilder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => With(p => p.Buttons[DialogButtonType.Neutral] = (text, handler));
+        public TBuilder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(Text(textId), handler);
+
+        public TBuilder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) => With(p => { p.Items = items?.ToList(); p.ItemsHandler = handler; });
+
+        public TDialog Create()
+        {
+            var dialog = NewDialog(Context, _theme);
+            _p.Apply(dialog);
+            return dialog;
+        }
+
+        public TDialog Show()
+        {
+            var dialog = Create();
+            dialog.Show();
+            return dialog;
+        }
+    }
+
     public class AlertDialog : Dialog
     {
         protected internal AlertDialog(Context context) : base(context) { }
@@ -229,56 +280,18 @@ namespace Android.App
             return view;
         }
 
-        public class Builder : Java.Lang.Object
+        public class Builder : AlertDialogBuilderBase<Builder, AlertDialog>
         {
-            private readonly AlertParams _p = new AlertParams();
-            private readonly int _theme;
+            public Builder(Context context) : base(context, 0) { }
+            public Builder(Context context, int themeResId) : base(context, themeResId) { }
 
-            public Builder(Context context) { Context = context; }
-            public Builder(Context context, int themeResId) { Context = context; _theme = themeResId; }
+            private protected override AlertDialog NewDialog(Context context, int themeResId) => new AlertDialog(context, themeResId);
 
-            public Context Context { get; }
-
-            private string Text(int id) => Context.GetString(id);
-
-            public Builder SetTitle(string title) { _p.Title = title; return this; }
-            public Builder SetTitle(int titleId) { _p.Title = Text(titleId); return this; }
-            public Builder SetTitle(Java.Lang.ICharSequence title) { _p.Title = title?.ToString(); return this; }
-            public Builder SetMessage(string message) { _p.Message = message; return this; }
-            public Builder SetMessage(int messageId) { _p.Message = Text(messageId); return this; }
-            public Builder SetMessage(Java.Lang.ICharSequence message) { _p.Message = message?.ToString(); return this; }
-            public Builder SetIcon(int iconId) { _p.Icon = new NamedDrawable(ResourceTable.GetName(iconId)); return this; }
-            public Builder SetIcon(Drawable icon) { _p.Icon = icon; return this; }
-            public Builder SetCancelable(bool cancelable) { _p.Cancelable = cancelable; return this; }
-            public Builder SetView(View view) { _p.View = view; return this; }
-            public Builder SetView(int layoutResId) { _p.ViewLayout = layoutResId; return this; }
-            public Builder SetOnDismissListener(IDialogInterfaceOnDismissListener listener) { _p.DismissListener = listener; return this; }
-            public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) { _p.CancelListener = listener; return this; }
-
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _p.Buttons[DialogButtonType.Positive] = (text, handler); return this; }
-            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(Text(textId), handler);
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _p.Buttons[DialogButtonType.Negative] = (text, handler); return this; }
-            public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(Text(textId), handler);
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { _p.Buttons[DialogButtonType.Neutral] = (text, handler); return this; }
-            public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(Text(textId), handler);
-
-            public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) { _p.Items = items?.ToList(); _p.ItemsHandler = handler; return this; }
+            public Builder SetTitle(Java.Lang.ICharSequence title) => SetTitle(title?.ToString());
+            public Builder SetMessage(Java.Lang.ICharSequence message) => SetMessage(message?.ToString());
+            public Builder SetIcon(Drawable icon) => With(p => p.Icon = icon);
             public Builder SetItems(int itemsId, EventHandler<DialogClickEventArgs> handler) => SetItems(Context.Resources.GetStringArray(itemsId), handler);
-            public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler) { _p.Items = items?.ToList(); _p.CheckedItem = checkedItem; _p.ItemsHandler = handler; return this; }
-
-            public AlertDialog Create()
-            {
-                var dialog = new AlertDialog(Context, _theme);
-                _p.Apply(dialog);
-                return dialog;
-            }
-
-            public AlertDialog Show()
-            {
-                var dialog = Create();
-                dialog.Show();
-                return dialog;
-            }
+            public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler) => With(p => { p.Items = items?.ToList(); p.CheckedItem = checkedItem; p.ItemsHandler = handler; });
         }
     }
 
