@@ -426,28 +426,16 @@ namespace Android.Emulation
         /// <summary>A key of the keyboard on the top activity (OnKeyDown/OnKeyUp), e.g. Enter.</summary>
         public static bool PressKey(Keycode key) => TopActivity?.PerformKeyUp(key) ?? false;
 
-        /// <summary>Finds a view on screen by its id name: in the top dialog first, then in the top activity.</summary>
-        public static View FindView(string idName)
-        {
-            foreach (var root in ScreenRoots())
-            {
-                var found = root.Traverse().FirstOrDefault(v => v.IdName == idName && v.IsShown);
-                if (found != null) return found;
-            }
-            foreach (var root in ScreenRoots())
-            {
-                var found = root.Traverse().FirstOrDefault(v => v.IdName == idName);
-                if (found != null) return found;
-            }
-            return null;
-        }
+        /// <summary>Finds a shown view by its id name on the screen in front: the top dialog when one is open, else the top activity.</summary>
+        public static View FindView(string idName) => ShownViews().FirstOrDefault(v => v.IdName == idName);
 
-        private static IEnumerable<View> ScreenRoots()
+        /// <summary>Finds a shown view by the text it shows on the screen in front, one that takes taps first.</summary>
+        public static View FindViewByText(string text) => ShownViews().Where(v => v is TextView t && t.Text == text).OrderBy(v => !v.HasClickHandlers).FirstOrDefault();
+
+        private static IEnumerable<View> ShownViews()
         {
-            var dialog = TopDialog;
-            if (dialog != null) yield return dialog.Window.DecorView;
-            var activity = TopActivity;
-            if (activity != null) yield return activity.Window.DecorView;
+            var root = TopDialog?.Window.DecorView ?? TopActivity?.Window.DecorView;
+            return root == null ? Enumerable.Empty<View>() : root.Traverse().Where(v => v.IsShown);
         }
 
         /// <summary>A text picture of the screen: the top activity (title, menu, shown views) or the open dialog.</summary>

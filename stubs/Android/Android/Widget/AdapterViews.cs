@@ -566,8 +566,6 @@ namespace Android.Widget
         internal override void OnDataChanged()
         {
             base.OnDataChanged();
-            if (SelectedItemPosition >= Count) SelectedItemPosition = Count > 0 ? Count - 1 : -1;
-            else if (SelectedItemPosition < 0 && Count > 0) SelectedItemPosition = 0;
             PostSelectionNotification();
         }
 
@@ -588,6 +586,9 @@ namespace Android.Widget
             new Handler(Looper.MainLooper).Post(() =>
             {
                 _notifyPosted = false;
+                // As on the next layout pass: the selection stays while it is in range.
+                if (SelectedItemPosition >= Count) SelectedItemPosition = Count > 0 ? Count - 1 : -1;
+                else if (SelectedItemPosition < 0 && Count > 0) SelectedItemPosition = 0;
                 if (SelectedItemPosition == _notified) return;
                 _notified = SelectedItemPosition;
                 FireItemSelected(SelectedItemPosition);
