@@ -11,9 +11,12 @@ namespace BRIRENEX.Mobile.Tests
     /// typed commands and prints each screen.
     /// </summary>
     [Collection("app")]
-    public class DeviceTests
+    public partial class DeviceTests
     {
         private readonly string _data = Directory.CreateTempSubdirectory("brirenex-device-").FullName;
+
+        /// <summary>The device's options for the runs of a test, e.g. --tablet.</summary>
+        private string _options = "";
 
         public DeviceTests()
         {
@@ -27,7 +30,7 @@ namespace BRIRENEX.Mobile.Tests
         {
             var configuration = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
             var device = Path.Combine(StandInServer.RepoRoot, "stubs", "Device", "bin", configuration, "net10.0", "BRIRENEX.Device.dll");
-            var start = new ProcessStartInfo("dotnet", $"\"{device}\" --data \"{_data}\"")
+            var start = new ProcessStartInfo("dotnet", $"\"{device}\" --data \"{_data}\" {_options}")
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,

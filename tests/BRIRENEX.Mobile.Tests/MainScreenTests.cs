@@ -1,0 +1,145 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using Xunit;
+
+namespace BRIRENEX.Mobile.Tests
+{
+    /// <summary>The jobs of the main screen and the screens it opens, driven on the device as a user does.</summary>
+    public partial class DeviceTests
+    {
+        private static readonly string[] SignInAsAnna = { SignIn, "type txtPassword Lingua2024", "tap btnSignIn" };
+
+        /// <summary>Signs in as Anna, runs the commands and returns the screen printed after each; [0] is the screen after signing in.</summary>
+        private string[] SignedIn(params string[] commands) => Screens(Run(SignInAsAnna.Concat(commands).ToArray())).Skip(SignInAsAnna.Length).ToArray();
+
+        /// <summary>The screens a run printed: [0] at the start, then one after each command.</summary>
+        private static string[] Screens(string output) => output.Split("> \n");
+
+        private const string NewList = "MvxSwipeListView#listView_frontview";
+
+        [Fact]
+        public void TheNewTabReloadsWhenPulledAndLoadsTheNextPageAtItsEnd()
+        {
+            var screens = SignedIn("scroll listView_frontview", "refresh refresher");
+            Assert.Contains(NewList + " 26 items", screens[0]);
+            Assert.Contains(NewList + " 30 items", screens[1]);
+            Assert.Contains(NewList + " 26 items", screens[2]);
+        }
+
+        [Fact]
+        public void RejectingARowAsksFirstAndKeepsItInTheRejectedTab()
+        {
+            const string task = "TextView \"WWI Web - Release notes (it-IT)\"";
+            var screens = SignedIn("swipe listView_frontview 0 left", "button positive", "swipe listView_frontview 0 left", "button negative", "page 2");
+            Assert.Contains("[dialog] Reject Task", screens[1]);
+            Assert.Contains("[positive] No", screens[1]);
+            Assert.Contains(task, screens[2]);
+            Assert.Contains("[toast] Rejecting task WWI Web - Release notes (it-IT)", screens[4]);
+            Assert.DoesNotContain(task, screens[4]);
+            Assert.Contains("MvxListView#listviewreject 1 items", screens[5]);
+            Assert.Contains(task, screens[5]);
+            Assert.Contains(task, Screens(Run("page 2"))[1]);
+        }
+
+        [Fact]
+        public void AccountShowsTheUserAndTheirEarningsAndSignsOut()
+        {
+            var screens = SignedIn("menu itemAccount", "tap btn_eproc_nextfirst", "tap ButtonSignOut",
+                                   "type txtUsername Fabnet\\ben.keller", "type txtPassword Words4Ever", "tap btnSignIn", "menu itemAccount");
+            Assert.Contains("TextView#active \"Fabnet\\anna.rossi\"", screens[1]);
+            Assert.Contains("menu: action_availability \"Availability\", action_settings \"Settings\"", screens[1]);
+            Assert.Contains("TextView \"USD\"\n            TextView \"1240.5\"", screens[1]);
+            Assert.Contains("TextView#active_info \"The total amount of all invoices that have been approved but not yet paid to the translator\"", screens[2]);
+            Assert.Contains("[LoginView]", screens[3]);
+            Assert.Contains("TextView#active \"Fabnet\\ben.keller\"", screens[7]);
+            Assert.Contains("menu: action_settings \"Settings\"", screens[7]);
+            Assert.DoesNotContain("EprocPanel", screens[7]);
+            Assert.Contains("TextView#active \"Fabnet\\ben.keller\"", Run("menu itemAccount", "tap ButtonSignOut"));
+            Assert.Contains("[LoginView]", Screens(Run())[0]);
+        }
+
+        [Fact]
+        public void SettingsSendThePushChoiceToTheServiceAndOpenHelp()
+        {
+            var screens = SignedIn("menu itemAccount", "menu action_settings", "tap togglebutton", "back", "menu action_settings", "tap TxtNavigateToHelp");
+            Assert.Contains("Switch#togglebutton \"\" [x]", screens[2]);
+            Assert.Contains("Switch#togglebutton \"\" [ ]", screens[5]);
+            Assert.Contains("[browser] https://help.example/AndroidInstructionManual.html", screens[6]);
+        }
+
+        [Fact]
+        public void AvailabilityShowsTheEventsAndAddsEditsAndDeletesOne()
+        {
+            var screens = SignedIn("menu itemAccount", "menu action_availability",
+                                   "menu action_add", "type ed_title Course", "tap popup_start_calendar", "date 2027-01-10", "tap popup_end_calendar", "date 2027-01-12", "tap bt_save",
+                                   "item listView1 4", "type ed_title Course B", "tap bt_save", "item listView1 4", "tap bt_delete", "button positive",
+                                   "menu action_add", "type ed_title Trip", "tap popup_start_calendar", "date 2027-01-10", "tap popup_end_calendar", "date 2027-01-05", "tap bt_save");
+            Assert.Contains("MvxListView#listView1 4 items", screens[2]);
+            Assert.Contains("TextView \"Vacation\"", screens[2]);
+            Assert.Contains("MvxListView#listView1 5 items", screens[9]);
+            Assert.Contains("TextView \"Course\"\n      TextView \"10 Jan 2027\"\n      TextView \" to 12 Jan 2027\"", screens[9]);
+            Assert.Contains("TextView \"Course B\"", screens[12]);
+            Assert.Contains("[dialog] Warning", screens[14]);
+            Assert.Contains("MvxListView#listView1 4 items", screens[15]);
+            Assert.DoesNotContain("Course", screens[15]);
+            Assert.Contains("TextView#end_empty_validation \"* End Date cannot be before Start Date\"", screens[22]);
+            Assert.Contains("MvxListView#listView1 4 items", screens[22]);
+            Assert.Contains("MvxListView#listView1 4 items", Screens(Run("menu itemAccount", "menu action_availability"))[2]);
+        }
+
+        [Fact]
+        public void FeedbackChecksTheDescriptionAndSendsEachPageByMail()
+        {
+            var screens = SignedIn("menu itemAccount", "menu action_settings", "tap TxtSendFeedback",
+                                   "tap btn_submit", "type edtTxt_feedback Great app", "tap btn_submit", "back",
+                                   "item spinner 1", "type edDesc Crash on start", "tap backcommand", "back",
+                                   "item spinner 2", "type edDesc Dark mode", "tap backcommand", "back", "item spinner 4");
+            Assert.Contains("error=\"Please enter description\"", screens[4]);
+            Assert.DoesNotContain("[mail]", screens[4]);
+            Assert.Contains("[mail] to=servicedesk@garveno.com subject=\"BRIRENEX Mobile App feedback: General\"", screens[6]);
+            Assert.Contains("Great app", screens[6]);
+            Assert.Contains("[mail] to=servicedesk@support.example subject=\"BRIRENEX Mobile App feedback: Problem\"", screens[10]);
+            Assert.Contains("[mail] to=servicedesk@support.example subject=\"BRIRENEX Mobile App feedback: Suggestion\"", screens[14]);
+            Assert.Contains("[browser] https://play.google.com/store/apps/details?id=garveno.brirenex.notification&hl=en", screens[16]);
+        }
+
+        [Fact]
+        public void APushIsListedAndTappingItOpensTheReloadedTaskList()
+        {
+            var screens = SignedIn("scroll listView_frontview", "menu itemAccount", "push A new task is offered", "notification 0");
+            Assert.Contains(NewList + " 30 items", screens[1]);
+            Assert.Contains("[notification 0] New Tasks!: A new task is offered", screens[3]);
+            Assert.Contains("[MainView]", screens[4]);
+            Assert.Contains(NewList + " 26 items", screens[4]);
+        }
+
+        [Fact]
+        public void AfterTheSessionExpiresASavedPasswordSignsInAgainAndOtherwiseTheLoginComes()
+        {
+            Run(SignIn, "type txtPassword Lingua2024", "tap cbSavePassword", "tap btnSignIn");
+            ExpireTokens();
+            var saved = Screens(Run("refresh refresher"));
+            Assert.Contains(NewList + " 26 items", saved[1]);
+            Assert.DoesNotContain("[LoginView]", saved[1]);
+            Run("menu itemAccount", "tap ButtonSignOut", SignIn, "type txtPassword Lingua2024", "tap btnSignIn");
+            ExpireTokens();
+            Assert.Contains("[LoginView]", Screens(Run("refresh refresher"))[1]);
+        }
+
+        private static void ExpireTokens()
+        {
+            using (var http = new HttpClient())
+                http.PostAsync(new Uri(StandInServer.BaseAddress, "_stub/expire-tokens"), null).Result.EnsureSuccessStatusCode();
+        }
+
+        [Fact]
+        public void OnAPortugueseDeviceTheFeedbackPagesAreInPortuguese()
+        {
+            _options = "--locale pt-BR";
+            var screens = SignedIn("menu itemAccount", "menu action_settings", "tap TxtSendFeedback");
+            Assert.Contains("MvxSpinner#spinner selected=\"Geral\"", screens[3]);
+            Assert.Contains("hint=\"Digite aqui o seu comentário!\"", screens[3]);
+        }
+    }
+}
