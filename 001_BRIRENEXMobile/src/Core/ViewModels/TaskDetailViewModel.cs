@@ -298,7 +298,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
                                                       // reminder date is today or earlier. For example, a
                                                       // remind date of yesterday or today shows it, and
                                                       // tomorrow does not.
-                                                      if (credentials.AppRateStatus == AppRateStausEnum.Never)
+                                                      if (credentials.AppRateStatus == AppRateStausEnum.NotRated)
                                                       {
                                                           IsAppRateShowPopup = true;
                                                       }

@@ -316,7 +316,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             _credentialSaver.RequestAsyncLoad(out credentials);
             if (credentials.Username == null)
                 return;
-            if (credentials.AppRateStatus == AppRateStausEnum.Never
+            if (credentials.AppRateStatus == AppRateStausEnum.NotRated
                 || (credentials.AppRateStatus == AppRateStausEnum.RemindMeLater && credentials.AppRateRemindDate <= DateTime.Today))
             {
                 IsAppRateShowPopup = true;
