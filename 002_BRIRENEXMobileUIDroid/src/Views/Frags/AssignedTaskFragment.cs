@@ -475,6 +475,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             // The handler is attached once the views it uses exist, because it touches the
             // refreshers, emptyTextView and the dialog builders.
             ViewModel.PropertyChanged += HandlePropertyChangeEvent;
+            // A list that loaded before the handler was attached (the first load) is acted on now.
+            if (ViewModel.IsNewListLoaded) HandlePropertyChangeEvent(ViewModel, new PropertyChangedEventArgs("IsNewListLoaded"));
             ChangeEmptyValue();
             // A reject confirmation that was open before the view was recreated is shown again for
             // the same task.
