@@ -14,6 +14,7 @@ namespace BRIRENEX.Mobile.Tests
     public class DeviceTests
     {
         private readonly string _data = Directory.CreateTempSubdirectory("brirenex-device-").FullName;
+        private bool _tablet;
 
         public DeviceTests()
         {
@@ -27,7 +28,7 @@ namespace BRIRENEX.Mobile.Tests
         {
             var configuration = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
             var device = Path.Combine(StandInServer.RepoRoot, "stubs", "Device", "bin", configuration, "net10.0", "BRIRENEX.Device.dll");
-            var start = new ProcessStartInfo("dotnet", $"\"{device}\" --data \"{_data}\"")
+            var start = new ProcessStartInfo("dotnet", $"\"{device}\" --data \"{_data}\"" + (_tablet ? " --tablet" : ""))
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
@@ -91,6 +92,28 @@ namespace BRIRENEX.Mobile.Tests
             var screen = Run("tap btnInstruction", "back", "tap txtClickHere");
             Assert.Contains("[browser] https://mobileapps.vendor.example/AndroidInstructionManual.html", screen);
             Assert.Contains("[browser] https://partners.vendor.example/WorkWithUs/Introduction.aspx", screen);
+        }
+
+        [Fact]
+        public void ANewUserIsAskedToRateTheAppAfterAnAcceptAndNoEndsTheAsking()
+        {
+            var screen = Run(SignIn, "type txtPassword Lingua2024", "tap btnSignIn",
+                             "swipe listView_frontview 0 right", "button positive", "swipe listView_frontview 0 right");
+            var asked = screen.IndexOf("[dialog] Rate BRIRENEX Tasks");
+            Assert.True(asked >= 0, "the rating prompt did not show");
+            Assert.Contains("[positive] No", screen.Substring(asked));
+            Assert.Contains("[toast] Accepting task WWI Web - Onboarding emails (de-DE)", screen.Substring(asked));
+            Assert.Equal(-1, screen.IndexOf("[dialog] Rate BRIRENEX Tasks", asked + 1));
+        }
+
+        [Fact]
+        public void OnATabletSigningInShowsTheFirstTaskInTheDetailPane()
+        {
+            _tablet = true;
+            var screen = Run(SignIn, "type txtPassword Lingua2024", "tap btnSignIn", "back");
+            var main = screen.Substring(screen.LastIndexOf("[MainView]"));
+            Assert.Contains("menu: itemView \"Accept\", itemReject \"Reject\"", main);
+            Assert.Matches("FrameLayout#lineardetails\\s+LinearLayout#layoutdetails\\s+TextView \"WWI Web - Release notes \\(it-IT\\)\"", main);
         }
     }
 }
