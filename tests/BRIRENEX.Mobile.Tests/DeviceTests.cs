@@ -95,5 +95,27 @@ namespace BRIRENEX.Mobile.Tests
             Assert.Contains("[browser] https://mobileapps.vendor.example/AndroidInstructionManual.html", screen);
             Assert.Contains("[browser] https://partners.vendor.example/WorkWithUs/Introduction.aspx", screen);
         }
+
+        [Fact]
+        public void ANewUserIsAskedToRateTheAppAfterAnAcceptAndNoEndsTheAsking()
+        {
+            var screen = Run(SignIn, "type txtPassword Lingua2024", "tap btnSignIn",
+                             "swipe listView_frontview 0 right", "button positive", "swipe listView_frontview 0 right");
+            var asked = screen.IndexOf("[dialog] Rate BRIRENEX Tasks");
+            Assert.True(asked >= 0, "the rating prompt did not show");
+            Assert.Contains("[positive] No", screen.Substring(asked));
+            Assert.Contains("[toast] Accepting task WWI Web - Onboarding emails (de-DE)", screen.Substring(asked));
+            Assert.Equal(-1, screen.IndexOf("[dialog] Rate BRIRENEX Tasks", asked + 1));
+        }
+
+        [Fact]
+        public void OnATabletSigningInShowsTheFirstTaskInTheDetailPane()
+        {
+            _options = "--tablet";
+            var screen = Run(SignIn, "type txtPassword Lingua2024", "tap btnSignIn", "back");
+            var main = screen.Substring(screen.LastIndexOf("[MainView]"));
+            Assert.Contains("menu: itemView \"Accept\", itemReject \"Reject\"", main);
+            Assert.Matches("FrameLayout#lineardetails\\s+LinearLayout#layoutdetails\\s+TextView \"WWI Web - Release notes \\(it-IT\\)\"", main);
+        }
     }
 }
