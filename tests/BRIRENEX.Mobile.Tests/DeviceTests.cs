@@ -107,15 +107,5 @@ namespace BRIRENEX.Mobile.Tests
             Assert.Contains("[toast] Accepting task WWI Web - Onboarding emails (de-DE)", screen.Substring(asked));
             Assert.Equal(-1, screen.IndexOf("[dialog] Rate BRIRENEX Tasks", asked + 1));
         }
-
-        [Fact]
-        public void OnATabletSigningInShowsTheFirstTaskInTheDetailPane()
-        {
-            _options = "--tablet";
-            var screen = Run(SignIn, "type txtPassword Lingua2024", "tap btnSignIn", "back");
-            var main = screen.Substring(screen.LastIndexOf("[MainView]"));
-            Assert.Contains("menu: itemView \"Accept\", itemReject \"Reject\"", main);
-            Assert.Matches("FrameLayout#lineardetails\\s+LinearLayout#layoutdetails\\s+TextView \"WWI Web - Release notes \\(it-IT\\)\"", main);
-        }
     }
 }

@@ -28,6 +28,31 @@ namespace BRIRENEX.Mobile.Tests
         }
 
         [Fact]
+        public void SwipingARowRightAcceptsItAndPutsItFirstInTheAcceptedTab()
+        {
+            var screens = SignedIn("swipe listView_frontview 0 right", "button positive", "page 1");
+            Assert.Contains("[toast] Accepting task WWI Web - Release notes (it-IT)", screens[1]);
+            Assert.DoesNotContain("WWI Web - Release notes (it-IT)\"", screens[2]);
+            Assert.Contains("MvxListView#accetedTaskList 5 items\n        MvxListItemView\n          ImageView image=@drawable/greenstriponlist\n          TextView \"Effort words  >  WWI Web - Release notes (it-IT)\"", screens[3]);
+        }
+
+        [Fact]
+        public void ATasksDetailShowsItsTabsAndAcceptsIt()
+        {
+            var screens = SignedIn("item listView_frontview 3", "page 1", "page 2", "tap acceptButton", "button positive", "page 1");
+            Assert.Contains("[TaskDetailView] TT Catalogue - Landing page (de-DE)", screens[1]);
+            Assert.Contains("TextView#detail_Address \"Tailspin Toys Catalogue 2025\"\n    TextView \"en-US ► de-DE\"", screens[1]);
+            Assert.Contains("TextView \"780/702\"", screens[1]);
+            Assert.Matches("TextView \"Start\"\n      TextView \"\\d\\d/\\d\\d/\\d{4} ", screens[1]);
+            Assert.Contains("TextView#txtDateLeft \"11\"", screens[1]);
+            Assert.Contains("BindableWebview#DiscriptionWebview \"Run QA in the CTE editor.\"", screens[2]);
+            Assert.Contains("TextView \"Job contact\"\n    TextView \"No contact information is available for this job\"", screens[3]);
+            Assert.Contains("[MainView]", screens[4]);
+            Assert.Contains("MvxListView#accetedTaskList 5 items", screens[6]);
+            Assert.Contains("TextView \"Effort words  >  TT Catalogue - Landing page (de-DE)\"", screens[6]);
+        }
+
+        [Fact]
         public void RejectingARowAsksFirstAndKeepsItInTheRejectedTab()
         {
             const string task = "TextView \"WWI Web - Release notes (it-IT)\"";
@@ -46,16 +71,17 @@ namespace BRIRENEX.Mobile.Tests
         public void AccountShowsTheUserAndTheirEarningsAndSignsOut()
         {
             var screens = SignedIn("menu itemAccount", "tap btn_eproc_nextfirst", "tap ButtonSignOut",
-                                   "type txtUsername Fabnet\\ben.keller", "type txtPassword Words4Ever", "tap btnSignIn", "menu itemAccount");
+                                   "type txtUsername Fabnet\\ben.keller", "type txtPassword Words4Ever", "tap btnSignIn");
             Assert.Contains("TextView#active \"Fabnet\\anna.rossi\"", screens[1]);
             Assert.Contains("menu: action_availability \"Availability\", action_settings \"Settings\"", screens[1]);
             Assert.Contains("TextView \"USD\"\n            TextView \"1240.5\"", screens[1]);
             Assert.Contains("TextView#active_info \"The total amount of all invoices that have been approved but not yet paid to the translator\"", screens[2]);
             Assert.Contains("[LoginView]", screens[3]);
-            Assert.Contains("TextView#active \"Fabnet\\ben.keller\"", screens[7]);
-            Assert.Contains("menu: action_settings \"Settings\"", screens[7]);
-            Assert.DoesNotContain("EprocPanel", screens[7]);
-            Assert.Contains("TextView#active \"Fabnet\\ben.keller\"", Run("menu itemAccount", "tap ButtonSignOut"));
+            var ben = Screens(Run("menu itemAccount", "tap ButtonSignOut"));
+            Assert.Contains("TextView#active \"Fabnet\\ben.keller\"", ben[1]);
+            Assert.Contains("menu: action_settings \"Settings\"", ben[1]);
+            Assert.DoesNotContain("EprocPanel", ben[1]);
+            Assert.Contains("[LoginView]", ben[2]);
             Assert.Contains("[LoginView]", Screens(Run())[0]);
         }
 
@@ -131,6 +157,19 @@ namespace BRIRENEX.Mobile.Tests
         {
             using (var http = new HttpClient())
                 http.PostAsync(new Uri(StandInServer.BaseAddress, "_stub/expire-tokens"), null).Result.EnsureSuccessStatusCode();
+        }
+
+        [Fact]
+        public void OnATabletTheDetailPaneShowsTheFirstTaskThenTheTappedRowWhichTheMenuRejects()
+        {
+            _options = "--tablet";
+            var screens = SignedIn("back", "item listView_frontview 2", "back", "menu itemReject", "button negative", "back", "page 2");
+            Assert.Contains("menu: itemView \"Accept\", itemReject \"Reject\"", screens[1]);
+            Assert.Contains("LinearLayout#layoutdetails\n        TextView \"WWI Web - Release notes (it-IT)\"", screens[1]);
+            Assert.Contains("LinearLayout#layoutdetails\n        TextView \"WWI Web - FAQ update (de-DE)\"", screens[3]);
+            Assert.Contains("[dialog] Reject Task", screens[4]);
+            Assert.Contains("MvxListView#listviewreject 1 items", screens[7]);
+            Assert.Contains("TextView \"WWI Web - FAQ update (de-DE)\"", screens[7]);
         }
 
         [Fact]
