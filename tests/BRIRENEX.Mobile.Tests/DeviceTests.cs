@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net.Http;
 using Xunit;
 
 namespace BRIRENEX.Mobile.Tests
@@ -21,8 +20,7 @@ namespace BRIRENEX.Mobile.Tests
         public DeviceTests()
         {
             StandInServer.EnsureStarted();
-            using (var http = new HttpClient())
-                http.PostAsync(new Uri(StandInServer.BaseAddress, "_stub/reset"), null).Result.EnsureSuccessStatusCode();
+            StandInServer.Post("_stub/reset");
         }
 
         /// <summary>Runs the device with these commands and returns all it printed.</summary>

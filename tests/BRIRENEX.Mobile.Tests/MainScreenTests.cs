@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using System.Net.Http;
 using Xunit;
 
 namespace BRIRENEX.Mobile.Tests
@@ -144,19 +142,13 @@ namespace BRIRENEX.Mobile.Tests
         public void AfterTheSessionExpiresASavedPasswordSignsInAgainAndOtherwiseTheLoginComes()
         {
             Run(SignIn, "type txtPassword Lingua2024", "tap cbSavePassword", "tap btnSignIn");
-            ExpireTokens();
+            StandInServer.Post("_stub/expire-tokens");
             var saved = Screens(Run("refresh refresher"));
             Assert.Contains(NewList + " 26 items", saved[1]);
             Assert.DoesNotContain("[LoginView]", saved[1]);
             Run("menu itemAccount", "tap ButtonSignOut", SignIn, "type txtPassword Lingua2024", "tap btnSignIn");
-            ExpireTokens();
+            StandInServer.Post("_stub/expire-tokens");
             Assert.Contains("[LoginView]", Screens(Run("refresh refresher"))[1]);
-        }
-
-        private static void ExpireTokens()
-        {
-            using (var http = new HttpClient())
-                http.PostAsync(new Uri(StandInServer.BaseAddress, "_stub/expire-tokens"), null).Result.EnsureSuccessStatusCode();
         }
 
         [Fact]

@@ -26,7 +26,7 @@ namespace BRIRENEX.Mobile.Tests
         static CoreHost ResetHost()
         {
             var host = new CoreHost();
-            Http.PostAsync(new Uri(StandInServer.BaseAddress, "_stub/reset"), null).Result.EnsureSuccessStatusCode();
+            StandInServer.Post("_stub/reset");
             return host;
         }
 
@@ -232,7 +232,7 @@ namespace BRIRENEX.Mobile.Tests
             anna.Password = Mvx.IoCProvider.IoCConstruct<LoginViewModel>().EncryptPassword("Lingua2024");
             new CredentialSaver().RequestAsyncSave(anna);
             CoreHost.WaitFor(() => { new CredentialSaver().RequestAsyncLoad(out var saved); return saved.IsSavePassword; });
-            (await Http.PostAsync(new Uri(StandInServer.BaseAddress, "_stub/expire-tokens"), null)).EnsureSuccessStatusCode();
+            StandInServer.Post("_stub/expire-tokens");
 
             tasks.IsNewListLoaded = tasks.IsAcceptedListLoaded = false;
             tasks.TaskList.Clear();

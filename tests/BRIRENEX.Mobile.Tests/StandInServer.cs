@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 
 namespace BRIRENEX.Mobile.Tests
@@ -50,6 +51,13 @@ namespace BRIRENEX.Mobile.Tests
                     catch (SocketException) { return false; }
                 }, 30000);
             }
+        }
+
+        /// <summary>Calls one of the stand-in's test hooks, e.g. "_stub/reset" or "_stub/expire-tokens".</summary>
+        public static void Post(string hook)
+        {
+            using (var http = new HttpClient())
+                http.PostAsync(new Uri(BaseAddress, hook), null).Result.EnsureSuccessStatusCode();
         }
 
         private static string FindRoot()
