@@ -38,7 +38,7 @@ namespace BRIRENEX.Mobile.Tests
         public void ATasksDetailShowsItsTabsAndAcceptsIt()
         {
             var screens = SignedIn("item listView_frontview 3", "page 1", "page 2", "tap acceptButton", "button positive", "page 1");
-            Assert.Contains("[TaskDetailView] TT Catalogue - Landing page (de-DE)", screens[1]);
+            Assert.Contains("TextView#txtDetailsTitle \"TT Catalogue - Landing page (de-DE)\"", screens[1]);
             Assert.Contains("TextView#detail_Address \"Tailspin Toys Catalogue 2025\"\n    TextView \"en-US ► de-DE\"", screens[1]);
             Assert.Contains("TextView \"780/702\"", screens[1]);
             Assert.Matches("TextView \"Start\"\n      TextView \"\\d\\d/\\d\\d/\\d{4} ", screens[1]);
