@@ -68,13 +68,17 @@ namespace BRIRENEX.Mobile.Tests
         [Fact]
         public void AccountShowsTheUserAndTheirEarningsAndSignsOut()
         {
-            var screens = SignedIn("menu itemAccount", "tap btn_eproc_nextfirst", "tap ButtonSignOut",
-                                   "type txtUsername Fabnet\\ben.keller", "type txtPassword Words4Ever", "tap btnSignIn");
+            const string unpaid = "TextView \"USD\"\n            TextView \"1240.5\"";
+            var screens = SignedIn("menu itemAccount", "tap btn_eproc_nextfirst");
             Assert.Contains("TextView#active \"Fabnet\\anna.rossi\"", screens[1]);
             Assert.Contains("menu: action_availability \"Availability\", action_settings \"Settings\"", screens[1]);
-            Assert.Contains("TextView \"USD\"\n            TextView \"1240.5\"", screens[1]);
+            Assert.Contains(unpaid, screens[1]);
             Assert.Contains("TextView#active_info \"The total amount of all invoices that have been approved but not yet paid to the translator\"", screens[2]);
-            Assert.Contains("[LoginView]", screens[3]);
+            // A new start reads the saved earnings; its first Account hides the panel when the access check answers, so the second shows them.
+            var again = Screens(Run("menu itemAccount", "back", "menu itemAccount", "tap ButtonSignOut",
+                                    "type txtUsername Fabnet\\ben.keller", "type txtPassword Words4Ever", "tap btnSignIn"));
+            Assert.Contains(unpaid, again[3]);
+            Assert.Contains("[LoginView]", again[4]);
             var ben = Screens(Run("menu itemAccount", "tap ButtonSignOut"));
             Assert.Contains("TextView#active \"Fabnet\\ben.keller\"", ben[1]);
             Assert.Contains("menu: action_settings \"Settings\"", ben[1]);
@@ -120,6 +124,7 @@ namespace BRIRENEX.Mobile.Tests
                                    "item spinner 1", "type edDesc Crash on start", "tap backcommand", "back",
                                    "item spinner 2", "type edDesc Dark mode", "tap backcommand", "back", "item spinner 4");
             Assert.Contains("error=\"Please enter description\"", screens[4]);
+            Assert.DoesNotContain("error=", screens[5]);
             Assert.DoesNotContain("[mail]", screens[4]);
             Assert.Contains("[mail] to=servicedesk@garveno.com subject=\"BRIRENEX Mobile App feedback: General\"", screens[6]);
             Assert.Contains("Great app", screens[6]);
@@ -162,6 +167,15 @@ namespace BRIRENEX.Mobile.Tests
             Assert.Contains("[dialog] Reject Task", screens[4]);
             Assert.Contains("MvxListView#listviewreject 1 items", screens[7]);
             Assert.Contains("TextView \"WWI Web - FAQ update (de-DE)\"", screens[7]);
+        }
+
+        [Fact]
+        public void OnATabletTranslateOpensTheEditorOfACteTaskAndRefusesAnyOther()
+        {
+            _options = "--tablet";
+            var screens = SignedIn("back", "page 1", "back", "menu assignMetod", "back", "item accetedTaskList 1", "back", "menu assignMetod");
+            Assert.Matches("\\[browser\\] http://127\\.0\\.0\\.1:\\d+/cte/editor/40131\n", screens[4]);
+            Assert.Contains("[dialog] Error\n  This task is not CTE-enabled, so it cannot be opened on a mobile device", screens[8]);
         }
 
         [Fact]

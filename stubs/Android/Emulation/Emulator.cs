@@ -179,6 +179,9 @@ namespace Android.Emulation
             return count;
         }
 
+        /// <summary>True when the main looper holds work that is due now.</summary>
+        public static bool HasDueWork => Looper.MainLooper.NextDue <= Clock;
+
         /// <summary>
         /// Runs the main looper until nothing has been posted for <paramref name="quiet"/> (default 250 ms)
         /// or <paramref name="timeout"/> (default 30 s) passes; true when it went quiet.

@@ -222,8 +222,19 @@ namespace Android.Widget
         public string Hint { get; set; }
         public Java.Lang.ICharSequence HintFormatted { get => Hint == null ? null : new Java.Lang.String(Hint); set => Hint = value?.ToString(); }
 
+        private string _error;
+        private bool _errorSet;
+
         /// <summary>The error shown on the field (null when none).</summary>
-        public string Error { get; set; }
+        public string Error { get => _error; set { _error = value; _errorSet = true; } }
+
+        /// <summary>Text typed on the keyboard: as on Android, it clears an error that the edit itself did not set.</summary>
+        public void Type(string text)
+        {
+            _errorSet = false;
+            Text = text;
+            if (!_errorSet) Error = null;
+        }
 
         public void SetError(string error, Drawable icon) => Error = error;
 
