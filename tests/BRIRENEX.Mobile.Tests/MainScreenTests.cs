@@ -74,11 +74,10 @@ namespace BRIRENEX.Mobile.Tests
             Assert.Contains("menu: action_availability \"Availability\", action_settings \"Settings\"", screens[1]);
             Assert.Contains(unpaid, screens[1]);
             Assert.Contains("TextView#active_info \"The total amount of all invoices that have been approved but not yet paid to the translator\"", screens[2]);
-            // A new start reads the saved earnings; its first Account hides the panel when the access check answers, so the second shows them.
-            var again = Screens(Run("menu itemAccount", "back", "menu itemAccount", "tap ButtonSignOut",
+            var again = Screens(Run("menu itemAccount", "tap ButtonSignOut",
                                     "type txtUsername Fabnet\\ben.keller", "type txtPassword Words4Ever", "tap btnSignIn"));
-            Assert.Contains(unpaid, again[3]);
-            Assert.Contains("[LoginView]", again[4]);
+            Assert.Contains(unpaid, again[1]);
+            Assert.Contains("[LoginView]", again[2]);
             var ben = Screens(Run("menu itemAccount", "tap ButtonSignOut"));
             Assert.Contains("TextView#active \"Fabnet\\ben.keller\"", ben[1]);
             Assert.Contains("menu: action_settings \"Settings\"", ben[1]);

@@ -432,17 +432,6 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 						}
 					}
 				}
-				else
-				{
-					if (IsTablet(this))
-					{
-						eproc_tab.Visibility = ViewStates.Gone;
-					}
-					else
-					{
-						eproc_phone.Visibility = ViewStates.Gone;
-					}
-				}
 				if (e.PropertyName == "IsVDBAccess")
 				{
 					// The menu is rebuilt only if OnCreateOptionsMenu has already stored it. The
