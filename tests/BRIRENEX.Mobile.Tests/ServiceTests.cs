@@ -146,7 +146,59 @@ namespace BRIRENEX.Mobile.Tests
             Assert.Equal(2, detail.Task.Flag);
             Assert.Equal("No instructions are available for this job", detail.Task.JobInstructions);
             Assert.Equal("No contact information is available for this job", detail.Task.JobContactFullName);
+            Assert.NotNull(detail.AcceptCommand);
+            Assert.NotNull(detail.RejectCommand);
             Assert.False(detail.IsLoading);
+        }
+
+        [Fact]
+        public async Task AnOrderTheServiceRefusesIsAnErrorOfBothTaskLists()
+        {
+            var host = ResetHost();
+            var token = (await SignIn(host, Anna, "Lingua2024")).Token;
+            var service = host.Resolve<ITasksService>();
+            var pager = new Pager { Top = 26, Skip = 0, OrderBy = "Colour desc" };
+            var outcomes = new List<string>();
+            await service.GetTaskListAsync(token, pager, r => outcomes.Add("success"), e => outcomes.Add(e.Message));
+            await service.GetAcceptTaskListAsync(token, pager, r => outcomes.Add("success"), e => outcomes.Add(e.Message));
+            Assert.Equal(new[] { "BadRequest(401-404)", "BadRequest(401-404)" }, outcomes);
+        }
+
+        [Fact]
+        public async Task WithTheServiceUnreachableSignInAndTokenCheckReportAnError()
+        {
+            var host = ResetHost();
+            var rest = new SimpleRestService(null);
+            rest.Request().BaseAddress = new Uri("http://127.0.0.1:1/");
+            var service = new AuthenticateService(rest);
+            var errors = new List<string>();
+            await service.AuthenticateAsync(new UserCredential { Username = Anna, Password = "Lingua2024", Tenant = "Fabrikam" }, c => errors.Add("success"), e => errors.Add(e.Message));
+            await service.PingAsync("token", t => errors.Add("success"), e => errors.Add(e.Message));
+            Assert.Equal("Authentication Failed: Network unavailable when making Authentication", errors[0]);
+            Assert.StartsWith("Authentication Failed: '", errors[1]);
+            Assert.Equal(2, errors.Count);
+        }
+
+        [Fact]
+        public void ASessionErrorBeforeAnyUserIsKnownOpensTheLogin()
+        {
+            var host = ResetHost();
+            var feedback = Mvx.IoCProvider.IoCConstruct<FeedbackViewModel>();
+            feedback.ReportError(ErrorMessage.SessionExpiredMessage);
+            CoreHost.WaitFor(() => host.Top is LoginViewModel);
+            Assert.Equal("Service Error: The connection to service failed", host.Errors.Single());
+        }
+
+        [Fact]
+        public async Task ATaskTypeRowOpensTheTaskList()
+        {
+            var host = ResetHost();
+            var anna = await SignIn(host, Anna, "Lingua2024");
+            host.Resolve<IMvxNavigationService>().Navigate<TaskTypeListViewModel, UserCredential>(anna);
+            var types = host.Shown.OfType<TaskTypeListViewModel>().Single();
+            types.ShowTaskListCommand.Execute(types.TaskTypeList[1]);
+            CoreHost.WaitFor(() => host.Top is MainViewModel);
+            Assert.Same(anna, ((MainViewModel)host.Top).CurrentUserCredential);
         }
 
         [Fact]
@@ -211,14 +263,27 @@ namespace BRIRENEX.Mobile.Tests
             var host = ResetHost();
             var service = host.Resolve<IAzureService>();
             Exception error = null;
-            await service.RegisterWithNotificationHubsAsync(Anna, "push-handle-1", "6f1c2b7e-3a4d-4e8f-9b21-5c7d8e9f0a11", "Droid", r => { }, e => error = e);
+            string registered = null;
+            await service.RegisterWithNotificationHubsAsync(Anna, "push-handle-1", "6f1c2b7e-3a4d-4e8f-9b21-5c7d8e9f0a11", "Droid", r => registered = r, e => error = e);
             Assert.Null(error);
+            Assert.Equal(service.GetRegistrationId(), registered);
             var registrations = JsonDocument.Parse(await Http.GetStringAsync(new Uri(StandInServer.BaseAddress, "_stub/registrations"))).RootElement;
             var registration = Assert.Single(registrations.EnumerateArray());
             Assert.Equal(service.GetRegistrationId(), registration.GetProperty("RegistrationId").GetString());
             Assert.Equal("anna.rossi", registration.GetProperty("UserName").GetString());
             Assert.Equal("push-handle-1", registration.GetProperty("PushIdentifier").GetString());
             Assert.Equal("AllUsers", registration.GetProperty("Tag").GetString());
+        }
+
+        [Fact]
+        public async Task PushRegistrationWithTheServiceUnreachableReportsOneError()
+        {
+            var host = ResetHost();
+            var service = host.Resolve<IAzureService>();
+            AzureService.MobileService = new Microsoft.WindowsAzure.MobileServices.MobileServiceClient("http://127.0.0.1:1/", "");
+            var outcomes = new List<string>();
+            await service.RegisterWithNotificationHubsAsync(Anna, "push-handle-1", "6f1c2b7e-3a4d-4e8f-9b21-5c7d8e9f0a11", "Droid", r => outcomes.Add(r), e => outcomes.Add(e.Message));
+            Assert.StartsWith("Push Notification Failed: ", Assert.Single(outcomes));
         }
 
         [Fact]

@@ -18,12 +18,14 @@ namespace BRIRENEX.Mobile.DataSaver
     class TaskAcceptedSaver
     {
         ObservableCollection<Task> _toSave;
+        private string _toSaveUserId;
         private string _userId;
         private readonly IMvxLog _log;
 
         /// <summary>
         /// Coalesces saves: only the request that finds no pending list starts a background save;
-        /// later requests just replace the pending list, so the last list given wins.
+        /// later requests just replace the pending list and its user id, so the last list given
+        /// wins and goes to the file of the user it was given for.
         /// </summary>
         public void RequestAsyncSave(ObservableCollection<Task> toSave, string userId)
         {
@@ -37,6 +39,7 @@ namespace BRIRENEX.Mobile.DataSaver
             {
                 var start = (_toSave == null);
                 _toSave = toSave;
+                _toSaveUserId = _userId;
                 if (start)
                     System.Threading.Tasks.Task.Run(() => DoSave());
             }
@@ -87,11 +90,13 @@ namespace BRIRENEX.Mobile.DataSaver
             try
             {
                 ObservableCollection<Task> toSave;
+                string userId;
                 // Taking and clearing the pending list under the same lock lets the next request
                 // start a fresh save.
                 lock (this)
                 {
                     toSave = _toSave;                    
+                    userId = _toSaveUserId;
                     _toSave = null;
                 }
 
@@ -100,7 +105,7 @@ namespace BRIRENEX.Mobile.DataSaver
 
                 String content = Mvx.IoCProvider.Resolve<IMvxJsonConverter>().SerializeObject(toSave);
                 Mvx.IoCProvider.Resolve<IMvxFileStore>().
-                    WriteFile(_userId + "task.accepted.xml", content);
+                    WriteFile(userId + "task.accepted.xml", content);
             }
             catch (System.Exception ex)
             {

@@ -7,10 +7,9 @@ namespace BRIRENEX.Mobile.Helpers
     static class AppHelper
     {
         /// <summary>
-        /// A static initialiser, so it is set once when AppHelper is first used. Every later
-        /// denied-user save stores that same instant.
+        /// The current time in UTC, read anew on every use.
         /// </summary>
-        internal static DateTime CurrentUTCTime = DateTime.Now.ToUniversalTime();
+        internal static DateTime CurrentUTCTime => DateTime.Now.ToUniversalTime();
         /// <summary>
         /// Turns per-currency rows into per-period lists. For example, rows USD and EUR give two
         /// entries in each list, USD first. A null EarningList leaves the lists empty but still

@@ -58,10 +58,9 @@ namespace BRIRENEX.Mobile.Services
                     errorAction?.Invoke(new Exception("Authentication Failed: Invalid Token!"));
 
             }
-            catch (WebException ex)
+            catch (Exception ex)
             {
-                // Only a WebException reaches this handler. Any other exception faults the
-                // returned task, and no callback runs.
+                // Any exception, a network failure included, is reported through errorAction.
                 errorAction?.Invoke(new Exception(string.Format("Authentication Failed: '{0}' when validating the Token", ex.Message)));
                 Crashes.TrackError(ex, new System.Collections.Generic.Dictionary<string, string>()
                 {                      
@@ -99,7 +98,7 @@ namespace BRIRENEX.Mobile.Services
                     errorAction?.Invoke(new Exception("Authentication Failed: Invalid Token!"));
 
             }
-            catch (WebException ex)
+            catch (Exception ex)
             {
                 errorAction?.Invoke(new Exception(string.Format("Authentication Failed: '{0}' when validating the Token", ex.Message)));
                 Crashes.TrackError(ex, new System.Collections.Generic.Dictionary<string, string>()
@@ -144,13 +143,18 @@ namespace BRIRENEX.Mobile.Services
                     {
                         //pass the Token to userCredential
                         userCredential.Token = response.Headers.GetValues("Authorization").First();
-                        // The new token is used at once to load the profile. Its status code is
-                        // not checked, only the shape of the body.
+                        // The new token is used at once to load the profile.
                         var profileResponse = await _simpleRestService
                                                            .Request(userCredential.Token, true)
                                                            .GetAsync(Identify);
 
                         var result = profileResponse.Content.ReadAsStringAsync().Result;
+                        // A profile that cannot be read fails the sign-in as the statuses below do.
+                        if (profileResponse.StatusCode != HttpStatusCode.OK)
+                        {
+                            errorAction?.Invoke(new Exception(profileResponse.StatusCode == HttpStatusCode.NotFound ? ErrorMessage.NetworkConnectionFailed : "Authentication Failed: Invalid Username or Password!"));
+                            return;
+                        }
                         // A body that does not start with "{" is not parsed. The raw text is
                         // stored as the e-mail, and UserId, AccountGuid and the push flag keep
                         // their earlier values.
@@ -182,7 +186,7 @@ namespace BRIRENEX.Mobile.Services
                 else
                     errorAction?.Invoke(new Exception("Authentication Failed: Invalid Username or Password!"));
             }
-            catch (WebException ex)
+            catch (Exception ex)
             {
                 // The error is tracked before the callback runs, the reverse of the order in
                 // PingAsync.
@@ -197,9 +201,8 @@ namespace BRIRENEX.Mobile.Services
         }
 
         /// <summary>
-        /// Posts the flag to identity/profile. 404, 408 and 500 map to ServerFailed, and 401 maps
-        /// to ReauthenticateMessage. Every other status, including other 4xx and 5xx codes, counts
-        /// as success and reports "true".
+        /// Posts the flag to identity/profile. 401 maps to ReauthenticateMessage and every other
+        /// failure status to ServerFailed. A success status reports "true".
         /// </summary>
         public async Task SetUserMobilePushNotification(string securityToken, bool flagMobilePushNotification, Action<string> successAction, Action<Exception> errorAction)
         {
@@ -222,6 +225,10 @@ namespace BRIRENEX.Mobile.Services
                 else if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                 {
                     errorAction?.Invoke(new Exception(ErrorMessage.ReauthenticateMessage));
+                }
+                else if (!response.IsSuccessStatusCode)
+                {
+                    errorAction?.Invoke(new Exception(string.Format(ErrorMessage.ServerFailed, response.StatusCode)));
                 }
                 else
                 {
@@ -265,16 +272,21 @@ namespace BRIRENEX.Mobile.Services
                 {
                     errorAction?.Invoke(new Exception(ErrorMessage.ReauthenticateMessage));
                 }
+                else if (!settingResponse.IsSuccessStatusCode)
+                {
+                    errorAction?.Invoke(new Exception(string.Format(ErrorMessage.ServerFailed, settingResponse.StatusCode)));
+                }
                 else
                 {
-                    // If the body is not a JSON object, neither callback runs and the caller gets
-                    // no result.
+                    // A body that is not a JSON object is reported as the settings network error.
                     if (Result.StartsWith("{"))
                     {
                         var isMobilePushNotification = JsonConvert.DeserializeObject<User>(Result);
                         // successAction must be non-null here as well.
                         successAction.Invoke(isMobilePushNotification.MobilePushNotification);
                     }
+                    else
+                        errorAction?.Invoke(new Exception(ErrorMessage.SettingsNetworkErrorMessage));
                 }
 
 

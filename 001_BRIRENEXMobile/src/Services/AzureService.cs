@@ -92,6 +92,7 @@ namespace BRIRENEX.Mobile.Services
                     {
                          { "User Name", userName },{ "Platform", platform },{"DeviceType",DeviceDetails.DeviceType.ToString() }
                     });
+                    successAction?.Invoke(RegistrationId);
                 }
             }
 			catch (MobileServiceInvalidOperationException e)
@@ -116,20 +117,14 @@ namespace BRIRENEX.Mobile.Services
                 });
                 counter = counter + 1;
                 // Because the counter is shared, a run of failures gives one first attempt plus
-                // five retries. The sixth failure resets the counter and invokes that attempt's
-                // errorAction.
+                // five retries. Each retry is awaited and reports to the caller's callbacks, so the
+                // sixth failure resets the counter and invokes the caller's errorAction.
                 if (counter <= 5)
                 {
                     //hub failed retry maximum 5 times
-                    RegisterWithNotificationHubsAsync(userName, pushIdentifier, userId, platform,
-                        res =>
-                        {
-
-                        },
-                        err =>
-                        {
-
-                        }
+                    await RegisterWithNotificationHubsAsync(userName, pushIdentifier, userId, platform,
+                        successAction,
+                        errorAction
                     );
                 }
                 else

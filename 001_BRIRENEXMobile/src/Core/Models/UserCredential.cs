@@ -23,16 +23,22 @@ namespace BRIRENEX.Mobile.Core.Models
         }
 
         /// <summary>
-        /// Copies only the listed fields. UserId, Email, AccountGuid, MobilePushNotification,
-        /// IsVDBAccess and LanguageCode keep their defaults. With AccountGuid empty, the copy's
-        /// SubscriberId is built from Username and Tenant.
+        /// Copies every field, so the copy has the same SubscriberId. The token is copied as
+        /// stored, without unescaping it again.
         /// </summary>
         public UserCredential(UserCredential userCredential)
         {
+            UserId = userCredential.UserId;
+            Email = userCredential.Email;
+            AccountGuid = userCredential.AccountGuid;
+            MobilePushNotification = userCredential.MobilePushNotification;
+            IsVDBAccess = userCredential.IsVDBAccess;
+            IsVDBAccessRequestComplete = userCredential.IsVDBAccessRequestComplete;
+            LanguageCode = userCredential.LanguageCode;
             Username = userCredential.Username;
             Password = userCredential.Password;
             Tenant = userCredential.Tenant;
-            Token = userCredential.Token;
+            _token = userCredential._token;
             PushIdentifier = userCredential.PushIdentifier;
             PlatformType = userCredential.PlatformType;
             DeviceType = userCredential.DeviceType;

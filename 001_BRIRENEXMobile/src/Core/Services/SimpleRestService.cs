@@ -44,15 +44,15 @@ namespace BRIRENEX.Mobile.Core.Services
 			}
 		}
 
+		private HttpClient _clientPreAuthenticated;
 		/// <summary>
-		/// Shares _client with Client, so whichever property is read first decides the handler.
-		/// From then on both properties return that same instance, with or without PreAuthenticate.
+		/// Kept apart from Client, so this client always has the pre-authenticating handler.
 		/// </summary>
 		public HttpClient ClientPreAuthenticated
 		{
 			get
 			{
-				if (_client != null) { return _client; }
+				if (_clientPreAuthenticated != null) { return _clientPreAuthenticated; }
 
 				var httpClientHandler = new ModernHttpClient.NativeMessageHandler
 				{
@@ -64,7 +64,7 @@ namespace BRIRENEX.Mobile.Core.Services
 				var _ourClient = new HttpClient(httpClientHandler);
 				_ourClient.BaseAddress = new Uri(ApplicationSettings.BaseServiceUrl);
 				_ourClient.Timeout = TimeSpan.FromMilliseconds(30000);
-				return _client = _ourClient;
+				return _clientPreAuthenticated = _ourClient;
 			}
 		}
 

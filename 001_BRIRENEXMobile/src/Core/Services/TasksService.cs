@@ -53,8 +53,8 @@ namespace BRIRENEX.Mobile.Core.Services
 					taskListFormat, pager.Top, pager.Skip, pager.OrderBy));
 				}
 
-				// Only the listed codes are treated as failures. Any other status goes to the
-				// default branch and is deserialized.
+				// The listed codes get their own messages; any other failure status is reported as
+				// "<status>(401-404)", and only a success status goes to the default branch.
 				switch (response.StatusCode)
 				{
 
@@ -67,6 +67,9 @@ namespace BRIRENEX.Mobile.Core.Services
 						// Callers match this exact message text to start sign-in again; changing
 						// it breaks that check.
 						errorAction(new Exception("Reauthenticate"));
+						break;
+					case System.Net.HttpStatusCode _ when !response.IsSuccessStatusCode:
+						errorAction(new Exception(string.Format("{0}(401-404)", response.StatusCode)));
 						break;
 					default:
 						// If the body is not valid JSON for the type, the exception is caught by
@@ -132,12 +135,13 @@ namespace BRIRENEX.Mobile.Core.Services
 					case System.Net.HttpStatusCode.NotFound:
 					case System.Net.HttpStatusCode.RequestTimeout:
 					case System.Net.HttpStatusCode.InternalServerError:
-						// The response content object is used as the format string, with the
-						// status code as its argument.
-						errorAction(new Exception(string.Format(response.Content.ToString(), response.StatusCode)));
+						errorAction(new Exception(string.Format("{0}(401-404)", response.StatusCode)));
 						break;
 					case System.Net.HttpStatusCode.Unauthorized:
 						errorAction(new Exception("Reauthenticate"));
+						break;
+					case System.Net.HttpStatusCode _ when !response.IsSuccessStatusCode:
+						errorAction(new Exception(string.Format("{0}(401-404)", response.StatusCode)));
 						break;
 					default:
 						var result = JsonConvert.DeserializeObject<TaskListResult>(response.Content.ReadAsStringAsync().Result);
@@ -205,6 +209,9 @@ namespace BRIRENEX.Mobile.Core.Services
 					case System.Net.HttpStatusCode.Unauthorized:
 						errorAction(new Exception("Reauthenticate"));
 						break;
+					case System.Net.HttpStatusCode _ when !response.IsSuccessStatusCode:
+						errorAction(new Exception(string.Format("{0}(401-404)", response.StatusCode)));
+						break;
 					default:
 						var result = JsonConvert.DeserializeObject<Models.Task>(response.Content.ReadAsStringAsync().Result);
 						successAction(result);
@@ -252,8 +259,8 @@ namespace BRIRENEX.Mobile.Core.Services
 					response = await request.PostAsync(string.Format(
 					taskRejectFormat, id), new StringContent(string.Empty, Encoding.UTF8, "application/json"));
 				}
-				// A 500 or 408 response is not listed here, so it goes to the default branch and
-				// is read as a JSON string.
+				// A failure status that is not listed here, such as 500 or 408, is reported as
+				// "<status>(401-404)" before the default branch.
 				switch (response.StatusCode)
 				{
 					case System.Net.HttpStatusCode.Unauthorized:
@@ -264,6 +271,9 @@ namespace BRIRENEX.Mobile.Core.Services
 						errorAction(new Exception("Service Information: This task is not available for rejection(409)"));
 						break;
 					case System.Net.HttpStatusCode.NotFound:
+						errorAction(new Exception(string.Format("{0}(401-404)", response.StatusCode)));
+						break;
+					case System.Net.HttpStatusCode _ when !response.IsSuccessStatusCode:
 						errorAction(new Exception(string.Format("{0}(401-404)", response.StatusCode)));
 						break;
 					default:
@@ -324,6 +334,9 @@ namespace BRIRENEX.Mobile.Core.Services
 						errorAction(new Exception("Service Information: This task has already been accepted by another user(409)"));
 						break;
 					case System.Net.HttpStatusCode.NotFound:
+						errorAction(new Exception(string.Format("{0}(401-404)", response.StatusCode)));
+						break;
+					case System.Net.HttpStatusCode _ when !response.IsSuccessStatusCode:
 						errorAction(new Exception(string.Format("{0}(401-404)", response.StatusCode)));
 						break;
 					default:

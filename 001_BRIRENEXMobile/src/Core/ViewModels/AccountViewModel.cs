@@ -151,8 +151,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
 
         private void MonthToDateList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // This name has a leading space, so bindings to MonthToDateList do not match it.
-            RaisePropertyChanged(" MonthToDateList");
+            RaisePropertyChanged("MonthToDateList");
         }
 
         private void LastYearList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)

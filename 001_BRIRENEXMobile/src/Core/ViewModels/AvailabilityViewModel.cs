@@ -200,6 +200,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             }
             else
             {
+                IsTitleError = false;
                 ValidateDates(item);
             }
 

@@ -284,7 +284,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         {
             if (error.Contains(String.Format("{0}(401-404)", HttpStatusCode.Unauthorized)) || error.Contains(String.Format("{0}(401-404)", HttpStatusCode.NotFound)) || error.Contains(String.Format("{0}(401-404)", HttpStatusCode.InternalServerError)) || error.Contains(String.Format("{0}(401-404)", HttpStatusCode.RequestTimeout)) || error.Contains(ErrorMessage.SessionExpiredMessage))
             {
-                if (CurrentUserCredential.PlatformType == Platform.wp81.ToString() && error.Contains(String.Format("{0}(401-404)", HttpStatusCode.NotFound)))
+                if (CurrentUserCredential?.PlatformType == Platform.wp81.ToString() && error.Contains(String.Format("{0}(401-404)", HttpStatusCode.NotFound)))
                 {
                     Mvx.IoCProvider.Resolve<IErrorReporter>().ReportError("Network Error: Check your network connection");
                     return;
@@ -292,13 +292,13 @@ namespace BRIRENEX.Mobile.Core.ViewModels
                 else
                 {
                     this.ShowViewModelAndClearBackStack<LoginViewModel, object>(new object());
-                    if (CurrentUserCredential.PlatformType != null)
+                    if (CurrentUserCredential?.PlatformType != null)
                     {
                         if (CurrentUserCredential.PlatformType == Platform.Droid.ToString()) IsDroidNavigation = true;
                     }
                 }
 
-                if (CurrentUserCredential.PlatformType == Platform.Droid.ToString())
+                if (CurrentUserCredential?.PlatformType == Platform.Droid.ToString())
                 {
                     Mvx.IoCProvider.Resolve<IErrorReporter>().ReportError("Service Error: The connection to service failed $");
                 }

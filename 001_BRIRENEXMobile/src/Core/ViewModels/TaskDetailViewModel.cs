@@ -221,11 +221,10 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         {
             get
             {
-                // Reading this getter sets IsLoading, and each read builds a new command. The flag
-                // is switched on as soon as a binding reads the property.
-                IsLoading = true;
+                // Each read builds a new command. The flag is switched on when the command runs.
                 return new MvxCommand<Task>(async (Task item) =>
                 {
+                    IsLoading = true;
                     await AcceptTaskAsync(item).ConfigureAwait(false);
                 });
             }
@@ -234,9 +233,9 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         {
             get
             {
-                IsLoading = true;
                 return new MvxCommand<Task>(async (Task item) =>
                 {
+                    IsLoading = true;
                     await RejectTaskAsync(item).ConfigureAwait(false);
                 });
             }

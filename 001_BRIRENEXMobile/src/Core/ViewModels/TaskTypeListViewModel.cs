@@ -430,13 +430,10 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         {
             get
             {
-                // The credential is serialized each time the property is read, not when the
-                // command runs. A token refreshed after binding is therefore not seen by the page
-                // opened.
-                string userCredential = Mvx.IoCProvider.Resolve<IMvxJsonConverter>().SerializeObject(CurrentUserCredential);
+                // The task list opens with the current credential, as the main screen does.
                 return new MvxCommand<TaskType>((TaskType item) =>
                 {
-                    NavigationService.Navigate<FeedbackViewModel, FeedbackViewModel.FeedbackSettings>(new FeedbackViewModel.FeedbackSettings { CurrentUser = userCredential }).ConfigureAwait(false);
+                    NavigationService.Navigate<MainViewModel, UserCredential>(CurrentUserCredential).ConfigureAwait(false);
                 });
             }
         }
@@ -457,10 +454,9 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         {
             get
             {
-                string userCredential = Mvx.IoCProvider.Resolve<IMvxJsonConverter>().SerializeObject(CurrentUserCredential);
                 return new MvxCommand<EventArgs>((EventArgs item) =>
                 {
-                    NavigationService.Navigate<FeedbackViewModel, FeedbackViewModel.FeedbackSettings>(new FeedbackViewModel.FeedbackSettings { CurrentUser = userCredential }).ConfigureAwait(false);
+                    NavigationService.Navigate<AccountViewModel, UserCredential>(CurrentUserCredential).ConfigureAwait(false);
                 });
             }
         }
