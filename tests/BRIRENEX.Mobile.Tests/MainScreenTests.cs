@@ -32,6 +32,7 @@ namespace BRIRENEX.Mobile.Tests
             Assert.Contains("[toast] Accepting task WWI Web - Release notes (it-IT)", screens[1]);
             Assert.DoesNotContain("WWI Web - Release notes (it-IT)\"", screens[2]);
             Assert.Contains("MvxListView#accetedTaskList 5 items\n        MvxListItemView\n          ImageView image=@drawable/greenstriponlist\n          TextView \"Effort words  >  WWI Web - Release notes (it-IT)\"", screens[3]);
+            Assert.Matches("TextView \"320/236\"\n          TextView \"\\d{4} [A-Z][a-z]{2} \\d\\d\"", screens[3]);
         }
 
         [Fact]
@@ -163,6 +164,7 @@ namespace BRIRENEX.Mobile.Tests
             Assert.Contains("menu: itemView \"Accept\", itemReject \"Reject\"", screens[1]);
             Assert.Contains("LinearLayout#layoutdetails\n        TextView \"WWI Web - Release notes (it-IT)\"", screens[1]);
             Assert.Contains("LinearLayout#layoutdetails\n        TextView \"WWI Web - FAQ update (de-DE)\"", screens[3]);
+            Assert.Matches("TextView \"Due \\d{4} [A-Z][a-z]{2} \\d\\d \\d\\d:\\d\\d [AP]M\"", screens[3]);
             Assert.Contains("[dialog] Reject Task", screens[4]);
             Assert.Contains("MvxListView#listviewreject 1 items", screens[7]);
             Assert.Contains("TextView \"WWI Web - FAQ update (de-DE)\"", screens[7]);

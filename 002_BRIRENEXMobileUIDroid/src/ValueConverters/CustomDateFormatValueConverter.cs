@@ -17,11 +17,11 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
 		static readonly System.Globalization.DateTimeFormatInfo Dfi = ci.DateTimeFormat;
 		static readonly System.Globalization.Calendar Cal = Dfi.Calendar;
 		/// <summary>
-		/// "Today" is fixed when the class first loads, so it goes stale across midnight while the
-		/// app keeps running.
+		/// "Today" is read on each use, so it follows the date across midnight while the app keeps
+		/// running.
 		/// </summary>
-		static DateTime _today = DateTime.Today.Date;
-		readonly int _weekOfYear = Cal.GetWeekOfYear(_today, Dfi.CalendarWeekRule, Dfi.FirstDayOfWeek);
+		static DateTime _today => DateTime.Today.Date;
+		int _weekOfYear => Cal.GetWeekOfYear(_today, Dfi.CalendarWeekRule, Dfi.FirstDayOfWeek);
 		bool _isToday;
 		bool _isCurrentWeek;
 		bool _isCurrentMonth;
@@ -35,10 +35,9 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
 			if (date == DateTime.MinValue) return string.Empty;
 
 			_isToday = date.Date == _today;
-			// Week numbers are compared without the year, so the same week number in another year
-			// counts as the current week.
-			_isCurrentWeek = Cal.GetWeekOfYear(date, Dfi.CalendarWeekRule, Dfi.FirstDayOfWeek) == _weekOfYear;
-			_isCurrentMonth = date.Month == _today.Month;
+			// Week and month count as current only in the current year.
+			_isCurrentWeek = date.Year == _today.Year && Cal.GetWeekOfYear(date, Dfi.CalendarWeekRule, Dfi.FirstDayOfWeek) == _weekOfYear;
+			_isCurrentMonth = date.Year == _today.Year && date.Month == _today.Month;
 			_isCurrentYear = date.Year == _today.Year;
 			if (_isToday)
 			{

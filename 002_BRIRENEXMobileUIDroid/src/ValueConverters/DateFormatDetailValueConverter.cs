@@ -26,9 +26,9 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
             if ((DateTime)value == calendardate) {
 				return String.Format(format, string.Format(Application.Context.GetString(Resource.String.tomorrow)), ((DateTime)value).ToString("hh:mm tt", cui) , String.Format("{0:hh:mm tt}", value));
 			}
-            else if (cal.GetWeekOfYear (((DateTime)value), dfi.CalendarWeekRule, dfi.FirstDayOfWeek) == cal.GetWeekOfYear (calendardate, dfi.CalendarWeekRule, dfi.FirstDayOfWeek) || 
-			         ((DateTime)value).Month == calendardate.Month) {
-				// Same week of year or same month number as today (any year): short weekday and
+            else if (((DateTime)value).Year == calendardate.Year && (cal.GetWeekOfYear (((DateTime)value), dfi.CalendarWeekRule, dfi.FirstDayOfWeek) == cal.GetWeekOfYear (calendardate, dfi.CalendarWeekRule, dfi.FirstDayOfWeek) || 
+			         ((DateTime)value).Month == calendardate.Month)) {
+				// Same week of year or same month as today, in this year: short weekday and
 				// day, e.g. "Tue 05".
 				return String.Format(format, string.Format(Application.Context.GetString(Resource.String.tomorrow)), ((DateTime)value).ToString("ddd", cui) + " " + ((DateTime)value).ToString("dd", cui) , String.Format("{0:hh:mm tt}", value));
 			}

@@ -28,11 +28,11 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
                 {
                     // "s" picks the planned start and "e" the planned end; any other parameter, or
                     // a null task, gives an empty string.
-                    formatedString = String.Format("{0:MM/dd/yyyy HH:mm:ss tt}", value.PlannedStartDate);
+                    formatedString = String.Format("{0:MM/dd/yyyy hh:mm:ss tt}", value.PlannedStartDate);
                 }
                 else if (parameter.Equals("e"))
                 {
-                    formatedString = String.Format("{0:MM/dd/yyyy HH:mm:ss tt}", value.PlannedEndDate);
+                    formatedString = String.Format("{0:MM/dd/yyyy hh:mm:ss tt}", value.PlannedEndDate);
                 }
             }
             return formatedString;

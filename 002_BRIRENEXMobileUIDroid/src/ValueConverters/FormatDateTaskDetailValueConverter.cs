@@ -7,15 +7,15 @@ using BRIRENEX.Mobile.Helpers;
 namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
 {
     /// <summary>
-    /// Date and time as MM/dd/yyyy HH:mm:ss tt, with separators and designator taken from the
-    /// current culture.
+    /// Date and 12-hour time as MM/dd/yyyy hh:mm:ss tt, with separators and designator taken from
+    /// the current culture.
     /// </summary>
     public class FormatDateTaskDetailValueConverter : MvxValueConverter<DateTime,string>
     {
         protected override string Convert(DateTime value, Type targetType, object parameter, CultureInfo culture)
         {
             String formatedString = string.Empty;
-            formatedString = String.Format("{0:MM/dd/yyyy HH:mm:ss tt}", value);
+            formatedString = String.Format("{0:MM/dd/yyyy hh:mm:ss tt}", value);
             return formatedString;
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Android.Graphics;
 using MvvmCross.Converters;
 using MvvmCross.UI;
@@ -10,11 +11,11 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
     /// Gives MvxVisibility, not a string: Visible while remaining time is positive, Collapsed for
     /// zero or negative.
     /// </summary>
-    public class TaskRemainingTimeValueConverter : MvxValueConverter<Core.Models.Task, string>
+    public class TaskRemainingTimeValueConverter : MvxValueConverter<Core.Models.Task, MvxVisibility>
     {
         #region MvxValueConverter implementation
 
-        public object Convert(Core.Models.Task value, Type targetType, object parameter, string language)
+        protected override MvxVisibility Convert(Core.Models.Task value, Type targetType, object parameter, CultureInfo culture)
         {
             var ts = value.TaskRemainingTime;
             if (ts != new TimeSpan(00, 00, 00))

@@ -18,7 +18,10 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
             String formatedString = string.Empty;
 
             var task = value as Core.Models.Task;
-            formatedString = System.Convert.ToString(task.TotalWords) + "/" + System.Convert.ToString(task.EffortWords);
+            if (task != null)
+            {
+                formatedString = System.Convert.ToString(task.TotalWords) + "/" + System.Convert.ToString(task.EffortWords);
+            }
 
             return formatedString;
         }
