@@ -15,8 +15,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Adapters
             _activity = activity;
         }
         /// <summary>
-        /// Plays a 500 ms fade-in on every row each time it is shown, including recycled rows. A
-        /// null convertView is first inflated from row_factoryactions before base binding.
+        /// Plays a 500 ms fade-in on every row the base adapter gives each time it is shown,
+        /// including recycled rows.
         /// </summary>
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
@@ -29,9 +29,9 @@ namespace BRIRENEX.Mobile.UI.Droid.Adapters
             }
             animation = AnimationUtils.LoadAnimation(_activity, Resource.Animation.fade_in);
             animation.Duration = 500;
-            convertView.StartAnimation(animation);
+            view.StartAnimation(animation);
             animation = null;
-            return base.GetView(position, convertView, parent);
+            return view;
         }
     }
 }

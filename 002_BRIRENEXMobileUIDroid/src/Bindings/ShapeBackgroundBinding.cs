@@ -44,7 +44,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Bindings
                     _linearLayout.SetBackgroundResource(Resource.Drawable.capsule_orangered);
                 }
             }
-            else if (days < 0)
+            else if (time.TotalDays < 0)
             {               
                 _linearLayout.SetBackgroundResource(Resource.Drawable.capsule_orangered);
             }

@@ -50,7 +50,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Utilities
                     // becomes true.
                     if ((!DroidConstants.IsBusy))
                     {
-						Task.Factory.StartNew(() =>
+						new Handler(Looper.MainLooper).Post(() =>
 						{
 							AndHUD.Shared.Show(_context, loadingText, -1, MaskType.Black, TimeSpan.FromSeconds(45));
 						});
@@ -60,11 +60,11 @@ namespace BRIRENEX.Mobile.UI.Droid.Utilities
 				}
 				else
 				{
-                    // _dialog is cleared inside the task, so IsLoading reads true until that task
-                    // has run.
-                    Task.Factory.StartNew(() =>
+                    // Show and dismiss are posted in order to the main thread, which alone may touch
+                    // the views.
+                    _dialog = null;
+                    new Handler(Looper.MainLooper).Post(() =>
 					{
-						_dialog = null;
 						AndHUD.Shared.Dismiss(_context);
 
 						if (refresher != null)
