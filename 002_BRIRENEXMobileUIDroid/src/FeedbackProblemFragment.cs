@@ -278,14 +278,13 @@ namespace BRIRENEX.Mobile.UI.Droid
 		}
 
 		/// <summary>
-		/// Scales the picked image down to fit within maxWidth x maxHeight. The scaled image
-		/// overwrites the source file, because imgPathTarget is reassigned to imgPath.
+		/// Scales the picked image down to fit within maxWidth x maxHeight into imgPathTarget, a
+		/// copy in the app's cache, so the user's gallery file is left as it is.
 		/// </summary>
 		public void ResizeImage(string imgPath, String imgPathTarget, float maxWidth, float maxHeight)
 
 		{
-			// The imgPathTarget argument is only used for this existence check. Nothing happens if
-			// the source file is missing.
+			// Nothing happens if the copy already exists or the source file is missing.
 			if (!System.IO.File.Exists(imgPathTarget) && System.IO.File.Exists(imgPath))
 			{
 				var options = new Android.Graphics.BitmapFactory.Options { InJustDecodeBounds = false, InPurgeable = true };
@@ -299,7 +298,6 @@ namespace BRIRENEX.Mobile.UI.Droid
 						// output is 720x1280.
 						float ratio = System.Math.Min(maxWidth / bmp.GetBitmapInfo().Width, maxHeight / bmp.GetBitmapInfo().Height);
 
-						imgPathTarget = imgPath;
 						var dir = System.IO.Path.GetDirectoryName(imgPathTarget);
 						if (!System.IO.Directory.Exists(dir))
 						{
@@ -364,8 +362,8 @@ namespace BRIRENEX.Mobile.UI.Droid
 
 				email.PutExtra(Android.Content.Intent.ExtraText, sbody.ToString());
 
-				// selectedImage may be null here if the user confirmed sending without an image.
-				if (AttachedScreenshot == true)
+				// Nothing is attached when the user confirmed sending without an image.
+				if (AttachedScreenshot == true && selectedImage != null)
 				{
 					email.PutExtra(Android.Content.Intent.ExtraStream, selectedImage);
 				}
@@ -399,6 +397,7 @@ namespace BRIRENEX.Mobile.UI.Droid
 		{
 			base.OnActivityResult(requestCode, resultCode, data);
 
+			ICursor cursor = null;
 			try
 			{
 				if (requestCode == PICK_FROM_GALLERY)
@@ -409,13 +408,14 @@ namespace BRIRENEX.Mobile.UI.Droid
 					{
 						selectedImage = data.Data;
 						String[] filePathColumn = { MediaStore.Images.ImageColumns.Data };
-						ICursor cursor = Activity.ContentResolver.Query(selectedImage, filePathColumn, null, null, null);
+						cursor = Activity.ContentResolver.Query(selectedImage, filePathColumn, null, null, null);
 						// Reads the file path from the media store's data column so the file can
-						// be resized in place.
+						// be resized into a copy in the app's cache.
 						cursor.MoveToFirst();
 						int columnIndex = cursor.GetColumnIndex(filePathColumn[0]);
 
 						imgPath = cursor.GetString(columnIndex);
+						imgPathTarget = System.IO.Path.Combine(Activity.CacheDir.AbsolutePath, System.IO.Path.GetFileName(imgPath));
 						ResizeImage(imgPath, imgPathTarget, 720, 1280);
 
 						// Picking an image ticks the screenshot checkbox again, even if the user
@@ -426,7 +426,6 @@ namespace BRIRENEX.Mobile.UI.Droid
 							checkboxpic.Checked = true;
 							AttachedScreenshot = true;
 						}
-						cursor.Close();
 					}
 				}
 			}
@@ -438,6 +437,10 @@ namespace BRIRENEX.Mobile.UI.Droid
 			catch (System.Exception ex)
 			{
 				Utilities.Common.ErrorLogger(ex, "OnActivityResult");
+			}
+			finally
+			{
+				cursor?.Close();
 			}
 		}
 

@@ -52,7 +52,7 @@ namespace BRIRENEX.Mobile.UI.Droid
 			ft.Commit();
 
 			var spinner = FeedbackView.spinner;
-			spinner.SetSelection(Resource.Array.feedback_fragment_array);
+			spinner.SetSelection(0);
 			base.OnResume();
 		}
 

@@ -174,8 +174,8 @@ namespace BRIRENEX.Mobile.UI.Droid
 		}
 
 		/// <summary>
-		/// Same in-place downscale as the problem screen: it fits within the maximum bounds and
-		/// only runs when the ratio is 0.9 or less.
+		/// Same downscale into a cached copy as the problem screen: it fits within the maximum
+		/// bounds and only runs when the ratio is 0.9 or less.
 		/// </summary>
 		public void ResizeImage(string imgPath, String imgPathTarget, float maxWidth, float maxHeight)
 
@@ -190,7 +190,6 @@ namespace BRIRENEX.Mobile.UI.Droid
 					{
 						float ratio = System.Math.Min(maxWidth / bmp.GetBitmapInfo().Width, maxHeight / bmp.GetBitmapInfo().Height);
 
-						imgPathTarget = imgPath;
 						var dir = System.IO.Path.GetDirectoryName(imgPathTarget);
 						if (!System.IO.Directory.Exists(dir))
 						{
@@ -243,8 +242,8 @@ namespace BRIRENEX.Mobile.UI.Droid
 
 			email.PutExtra(Android.Content.Intent.ExtraText, sbody.ToString());
 
-			// May attach a null stream if the user confirmed sending without an image.
-			if (AttachedScreenshot == true)
+			// Nothing is attached when the user confirmed sending without an image.
+			if (AttachedScreenshot == true && selectedImage != null)
 			{
 				email.PutExtra(Android.Content.Intent.ExtraStream, selectedImage);
 			}
@@ -268,6 +267,7 @@ namespace BRIRENEX.Mobile.UI.Droid
 		{
 			base.OnActivityResult(requestCode, resultCode, data);
 
+			ICursor cursor = null;
 			try
 			{
 				if (requestCode == PICK_FROM_GALLERY)
@@ -276,10 +276,11 @@ namespace BRIRENEX.Mobile.UI.Droid
 					{
 						selectedImage = data.Data;
 						String[] filePathColumn = { MediaStore.Images.ImageColumns.Data };
-						ICursor cursor = Activity.ContentResolver.Query(selectedImage, filePathColumn, null, null, null);
+						cursor = Activity.ContentResolver.Query(selectedImage, filePathColumn, null, null, null);
 						cursor.MoveToFirst();
 						int columnIndex = cursor.GetColumnIndex(filePathColumn[0]);
 						imgPath = cursor.GetString(columnIndex);
+						imgPathTarget = System.IO.Path.Combine(Activity.CacheDir.AbsolutePath, System.IO.Path.GetFileName(imgPath));
 						ResizeImage(imgPath, imgPathTarget, 720, 1280);
 
 						// Picking an image ticks the screenshot checkbox again.
@@ -289,7 +290,6 @@ namespace BRIRENEX.Mobile.UI.Droid
 							checkboxpic.Checked = true;
 							AttachedScreenshot = true;
 						}
-						cursor.Close();
 					}
 				}
 			}
@@ -301,6 +301,10 @@ namespace BRIRENEX.Mobile.UI.Droid
 			catch (System.Exception ex)
 			{
 				Utilities.Common.ErrorLogger(ex, "FeedbackSuggestion OnActivityResult");
+			}
+			finally
+			{
+				cursor?.Close();
 			}
 		}
 	}

@@ -333,7 +333,6 @@ namespace BRIRENEX.Mobile.UI.Droid
                     if (originalImage != null)
                     {
                         var ratio = (float)Math.Min(maxWidth / originalImage.GetBitmapInfo().Width, maxHeight / originalImage.GetBitmapInfo().Height);
-                        imgPathTarget = imgPath;
                         var directory = System.IO.Path.GetDirectoryName(imgPathTarget);
 
                         if (!Directory.Exists(directory))
@@ -342,7 +341,7 @@ namespace BRIRENEX.Mobile.UI.Droid
                         }
 
                         // Images at more than 0.9 of the box are left untouched. Example: 800x1400
-                        // gives a ratio of about 0.9, so no rewrite happens, while 1000x1800 gives
+                        // gives a ratio of about 0.9, so no copy is written, while 1000x1800 gives
                         // 0.71 and is rescaled.
                         if (ratio <= .9)
                         {
@@ -389,7 +388,7 @@ namespace BRIRENEX.Mobile.UI.Droid
             email.PutExtra(Android.Content.Intent.ExtraText, messageText.ToString());
             // The image is attached only while the flag is set. Unticking the box after a pick
             // leaves the image out.
-            if(AttachedScreenshot)
+            if(AttachedScreenshot && selectedImage != null)
                 email.PutExtra(Android.Content.Intent.ExtraStream, selectedImage);
             // With the "message/rfc822" type, the share chooser is narrowed to e-mail apps.
             email.SetType("message/rfc822");
@@ -411,6 +410,7 @@ namespace BRIRENEX.Mobile.UI.Droid
 
             base.OnActivityResult(requestCode, resultCode, data);
 
+            Android.Database.ICursor cursor = null;
             try
             {
 
@@ -422,7 +422,7 @@ namespace BRIRENEX.Mobile.UI.Droid
                 // "_data" is the media store column holding the file path on disk. ResizeImage
                 // needs that path, because it works on files rather than content URIs.
                 string[] filePathColumn = { "_data" };
-                var cursor = Activity.ContentResolver.Query(selectedImage, filePathColumn, null, null, null);
+                cursor = Activity.ContentResolver.Query(selectedImage, filePathColumn, null, null, null);
                 // The cursor is moved to its first row before reading, since the query targets the
                 // single picked item.
                 cursor.MoveToFirst();
@@ -430,8 +430,9 @@ namespace BRIRENEX.Mobile.UI.Droid
                 // projection above asks for a single column and the provider decides its position.
                 int columnIndex = cursor.GetColumnIndex(filePathColumn[0]);
                 imgPath = cursor.GetString(columnIndex);
+                imgPathTarget = System.IO.Path.Combine(Activity.CacheDir.AbsolutePath, System.IO.Path.GetFileName(imgPath));
                 // 720 by 1280 is the bounding box. Example: a 1440x2560 photo gives a ratio of
-                // min(720/1440, 1280/2560) = 0.5, so it is written back at 720x1280.
+                // min(720/1440, 1280/2560) = 0.5, so its copy in the app's cache is 720x1280.
                 ResizeImage(imgPath, imgPathTarget, 720, 1280);
                 _imageView.SetImageURI(selectedImage);
                     if (selectedImage != null)
@@ -439,7 +440,6 @@ namespace BRIRENEX.Mobile.UI.Droid
                         checkboxpic.Checked = true;
                         AttachedScreenshot =true;
                     }
-                cursor.Close();
             }
 
             }
@@ -453,6 +453,10 @@ namespace BRIRENEX.Mobile.UI.Droid
                 // Other failures, such as a null cursor or a provider without the path column, are
                 // only logged, so the screen stays usable.
                 Common.ErrorLogger(ex, "FeedbackCompliment OnActivityResult");
+            }
+            finally
+            {
+                cursor?.Close();
             }
             }
     }

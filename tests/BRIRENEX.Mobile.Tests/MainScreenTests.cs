@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -37,7 +39,7 @@ namespace BRIRENEX.Mobile.Tests
         [Fact]
         public void ATasksDetailShowsItsTabsAndAcceptsIt()
         {
-            var screens = SignedIn("item listView_frontview 3", "page 1", "page 2", "tap acceptButton", "button positive", "page 1");
+            var screens = SignedIn("item listView_frontview 3", "page 1", "page 2", "tap acceptButton", "button positive", "page 1", "item accetedTaskList 0");
             Assert.Contains("TextView#txtDetailsTitle \"TT Catalogue - Landing page (de-DE)\"", screens[1]);
             Assert.Contains("TextView#detail_Address \"Tailspin Toys Catalogue 2025\"\n    TextView \"en-US ► de-DE\"", screens[1]);
             Assert.Contains("TextView \"780/702\"", screens[1]);
@@ -48,6 +50,8 @@ namespace BRIRENEX.Mobile.Tests
             Assert.Contains("[MainView]", screens[4]);
             Assert.Contains("MvxListView#accetedTaskList 5 items", screens[6]);
             Assert.Contains("TextView \"Effort words  >  TT Catalogue - Landing page (de-DE)\"", screens[6]);
+            Assert.Contains("[TaskDetailView]", screens[7]);
+            Assert.Contains("TextView#txtDetailsTitle \"TT Catalogue - Landing page (de-DE)\"", screens[7]);
         }
 
         [Fact]
@@ -133,13 +137,31 @@ namespace BRIRENEX.Mobile.Tests
         }
 
         [Fact]
+        public void APhotoPickedForFeedbackStaysAsItIsInTheGallery()
+        {
+            var photos = new[] { "problem", "suggestion", "compliment" }.Select(name => Path.Combine(_data, name + ".png")).ToArray();
+            var taken = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            foreach (var photo in photos)
+            {
+                File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAB9AAAAu4CAIAAAA2XbRtAAAAAElFTkSuQmCC")); // 2000 x 3000
+                File.SetLastWriteTimeUtc(photo, taken);
+            }
+            var screens = SignedIn("menu itemAccount", "menu action_settings", "tap TxtSendFeedback",
+                                   "item spinner 1", "tap img_screenshot", "pick " + photos[0], "item spinner 2", "tap img_screenshot", "pick " + photos[1],
+                                   "item spinner 3", "tap imageView", "pick " + photos[2]);
+            Assert.DoesNotContain("error:", string.Join("", screens));
+            Assert.All(photos, photo => Assert.Equal(taken, File.GetLastWriteTimeUtc(photo)));
+        }
+
+        [Fact]
         public void APushIsListedAndTappingItOpensTheReloadedTaskList()
         {
-            var screens = SignedIn("scroll listView_frontview", "menu itemAccount", "push A new task is offered", "notification 0");
+            var screens = SignedIn("scroll listView_frontview", "menu itemAccount", "push A new task is offered", "notification 0", "pushnote Two tasks are offered");
             Assert.Contains(NewList + " 30 items", screens[1]);
             Assert.Contains("[notification 0] New Tasks!: A new task is offered", screens[3]);
             Assert.Contains("[MainView]", screens[4]);
             Assert.Contains(NewList + " 26 items", screens[4]);
+            Assert.Contains("[notification 0] New Tasks!: Two tasks are offered", screens[5]);
         }
 
         [Fact]
@@ -175,6 +197,16 @@ namespace BRIRENEX.Mobile.Tests
             var screens = SignedIn("back", "page 1", "back", "menu assignMetod", "back", "item accetedTaskList 1", "back", "menu assignMetod");
             Assert.Matches("\\[browser\\] http://127\\.0\\.0\\.1:\\d+/cte/editor/40131\n", screens[4]);
             Assert.Contains("[dialog] Error\n  This task is not CTE-enabled, so it cannot be opened on a mobile device", screens[8]);
+        }
+
+        [Fact]
+        public void OnATabletTranslateWithNoAcceptedTaskDoesNothing()
+        {
+            _options = "--tablet";
+            var screens = Screens(Run("type txtUsername Fabnet\\ben.keller", "type txtPassword Words4Ever", "tap btnSignIn", "back", "page 1", "menu assignMetod"));
+            Assert.Contains("TextView#acceptEmptyList \"No tasks to show.\"", screens[5]);
+            Assert.DoesNotContain("error:", screens[6]);
+            Assert.Contains("[MainView]", screens[6]);
         }
 
         [Fact]

@@ -43,10 +43,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Controls
                     Text = value;
                     var fadeIn = new AlphaAnimation(0, 1);
                     fadeIn.Duration = 200;
-                    Animation = fadeIn;
+                    StartAnimation(fadeIn);
                 };
 
-                Animation = fadeOut;
+                StartAnimation(fadeOut);
             }
         }
     }

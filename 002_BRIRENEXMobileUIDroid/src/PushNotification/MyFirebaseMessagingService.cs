@@ -29,8 +29,9 @@ namespace BRIRENEX.Mobile.UI.Droid.PushNotification
             // unknown channel is not shown. Re-creating an existing channel keeps the user's
             // settings for it.
             CreateNotificationChannel();
-            // The indexer throws KeyNotFoundException when the payload has no "message" key.
-            var msg = message.Data["message"].ToString();
+            // A message without a "message" data key, such as a notification-only one, shows its
+            // notification body.
+            var msg = message.Data.TryGetValue("message", out var data) ? data : message.GetNotification()?.Body;
 
             NotifyNotification3("New Tasks!", msg);
         }

@@ -24,6 +24,11 @@ namespace AndroidX.Fragment.App
         public FragmentManager FragmentManager => Activity?.SupportFragmentManager;
         public FragmentManager ParentFragmentManager => FragmentManager;
 
+        private FragmentManager _childFragmentManager;
+
+        /// <summary>The manager of the fragments nested in this one; they follow the host activity's life cycle.</summary>
+        public FragmentManager ChildFragmentManager => _childFragmentManager ??= new FragmentManager(Activity);
+
         public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to an activity.");
         public Context RequireContext() => RequireActivity();
 

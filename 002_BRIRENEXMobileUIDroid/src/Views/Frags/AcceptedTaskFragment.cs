@@ -118,10 +118,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                     return true;
                 case Resource.Id.assignMetod:
                    
-                    if (ViewModel != null)
+                    // Uses the position from the most recent list tap (0 before any tap); a
+                    // position past the end of the list, e.g. an empty list, does nothing.
+                    if (ViewModel != null && clickPosition < ViewModel.TaskAcceptedList.Count)
                     {
-                        // Uses the position from the most recent list tap. Before any tap this is
-                        // 0, and it can point past the end if the list shrank after the tap.
                         ViewModel.GetTaskDetailsForTranslateCommand.Execute(ViewModel.TaskAcceptedList[clickPosition]);
                     }
                     return true;
@@ -146,12 +146,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             mvxListView.EmptyView = view.FindViewById(Resource.Id.emptyPendingView);
 
             mvxListView.Clickable = true;
-            // A tap both opens the task details through this listener and starts AccountView
-            // through the ItemClick handler below.
+            // A tap opens the task details through this listener.
             mvxListView.OnItemClickListener = new onListClickListener(this);
                       
             ListView listView = view.FindViewById<ListView>(Resource.Id.accetedTaskList);
-            listView.ItemClick += StartNewActivity;
             mvxListView.SetSelector(Resource.Color.my_primary_dark);
             mvxListView.Selector.SetAlpha(20);
             mvxListView.ScrollStateChanged += ScrollStateChanged;
@@ -183,11 +181,17 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             var set = this.CreateBindingSet<AcceptedTaskFragment, TaskViewModel>();
 
             set.Apply();
-            // This handler is never unsubscribed. Because the instance is retained, every view
-            // recreation adds another handler.
+            // Unsubscribed in OnDestroyView, so a retained instance whose view is recreated holds
+            // one handler.
             ViewModel.PropertyChanged += HandlePropertyChangeEvent;
             ChangeEmptyValue();
             return view;
+        }
+
+        public override void OnDestroyView()
+        {
+            ViewModel.PropertyChanged -= HandlePropertyChangeEvent;
+            base.OnDestroyView();
         }
 
         private void StartNewActivity(object sender, EventArgs e)

@@ -473,7 +473,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             set.Apply();
 
             // The handler is attached once the views it uses exist, because it touches the
-            // refreshers, emptyTextView and the dialog builders.
+            // refreshers, emptyTextView and the dialog builders; OnDestroyView detaches it.
             ViewModel.PropertyChanged += HandlePropertyChangeEvent;
             // A list that loaded before the handler was attached (the first load) is acted on now.
             if (ViewModel.IsNewListLoaded) HandlePropertyChangeEvent(ViewModel, new PropertyChangedEventArgs("IsNewListLoaded"));
@@ -485,7 +485,20 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 Task _Task = Common._Task;
                 ShowRejectConfirmPopup(_Task);
             }
+            // The rating dialog is shown again after a rotation if it was open when the fragment
+            // was detached, from the builder made above for the new activity.
+            if (isOrientationChanging && OrientationPopup)
+            {
+                builder.Create().Show();
+                Common.IsRatePopupShow = false;
+            }
             return ignored;
+        }
+
+        public override void OnDestroyView()
+        {
+            ViewModel.PropertyChanged -= HandlePropertyChangeEvent;
+            base.OnDestroyView();
         }
 
         public void RatingPopup()
@@ -520,21 +533,14 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
         public override void OnAttach(Android.App.Activity activity)
         {
             base.OnAttach(activity);
-            // The rating dialog is shown again after a rotation if it was open when the fragment
-            // was detached.
-            if (isOrientationChanging && OrientationPopup)
-            {
-                builder.Create().Show();
-                Common.IsRatePopupShow = false;
-            }
         }
 
         public override void OnDetach()
         {
             base.OnDetach();
 
-            // The flag is set here and read in OnAttach to tell a reattachment after rotation from
-            // the first attach.
+            // The flag is set here and read in OnCreateView to tell a view made after rotation from
+            // the first one.
             isOrientationChanging = true;
             // The HUD stays up while a load is running or a reject confirmation is pending, so the
             // user keeps seeing that the screen is busy.

@@ -86,6 +86,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             }
             catch (Exception ex)
             {
+                Common.ErrorLogger(ex, "MainTaskFragment_OnCreateView");
                 return null;
             }
         }
@@ -122,7 +123,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 // recreate their fragments.
                 viewPager.OffscreenPageLimit = 3;
                 viewPagerAdapter =
-                    new MvxViewPagerFragmentAdapter(Activity, Activity.SupportFragmentManager, tabs);
+                    new MvxViewPagerFragmentAdapter(Activity, ChildFragmentManager, tabs);
                 viewPager.Adapter = viewPagerAdapter;
                 pageIndicator = view.FindViewById<TabPageIndicator>(Resource.Id.tabs);
 

@@ -132,8 +132,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
 
             var bindingSet = this.CreateBindingSet<RejectedTaskFragment, TaskViewModel>();            
             bindingSet.Apply();
-            // Subscribes on each view creation; the handler updates the empty text and raises the
-            // reject popup.
+            // Subscribes on each view creation and unsubscribes in OnDestroyView; the handler
+            // updates the empty text and raises the reject popup.
             ViewModel.PropertyChanged += HandlePropertyChangeEvent;
             // Sets the initial empty-state text before any IsLoading change arrives.
             ChangeEmptyValue();
@@ -182,6 +182,11 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
 
 
             return root;
+        }
+        public override void OnDestroyView()
+        {
+            ViewModel.PropertyChanged -= HandlePropertyChangeEvent;
+            base.OnDestroyView();
         }
         public override void OnAttach(Activity activity)
         {
