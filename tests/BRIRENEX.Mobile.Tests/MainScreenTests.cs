@@ -51,6 +51,26 @@ namespace BRIRENEX.Mobile.Tests
         }
 
         [Fact]
+        public void WithoutANamedActionBarTitleTheTasksAndTheDetailsTabsStillWork()
+        {
+            _options = "--no-title-id";
+            var screens = SignedIn("item listView_frontview 3", "page 1", "back");
+            Assert.Contains(NewList + " 26 items", screens[0]);
+            Assert.Contains("BindableWebview#DiscriptionWebview \"Run QA in the CTE editor.\"", screens[2]);
+            Assert.Contains(NewList + " 26 items", screens[3]);
+            Assert.DoesNotContain("[crash]", string.Join("", screens));
+        }
+
+        [Fact]
+        public void ARejectQuestionClosedWithBackDoesNotComeBackOnTheNextDetail()
+        {
+            var screens = SignedIn("item listView_frontview 3", "tap rejectButton", "back", "menu home", "item listView_frontview 2");
+            Assert.Contains("[dialog] Reject Task", screens[2]);
+            Assert.Contains("[TaskDetailView]", screens[5]);
+            Assert.DoesNotContain("[dialog]", screens[5]);
+        }
+
+        [Fact]
         public void RejectingARowAsksFirstAndKeepsItInTheRejectedTab()
         {
             const string task = "TextView \"WWI Web - Release notes (it-IT)\"";

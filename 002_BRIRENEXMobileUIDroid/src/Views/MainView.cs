@@ -125,7 +125,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                 ActionBar.SetBackgroundDrawable(new ColorDrawable(Color.ParseColor("#f78a15")));
                 var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
                 var TextViewTitle = (TextView)FindViewById(TitleView);
-                TextViewTitle.SetTextColor(Color.White);
+                TextViewTitle?.SetTextColor(Color.White);
                 DroidConstants.NotifyCounter = 0;
                 newTab = string.Format(GetString(Resource.String.brirenex_newtab));
                 acceptedTab = string.Format(GetString(Resource.String.brirenex_acceptedtab));
@@ -234,7 +234,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                 ActionBar.SetBackgroundDrawable(new ColorDrawable(Color.ParseColor("#f78a15")));
                 var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
                 var TextViewTitle = (TextView)FindViewById(TitleView);
-                TextViewTitle.SetTextColor(Color.White);
+                TextViewTitle?.SetTextColor(Color.White);
                 
 
 
@@ -396,7 +396,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                             ActionBar.Title = title;
                             var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
                             var TextViewTitle = (TextView)FindViewById(TitleView);
-                            TextViewTitle.SetTextColor(Color.White);
+                            TextViewTitle?.SetTextColor(Color.White);
                             
                         }
                         else
@@ -418,7 +418,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                             ActionBar.Title = string.Format(Android.App.Application.Context.GetString(Resource.String.brirenex_tasktitle));
                             var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
                             var TextViewTitle = (TextView)FindViewById(TitleView);
-                            TextViewTitle.SetTextColor(Color.White);
+                            TextViewTitle?.SetTextColor(Color.White);
                             
 
                         }
@@ -593,7 +593,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             {
                 var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
                 var TextViewTitle = (TextView)FindViewById(TitleView);
-                TextViewTitle.SetTextColor(Color.White);
+                TextViewTitle?.SetTextColor(Color.White);
                 if (Common.IsTablet(this))
                 {
                     // On tablets, OnResume does not fetch. It only fixes up the drawer and the
@@ -692,7 +692,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
         {
             var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
             var TextViewTitle = (TextView)FindViewById(TitleView);
-            TextViewTitle.SetTextColor(Color.White);
+            TextViewTitle?.SetTextColor(Color.White);
             MenuInflater.Inflate(Resource.Menu.account_menu, menu);
             return true;
         }

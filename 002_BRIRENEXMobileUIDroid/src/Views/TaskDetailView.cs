@@ -160,11 +160,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                 this.ActionBar.SetIcon(Resource.Drawable.icon);
                 this.ActionBar.SetBackgroundDrawable(new ColorDrawable(Color.ParseColor("#f78a15")));
                 // The platform action bar title view has no public id, so it is looked up by name;
-                // if it is not found the cast yields null and the next line throws into the catch
-                // below.
+                // where it is not found (a Toolbar-based action bar) its colour is left as it is.
                 int titleId = this.Resources.GetIdentifier("action_bar_title", "id", "android");
                 TextView actionBarTitleTextView = (TextView)this.FindViewById(titleId);
-                actionBarTitleTextView.SetTextColor(Color.White);
+                actionBarTitleTextView?.SetTextColor(Color.White);
 
                 // The custom up arrow is set only above API level 17.
                 if ((int)Common.currentapiVersion > 17)
@@ -526,7 +525,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             this.ActionBar.SetBackgroundDrawable(new ColorDrawable(Color.ParseColor("#f78a15")));
             int titleId = this.Resources.GetIdentifier("action_bar_title", "id", "android");
             TextView actionBarTitleTextView = (TextView)this.FindViewById(titleId);
-            actionBarTitleTextView.SetTextColor(Color.White);
+            actionBarTitleTextView?.SetTextColor(Color.White);
 
         }
 
@@ -583,14 +582,14 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                     Common.IsRejectConfirmPopupShow = false;
                 });
 
-                rejectConfirmBuilder.Create().Show();
-
                 //create a ondismiss listener to set the false the popup showing bool
                 rejectConfirmBuilder.SetOnDismissListener(new OnDismissListener(() =>
                 {
                     Common.IsRejectConfirmPopupShow = false;
                     Common._Task = null;
                 }));
+
+                rejectConfirmBuilder.Create().Show();
             }
             catch (Exception ex)
             {

@@ -131,6 +131,9 @@ namespace Android.Emulation
         /// <summary>The Android API level the device reports. Default: 29.</summary>
         public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.Q;
 
+        /// <summary>Whether the action bar's title view carries the platform id "action_bar_title"; a Toolbar-based action bar leaves it without. Default: true.</summary>
+        public static bool ActionBarTitleId { get; set; } = true;
+
         /// <summary>Whether the device has a network connection (ConnectivityManager).</summary>
         public static bool NetworkConnected { get; set; } = true;
 

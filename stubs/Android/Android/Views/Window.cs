@@ -108,7 +108,7 @@ namespace Android.Views
             DecorView.AttachedWindow = this;
             if (withTitle)
             {
-                TitleView = new Android.Widget.TextView(context) { Id = ResourceTable.GetAndroidId("id", "action_bar_title") };
+                TitleView = new Android.Widget.TextView(context) { Id = Emulator.ActionBarTitleId ? ResourceTable.GetAndroidId("id", "action_bar_title") : 0 };
                 DecorView.AddView(TitleView);
             }
             ContentParent = new FrameLayoutRoot(context) { Id = ResourceTable.GetAndroidId("id", "content") };
