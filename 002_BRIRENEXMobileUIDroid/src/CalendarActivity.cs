@@ -77,6 +77,12 @@ namespace BRIRENEX.Mobile.UI.Droid
         public System.Globalization.CultureInfo cultureInfo;
         public List<System.Tuple<DateTime, bool>> EventColorDates { get; set; }
 
+        protected override void OnDestroy()
+        {
+            ViewModel.PropertyChanged -= HandlePropertyChangeEvent;
+            base.OnDestroy();
+        }
+
         protected override void OnCreate(Bundle savedInstanceState)
         {
             try

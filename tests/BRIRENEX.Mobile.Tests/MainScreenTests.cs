@@ -109,6 +109,7 @@ namespace BRIRENEX.Mobile.Tests
         [Fact]
         public void SettingsSendThePushChoiceToTheServiceAndOpenHelp()
         {
+            Assert.DoesNotContain("[busy]", SignedIn("menu itemAccount", "menu action_settings", "tap TxtSendFeedback", "back")[4]);
             var screens = SignedIn("menu itemAccount", "menu action_settings", "tap togglebutton", "back", "menu action_settings", "tap TxtNavigateToHelp");
             Assert.Contains("Switch#togglebutton \"\" [x]", screens[2]);
             Assert.Contains("Switch#togglebutton \"\" [ ]", screens[5]);

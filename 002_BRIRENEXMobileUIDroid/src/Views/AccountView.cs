@@ -149,26 +149,27 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 					int lastyearlistCount = ViewModel.EprocData.LastYearList.Count;
 
 					// An empty list still keeps two rows of height, which leaves room for its "no
-					// data" text.
+					// data" text; a list with rows is sized to its own count.
 					if (unpaidlistCount == 0)
 						layoutParamsListView_owed.Height = PixelsToDp(listitemHeight * 2);
+					else
+						layoutParamsListView_owed.Height = PixelsToDp(listitemHeight * unpaidlistCount);
 					if (monthtodatelistCount == 0)
 						layoutParamsListView_paidmonthtodate.Height = PixelsToDp(listitemHeight * 2);
+					else
+						layoutParamsListView_paidmonthtodate.Height = PixelsToDp(listitemHeight * monthtodatelistCount);
 					if (lastmonthlistCount == 0)
 						layoutParamsListView_paidlastmonth.Height = PixelsToDp(listitemHeight * 2);
+					else
+						layoutParamsListView_paidlastmonth.Height = PixelsToDp(listitemHeight * lastmonthlistCount);
 					if (yeartodatelistCount == 0)
 						layoutParamsListView_paidyeartodate.Height = PixelsToDp(listitemHeight * 2);
-					// This else belongs only to the last-year check. When the last-year list has
-					// rows, all five lists are sized to their own counts. When it is empty, the
-					// other four lists keep their default heights unless they were empty too.
+					else
+						layoutParamsListView_paidyeartodate.Height = PixelsToDp(listitemHeight * yeartodatelistCount);
 					if (lastyearlistCount == 0)
 						layoutParamsListView_paidlastyear.Height = PixelsToDp(listitemHeight * 2);
 					else
 					{
-						layoutParamsListView_owed.Height = PixelsToDp(listitemHeight * unpaidlistCount);
-						layoutParamsListView_paidmonthtodate.Height = PixelsToDp(listitemHeight * monthtodatelistCount);
-						layoutParamsListView_paidlastmonth.Height = PixelsToDp(listitemHeight * lastmonthlistCount);
-						layoutParamsListView_paidyeartodate.Height = PixelsToDp(listitemHeight * yeartodatelistCount);
 						layoutParamsListView_paidlastyear.Height = PixelsToDp(listitemHeight * lastyearlistCount);
 					}
 				}

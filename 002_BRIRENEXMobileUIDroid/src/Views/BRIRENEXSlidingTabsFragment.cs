@@ -83,6 +83,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             CurrentViewModel = viewModel;
             RetainInstance = true;
         }
+        public BRIRENEXSlidingTabsFragment()
+        {
+            RetainInstance = true;
+        }
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             var view = inflater.Inflate(Resource.Layout.fragment_filter, container, false);

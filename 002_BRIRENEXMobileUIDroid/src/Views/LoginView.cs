@@ -300,10 +300,18 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                 FileWriter writer = new FileWriter(gpxfile);
                 FileInputStream fis = new FileInputStream(gpxfile);
                 BufferedReader br = new BufferedReader(new FileReader(gpxfile));
-                writer.Append(Common.ErrorBuilder.ToString());
+                try
+                {
+                    writer.Append(Common.ErrorBuilder.ToString());
 
-                writer.Flush();
-                writer.Close();
+                    writer.Flush();
+                }
+                finally
+                {
+                    writer.Close();
+                    fis.Close();
+                    br.Close();
+                }
             }
             catch (IOException e)
             {
@@ -718,12 +726,11 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             if (string.IsNullOrEmpty(deviceId) && string.IsNullOrEmpty(strRegisterID))
             {
                 FirebaseInstanceId firebaseInstanceId = FirebaseInstanceId.Instance;
-                MyFirebaseMessagingService.RegistrationID = FirebaseInstanceId.Instance.Token;
+                MyFirebaseMessagingService.RegistrationID = strRegisterID = FirebaseInstanceId.Instance.Token;
             }
 
-            // The push identifier falls back to the stored DeviceId only when the FCM id is empty;
-            // the token fetched just above is not used for this attempt because strRegisterID was
-            // read before it.
+            // The push identifier falls back to the stored DeviceId only when the FCM id, or the
+            // token fetched just above, is empty.
             ViewModel.CurrentUserCredential.PushIdentifier = string.IsNullOrEmpty(strRegisterID) ? prefAppData.GetString("DeviceId", string.Empty) : strRegisterID;
             ViewModel.CurrentUserCredential.IsSavePassword = savePassword.Checked;
             ViewModel.AuthenticateCommand.Execute(null);

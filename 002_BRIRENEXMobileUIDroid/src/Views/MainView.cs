@@ -47,7 +47,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 
         ISharedPreferences sharedPreferences;
         public static SurfaceOrientation surfaceOrientation;
-        private TaskDetailViewModel vm = Common._TaskDetailViewModel;
+        private TaskDetailViewModel vm => Common._TaskDetailViewModel;
 
         public bool value = true;
 
@@ -473,7 +473,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                     }
                 }
 
-                UpdatebackgroudResource(vm);
+                if (vm != null && vm.Task != null)
+                    UpdatebackgroudResource(vm);
             }
             catch (Exception ex)
             {
@@ -1061,9 +1062,11 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                         else
                         {
                             Common.IsDetailLoaded = true;
+                            // The handler moves from the previous detail's view model to this one,
+                            // so each view model raises its events here once.
+                            if (Common._TaskDetailViewModel != null)
+                                Common._TaskDetailViewModel.PropertyChanged -= HandlePropertyChangeEvent;
                             Common._TaskDetailViewModel = taskdetailviewmodel;
-                            // Each call adds another handler to the given view model. A view model
-                            // passed in more than once raises its events here more than once.
                             taskdetailviewmodel.PropertyChanged += HandlePropertyChangeEvent;
                             // This is set after the handler is attached so that the loader appears
                             // at once.
@@ -1100,8 +1103,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
         {
             try
             {
-                // Because events are read from the static _TaskDetailViewModel, an event from an
-                // older view model still acts on the current one.
+                // The view model is read from the static _TaskDetailViewModel, the one that
+                // DetailView last attached this handler to.
                 TaskDetailViewModel vm = Common._TaskDetailViewModel;
                 if (e.PropertyName == "IsLoading" )
                 {
@@ -1150,7 +1153,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                         }
                     }
 
-                    UpdatebackgroudResource(vm);
+                    if (vm.Task != null)
+                        UpdatebackgroudResource(vm);
 
 
 

@@ -42,9 +42,9 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
     public class SettingsView : BaseSettingsView
     {
         /// <summary>
-        /// Static, so each new SettingsView overwrites it with its own switch.
+        /// The push switch of this screen.
         /// </summary>
-        public static Android.Widget.Switch togglebutton;
+        public Android.Widget.Switch togglebutton;
         Activity parentActivity;
         AndroidX.Fragment.App.FragmentTransaction ft;
 
@@ -158,10 +158,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                         AndHUD.Shared.Show(this, string.Format(Application.Context.GetString(Resource.String.message_loading)), -1, MaskType.Black, TimeSpan.FromSeconds(30));
                     }
                 }
-                else if (ViewModel.IsPushNotificationEnabled == true)
+                else if (e.PropertyName == "IsPushNotificationEnabled" && ViewModel.IsPushNotificationEnabled == true)
                 {
-                    // Any other property change while push is enabled shows the overlay and checks
-                    // the switch; it stays until IsLoading turns false or the timeout ends.
+                    // Push turning on shows the overlay and checks the switch; it stays until
+                    // IsLoading turns false or the timeout ends.
                     AndHUD.Shared.Show(this, string.Format(Application.Context.GetString(Resource.String.message_loading)), -1, MaskType.Black, TimeSpan.FromSeconds(30));
                     togglebutton.Checked = true;
                 }

@@ -46,10 +46,15 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.ViewPresenters
                 // FileWriter without an append flag overwrites the file, which is why the full
                 // builder contents are written each time.
                 Java.IO.FileWriter filewriter = new Java.IO.FileWriter(file);
-
-                filewriter.Append(Common.ErrorBuilder.ToString());
-                filewriter.Flush();
-                filewriter.Close();
+                try
+                {
+                    filewriter.Append(Common.ErrorBuilder.ToString());
+                    filewriter.Flush();
+                }
+                finally
+                {
+                    filewriter.Close();
+                }
             }
             catch (Java.IO.IOException e)
             { e.PrintStackTrace(); }
