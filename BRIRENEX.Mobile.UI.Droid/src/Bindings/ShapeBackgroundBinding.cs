@@ -32,7 +32,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Bindings
             // resource; the next switches to orangered and resets the counter.
             if (default(DateTime) == value1)
             {
-                _linearLayout.SetBackgroundResource(2131230832);
+                _linearLayout.SetBackgroundResource(Resource.Drawable.capsule_orange);
 
                 if (DroidConstants.hitCount == 0)
                 {

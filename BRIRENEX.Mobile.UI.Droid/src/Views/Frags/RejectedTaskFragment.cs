@@ -60,7 +60,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 menu.Clear();
                 menu.Add(1, Resource.Id.menu_accountview, 0,
                     string.Format(Application.Context.GetString(Resource.String.eServices_iBRIRENEX_TMZ_String0023)))
-                    .SetIcon(2131230911)
+                    .SetIcon(Resource.Drawable.ic_account)
                     .SetShowAsAction(ShowAsAction.Always);
             }
         }
