@@ -175,9 +175,9 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         /// </summary>
         public override async Task Initialize()
         {
-            if (_myObject != null)
+            if (_parameter != null)
             {
-                var userInfo = _myObject as UserCredential;
+                var userInfo = _parameter as UserCredential;
                 if (!string.IsNullOrEmpty(userInfo.Token))
                 {
                     CurrentUserCredential = userInfo;

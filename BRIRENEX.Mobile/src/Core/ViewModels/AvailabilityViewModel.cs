@@ -71,9 +71,9 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         /// </summary>
         public override async Task Initialize()
         {
-            if (_myObject != null)
+            if (_parameter != null)
             {
-                var navigationSettings = _myObject;
+                var navigationSettings = _parameter;
                 CurrentUserCredential =
                     MvvmCross.Mvx.IoCProvider.Resolve<IMvxJsonConverter>()
                         .DeserializeObject<UserCredential>(navigationSettings.CurrentUser);

@@ -328,9 +328,9 @@ where TViewModel : IMvxViewModel<TParamter>
 
         public override void Prepare(TParameter parameter)
         {
-            _myObject = parameter;
+            _parameter = parameter;
         }
-        public TParameter _myObject;
+        public TParameter _parameter;
 
     }
 

@@ -28,9 +28,9 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         /// </summary>
         public override async Task Initialize()
         {
-            if (_myObject != null)
+            if (_parameter != null)
             {
-                FeedbackViewModel.FeedbackSettings objUser = (FeedbackViewModel.FeedbackSettings)_myObject;
+                FeedbackViewModel.FeedbackSettings objUser = (FeedbackViewModel.FeedbackSettings)_parameter;
                 var jsonConverter = Mvx.IoCProvider.Resolve<IMvxJsonConverter>();
                 CurrentUserCredential = jsonConverter.DeserializeObject<UserCredential>(objUser.CurrentUser);
                 if (!string.IsNullOrEmpty(CurrentUserCredential.Token))

@@ -132,9 +132,9 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         /// </summary>
         public override async System.Threading.Tasks.Task Initialize()
         {
-            if (_myObject != null)
+            if (_parameter != null)
             {
-                UserCredential objUser = (UserCredential)_myObject;
+                UserCredential objUser = (UserCredential)_parameter;
                 if (!string.IsNullOrEmpty(objUser.Token))
                 {
                     CurrentUserCredential = objUser;

@@ -183,9 +183,9 @@ namespace BRIRENEX.Mobile.Core.ViewModels
 
             // With no navigation parameter, CurrentUserCredential stays as set in the constructor
             // and nothing is loaded.
-            if (_myObject != null)
+            if (_parameter != null)
             {
-                var user = _myObject;
+                var user = _parameter;
                 var jsonConverter = Mvx.IoCProvider.Resolve<IMvxJsonConverter>();
                 CurrentUserCredential = jsonConverter.DeserializeObject<BRIRENEX.Mobile.Core.Models.UserCredential>(user.CurrentUser);
 

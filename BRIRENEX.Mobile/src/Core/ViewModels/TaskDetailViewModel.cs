@@ -430,9 +430,9 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         public override async System.Threading.Tasks.Task Initialize()
         {
             // Nothing loads when no navigation parameter was received, and the screen stays empty.
-            if (_myObject != null)
+            if (_parameter != null)
             {
-                var navigation = _myObject;
+                var navigation = _parameter;
 
                 var jsonConverter = Mvx.IoCProvider.Resolve<IMvxJsonConverter>();
 
