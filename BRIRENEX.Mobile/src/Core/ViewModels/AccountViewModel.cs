@@ -177,7 +177,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         {
             if (_parameter != null)
             {
-                var userInfo = _parameter as UserCredential;
+                var userInfo = _parameter;
                 if (!string.IsNullOrEmpty(userInfo.Token))
                 {
                     CurrentUserCredential = userInfo;

@@ -30,9 +30,9 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         {
             if (_parameter != null)
             {
-                FeedbackViewModel.FeedbackSettings objUser = (FeedbackViewModel.FeedbackSettings)_parameter;
+                FeedbackViewModel.FeedbackSettings feedbackSettings = _parameter;
                 var jsonConverter = Mvx.IoCProvider.Resolve<IMvxJsonConverter>();
-                CurrentUserCredential = jsonConverter.DeserializeObject<UserCredential>(objUser.CurrentUser);
+                CurrentUserCredential = jsonConverter.DeserializeObject<UserCredential>(feedbackSettings.CurrentUser);
                 if (!string.IsNullOrEmpty(CurrentUserCredential.Token))
                 {
                     FeedbackTypeList = new ObservableCollection<FeedbackType>();

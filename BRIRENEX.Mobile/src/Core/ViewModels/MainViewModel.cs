@@ -134,10 +134,10 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         {
             if (_parameter != null)
             {
-                UserCredential objUser = (UserCredential)_parameter;
-                if (!string.IsNullOrEmpty(objUser.Token))
+                UserCredential userCredential = _parameter;
+                if (!string.IsNullOrEmpty(userCredential.Token))
                 {
-                    CurrentUserCredential = objUser;
+                    CurrentUserCredential = userCredential;
                     TaskView = new TaskViewModel(TaskService, CurrentUserCredential, Messenger, AuthenticateService, VDBCalendarService, EprocService, NavigationService);
                     BRIRENEX.Mobile.Helpers.UserCredentialHelper.userCredentialHelper = CurrentUserCredential;
                     AccountView = new AccountViewModel(AuthenticateService, VDBCalendarService, EprocService, NavigationService);
@@ -145,7 +145,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
                     FeedbackView = new FeedbackViewModel(NavigationService);
                     if (CurrentUserCredential.PlatformType != Interfaces.Platform.wp81.ToString() && CurrentUserCredential.PlatformType != Interfaces.Platform.ws.ToString())
                     {
-                        await RegisterPushNotificationAsync(objUser).ConfigureAwait(false);
+                        await RegisterPushNotificationAsync(userCredential).ConfigureAwait(false);
                     }
                 }
             }
