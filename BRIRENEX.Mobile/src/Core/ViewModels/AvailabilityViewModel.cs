@@ -59,7 +59,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
 
             // For the "ws" platform the shared helper credential is used from the start, before
             // Initialize runs.
-            if (Convert.ToString(UserCredentialHelper.userCredentialHelper.PlatformType) == "ws")
+            if (UserCredentialHelper.userCredentialHelper.PlatformType == "ws")
             {
                 CurrentUserCredential = UserCredentialHelper.userCredentialHelper;
             }
@@ -457,7 +457,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
 
                     // Success is detected by the service's message text containing the insert
                     // message, not by the callback alone.
-                    if (result.Message.ToString().Contains(ErrorMessage.VDBInsertMessage))
+                    if (result.Message.Contains(ErrorMessage.VDBInsertMessage))
                     {
                         // The refresh is not awaited. IsLoading stays set until RetrieveEventList
                         // receives its result.
@@ -522,7 +522,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             await VDBCalendarService.UpdateVendorAvailabilityListAsync(CurrentUserCredential, item,
                 result =>
                 {
-                    if (result.Message.ToString().Contains(ErrorMessage.VDBUpdateMessage))
+                    if (result.Message.Contains(ErrorMessage.VDBUpdateMessage))
                     {
                         RetrieveEventList().ConfigureAwait(true);
                         Analytics.TrackEvent("Update Availability",
@@ -587,7 +587,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             await VDBCalendarService.DeleteVendorAvailabilityListAsync(CurrentUserCredential, availabilityId,
                 result =>
                 {
-                    if (result.Message.ToString().Contains(ErrorMessage.VDBDeleteMessage))
+                    if (result.Message.Contains(ErrorMessage.VDBDeleteMessage))
                     {
                         RetrieveEventList().ConfigureAwait(true);
                         Analytics.TrackEvent("Delete Availability",

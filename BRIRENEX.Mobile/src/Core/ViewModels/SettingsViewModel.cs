@@ -34,7 +34,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
 
             // The stored credential is used up front only for the "ws" platform. Initialize may
             // replace it with the one passed in through navigation.
-            if (Convert.ToString(UserCredentialHelper.userCredentialHelper.PlatformType) == "ws")
+            if (UserCredentialHelper.userCredentialHelper.PlatformType == "ws")
             {
                 CurrentUserCredential = UserCredentialHelper.userCredentialHelper;
             }

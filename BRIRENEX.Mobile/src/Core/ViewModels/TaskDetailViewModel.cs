@@ -439,7 +439,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
                 // The user credential arrives as a JSON string in Nav.CurrentUser and must
                 // deserialize into a UserCredential. Every later step reads its token and
                 // platform.
-                CurrentUserCredential = ((IMvxTextSerializer)jsonConverter).DeserializeObject<UserCredential>(navigation.CurrentUser);
+                CurrentUserCredential = jsonConverter.DeserializeObject<UserCredential>(navigation.CurrentUser);
 
 
                 // Which side view model is created depends on the platform string. ws gets a
