@@ -31,7 +31,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
 
         private UserCredential _currentUserCredential;
         private MvxCommand<EventArgs> _loginCommand;
-        private MvxCommand<EventArgs> _logoutCommand;
+        private MvxCommand<EventArgs> _accountCommand;
         private readonly CredentialSaver _credentialSaver = new CredentialSaver();
         readonly IMvxWebBrowserTask _webBrowser;
         private bool isLoading;
@@ -156,12 +156,12 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         {
             get
             {
-                _logoutCommand = _logoutCommand ??
+                _accountCommand = _accountCommand ??
                                 new MvxCommand<EventArgs>(item =>
                                 {
                                     NavigationService.Navigate<AccountViewModel, UserCredential>(CurrentUserCredential);
                                 });
-                return _logoutCommand;
+                return _accountCommand;
             }
         }
 
