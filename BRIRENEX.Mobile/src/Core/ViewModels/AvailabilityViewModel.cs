@@ -54,7 +54,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             if (AvailabilityEventList == null)
             {
                 AvailabilityEventList = new ObservableCollection<VendorAvailability>();
-                AvailabilityEventList.CollectionChanged += OnTaskTypeCollectionChanged;
+                AvailabilityEventList.CollectionChanged += OnAvailabilityEventListChanged;
             }
 
             // For the "ws" platform the shared helper credential is used from the start, before
@@ -371,7 +371,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         /// <summary>
         /// Handler attached in the constructor to re-announce the whole list on each change.
         /// </summary>
-        private void OnTaskTypeCollectionChanged(object sender,
+        private void OnAvailabilityEventListChanged(object sender,
             System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             RaisePropertyChanged(() => AvailabilityEventList);

@@ -36,7 +36,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
                 if (!string.IsNullOrEmpty(CurrentUserCredential.Token))
                 {
                     FeedbackTypeList = new ObservableCollection<FeedbackType>();
-                    FeedbackTypeList.CollectionChanged += OnTaskTypeCollectionChanged;
+                    FeedbackTypeList.CollectionChanged += OnFeedbackTypeCollectionChanged;
                     if (CurrentUserCredential.PlatformType == Interfaces.Platform.Droid.ToString())
                     {
 
@@ -86,7 +86,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         /// <param name="sender">The sender.</param>
         /// <param name="e">The <see cref="NotifyCollectionChangedEventArgs"/> instance containing the event data.</param>
 
-        private void OnTaskTypeCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void OnFeedbackTypeCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             RaisePropertyChanged("FeedbackTypeList");
         }
