@@ -168,16 +168,16 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         /// </summary>
         public async void Authenticate()
         {
-            string registerPushMessage = "";
+            string validationMessage = "";
             if (string.IsNullOrEmpty(CurrentUserCredential.Username))
-                registerPushMessage += "Username is required!" + "\r\n";
+                validationMessage += "Username is required!" + "\r\n";
 
             if (string.IsNullOrEmpty(CurrentUserCredential.Password))
-                registerPushMessage += "Password is required!" + "\r\n";
+                validationMessage += "Password is required!" + "\r\n";
 
-            if (registerPushMessage.Length > 0)
+            if (validationMessage.Length > 0)
             {
-                ReportError(string.Format("Validation: {0}", registerPushMessage));
+                ReportError(string.Format("Validation: {0}", validationMessage));
                 return;
             }
 

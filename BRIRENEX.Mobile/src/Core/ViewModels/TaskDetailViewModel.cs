@@ -360,17 +360,17 @@ namespace BRIRENEX.Mobile.Core.ViewModels
                             { "Platform", CurrentUserCredential.PlatformType },
                             { "Device", CurrentUserCredential.DeviceType }
                         });
-                                                  var savedValuePreVideBind = new List<Task>();
+                                                  var savedRejectedList = new List<Task>();
                                                   // The rejected list already saved for this
                                                   // subscriber is loaded and the task is appended to
                                                   // it. This keeps earlier rejections, because the
                                                   // setter below saves the full list.
-                                                  _taskRejectSaver.RequestAsyncLoad(out savedValuePreVideBind,
+                                                  _taskRejectSaver.RequestAsyncLoad(out savedRejectedList,
                                                                                     CurrentUserCredential.SubscriberId);
-                                                  savedValuePreVideBind.Add(item);
+                                                  savedRejectedList.Add(item);
                                                   // Assigning through the property, not the field, is
                                                   // what saves the list and navigates away.
-                                                  TaskRejectedList = new ObservableCollection<Task>(savedValuePreVideBind);
+                                                  TaskRejectedList = new ObservableCollection<Task>(savedRejectedList);
                                                   IsLoading = false;
                                                   IsTaskAcceptedRejected = true;
                                               },
