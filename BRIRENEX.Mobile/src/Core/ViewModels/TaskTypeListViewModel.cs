@@ -60,8 +60,8 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             {
                 return _pagerBase ?? (_pagerBase = new Pager
                 {
-                    Top = 26,
-                    Skip = 0,
+                    Top = Constants.PagerTop,
+                    Skip = Constants.PagerSkip,
                     OrderBy = "ProjectName desc"
                 });
             }
@@ -75,8 +75,8 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             {
                 return _pagerAcceptBase ?? (_pagerAcceptBase = new Pager
                 {
-                    Top = 26,
-                    Skip = 0,
+                    Top = Constants.PagerTop,
+                    Skip = Constants.PagerSkip,
                     OrderBy = "AcceptedDate desc"
                 });
             }
