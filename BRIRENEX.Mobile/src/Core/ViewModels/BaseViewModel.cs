@@ -209,8 +209,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         {
             string key = "ENCRYPTION_KEY_PLACEHOLDER";
             CryptoHelper cryptoHelper = new CryptoHelper();
-            string strPassword = cryptoHelper.AESEncryption(password, key, true);
-            return strPassword;
+            return cryptoHelper.AESEncryption(password, key, true);
         }
         /// <summary>
         /// Decrepts the password.
@@ -221,8 +220,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         {
             string key = "ENCRYPTION_KEY_PLACEHOLDER";
             CryptoHelper cryptoHelper = new CryptoHelper();
-            string strPassword = cryptoHelper.AESDecryption(password, key, true);
-            return strPassword;
+            return cryptoHelper.AESDecryption(password, key, true);
         }
 
         private void Instruction(string platFormType)

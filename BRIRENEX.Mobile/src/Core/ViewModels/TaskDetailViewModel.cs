@@ -129,8 +129,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
                         var converter = Mvx.IoCProvider.Resolve<IMvxJsonConverter>();
                         // The feedback screen takes the current user as a JSON string, the same
                         // way this screen receives it through Nav.CurrentUser.
-                        var str = converter.SerializeObject(CurrentUserCredential);
-                        settings.CurrentUser = str;
+                        settings.CurrentUser = converter.SerializeObject(CurrentUserCredential);
 
                         NavigationService.Navigate<FeedbackViewModel, FeedbackViewModel.FeedbackSettings>(settings);
                     }
@@ -277,8 +276,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
 
                                                           FeedbackViewModel.FeedbackSettings settings = new FeedbackViewModel.FeedbackSettings();
                                                           var converter = Mvx.IoCProvider.Resolve<IMvxJsonConverter>();                                                          
-                                                          var str = converter.SerializeObject(CurrentUserCredential);
-                                                          settings.CurrentUser = str;
+                                                          settings.CurrentUser = converter.SerializeObject(CurrentUserCredential);
                                                           NavigationService.Navigate<FeedbackViewModel, FeedbackViewModel.FeedbackSettings>(settings);
                                                       }
                                                   }
