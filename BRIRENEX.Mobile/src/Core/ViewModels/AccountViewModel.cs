@@ -407,8 +407,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             // request.
             if (userCredentialSaved.Password != null)
             {
-                var plainPassword = DecryptPassword(userCredentialSaved.Password);
-                userCredentialSaved.Password = plainPassword;
+                userCredentialSaved.Password = DecryptPassword(userCredentialSaved.Password);
             }
             await AuthenticateService.AuthenticateAsync(userCredentialSaved,
                                     (result) =>

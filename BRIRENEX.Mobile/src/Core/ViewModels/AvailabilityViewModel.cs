@@ -762,8 +762,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             _credentialSaver.RequestAsyncLoad(out var userCredentialSaved);
             if (userCredentialSaved.Password != null)
             {
-                string decryptedpwd = DecryptPassword(userCredentialSaved.Password);
-                userCredentialSaved.Password = decryptedpwd;
+                userCredentialSaved.Password = DecryptPassword(userCredentialSaved.Password);
             }
 
             await AuthenticateService.AuthenticateAsync(userCredentialSaved, (result) =>
@@ -810,8 +809,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             if (userCredentialSaved.Password != null)
             {
 
-                string decryptedpwd = DecryptPassword(userCredentialSaved.Password);
-                userCredentialSaved.Password = decryptedpwd;
+                userCredentialSaved.Password = DecryptPassword(userCredentialSaved.Password);
             }
 
             await AuthenticateService.AuthenticateAsync(userCredentialSaved, (result) =>
@@ -853,8 +851,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             if (userCredentialSaved.Password != null)
             {
 
-                string decryptedpwd = DecryptPassword(userCredentialSaved.Password);
-                userCredentialSaved.Password = decryptedpwd;
+                userCredentialSaved.Password = DecryptPassword(userCredentialSaved.Password);
             }
 
             await AuthenticateService.AuthenticateAsync(userCredentialSaved, (result) =>

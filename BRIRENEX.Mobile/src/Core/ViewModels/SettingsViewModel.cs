@@ -218,8 +218,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         public async Task ReAuthenticateUser(Func<UserCredential, Task> FunctionToCallAsync)
         {
             _credentialSaver.RequestAsyncLoad(out UserCredential userCredentialSaved);
-            var passwordDecrypted = DecryptPassword(userCredentialSaved.Password);
-            userCredentialSaved.Password = passwordDecrypted;
+            userCredentialSaved.Password = DecryptPassword(userCredentialSaved.Password);
             // The token is cleared so the login runs on the username and the decrypted password
             // alone; the new token is taken from the result.
             userCredentialSaved.Token = string.Empty;

@@ -555,8 +555,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             UserCredential userCredentialSaved;
             _credentialSaver.RequestAsyncLoad(out userCredentialSaved);
             // The saved password is stored encrypted. It is decrypted only for the login call.
-            var decryptedPassword = DecryptPassword(userCredentialSaved.Password);
-            userCredentialSaved.Password = decryptedPassword;
+            userCredentialSaved.Password = DecryptPassword(userCredentialSaved.Password);
             await AuthenticateService.AuthenticateAsync(userCredentialSaved,
                                                         (UserCredential result) =>
                                                         {
@@ -603,8 +602,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
         {
             UserCredential userCredentialSaved;
             _credentialSaver.RequestAsyncLoad(out userCredentialSaved);
-            var decryptedPassword = DecryptPassword(userCredentialSaved.Password);
-            userCredentialSaved.Password = decryptedPassword;
+            userCredentialSaved.Password = DecryptPassword(userCredentialSaved.Password);
             await AuthenticateService.AuthenticateAsync(userCredentialSaved,
                                                         (UserCredential result) =>
                                                         {

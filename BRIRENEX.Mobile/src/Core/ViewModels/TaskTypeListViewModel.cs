@@ -384,8 +384,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
                 // The saved password is stored encrypted. It is decrypted only for the sign-in
                 // call and encrypted again before the credential is written back, so the store
                 // never receives the plain value.
-                var decryptPassword = DecryptPassword(userCredentialSaved.Password);
-                userCredentialSaved.Password = decryptPassword;
+                userCredentialSaved.Password = DecryptPassword(userCredentialSaved.Password);
                 await AuthenticateService.AuthenticateAsync(userCredentialSaved, result =>
                 {
                     RetryCount = 0;
