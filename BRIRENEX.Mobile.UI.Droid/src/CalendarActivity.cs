@@ -72,7 +72,7 @@ namespace BRIRENEX.Mobile.UI.Droid
         public int eventId;
         public bool inList;
         public static VendorAvailability objVendorEvent;
-        public static DateTime myCurrently;
+        public static DateTime pickerDate;
         public bool alertOpen;
         public System.Globalization.CultureInfo cultureInfo;
         public List<System.Tuple<DateTime, bool>> EventColorDates { get; set; }
@@ -96,9 +96,9 @@ namespace BRIRENEX.Mobile.UI.Droid
                 base.OnCreate(savedInstanceState);
                 SetContentView(Resource.Layout.CalendarView);
 
-                var test = this.BindingInflate(Resource.Layout.CalendarView, null);
+                var boundLayout = this.BindingInflate(Resource.Layout.CalendarView, null);
 
-                mvxListView = test.FindViewById<MvvmCross.Platforms.Android.Binding.Views.MvxListView>(Resource.Id.listView1);
+                mvxListView = boundLayout.FindViewById<MvvmCross.Platforms.Android.Binding.Views.MvxListView>(Resource.Id.listView1);
                 mvxListView.Clickable = true;
                 calendarView = (CustomCalendarView)FindViewById(Resource.Id.calendar_view);
                 mListView = FindViewById<ListView>(Resource.Id.listView1);
@@ -129,7 +129,7 @@ namespace BRIRENEX.Mobile.UI.Droid
                 calendarView.setDeleteEventColorDate();
                 // The first loading HUD closes itself after 15 seconds if no IsLoading change
                 // dismisses it first.
-                AndroidHUD.AndHUD.Shared.Show(this, String.Format(Android.App.Application.Context.GetString(Resource.String.LoadingMsg)), -1, AndroidHUD.MaskType.Clear, new TimeSpan?(TimeSpan.FromSeconds(15)), null, true, null);
+                AndroidHUD.AndHUD.Shared.Show(this, String.Format(Android.App.Application.Context.GetString(Resource.String.LoadingMsg)), -1, AndroidHUD.MaskType.Clear, TimeSpan.FromSeconds(15), null, true, null);
 
 
 
@@ -142,9 +142,9 @@ namespace BRIRENEX.Mobile.UI.Droid
                 builder = new AndroidX.AppCompat.App.AlertDialog.Builder(this, Resource.Style.AvailabilityTheme);
                 View view = LayoutInflater.Inflate(Resource.Layout.Popup, null);
                 builder.SetView(view);
-                Dialog lp = new Dialog(this);
-                lp.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
-                lp.SetCanceledOnTouchOutside(false);
+                Dialog popupDialog = new Dialog(this);
+                popupDialog.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
+                popupDialog.SetCanceledOnTouchOutside(false);
 
                 var btnSave = view.FindViewById<Button>(Resource.Id.bt_save);
                 var btnCancel = view.FindViewById<Button>(Resource.Id.bt_cancel);
@@ -168,7 +168,7 @@ namespace BRIRENEX.Mobile.UI.Droid
 
                 // Getting the culture information of the selected Language
                 string lang = Java.Util.Locale.Default.GetDisplayLanguage(Java.Util.Locale.Default);
-                string Chlang = Java.Util.Locale.Default.GetDisplayName(Java.Util.Locale.Default);
+                string displayName = Java.Util.Locale.Default.GetDisplayName(Java.Util.Locale.Default);
                 switch (lang)
                 {
                     case "English":
@@ -184,7 +184,7 @@ namespace BRIRENEX.Mobile.UI.Droid
                     case "português":
                         // Only Brazilian Portuguese gets its own culture, found from the full
                         // display name. Other Portuguese variants use "pt".
-                        if (Chlang == "português (Brasil)")
+                        if (displayName == "português (Brasil)")
                         {
                             lang = "pt-BR";
                         }
@@ -223,7 +223,7 @@ namespace BRIRENEX.Mobile.UI.Droid
                     // turns false.
                     if (ViewModel.IsLoading)
                     {
-                        AndroidHUD.AndHUD.Shared.Show(this, String.Format(Android.App.Application.Context.GetString(Resource.String.LoadingMsg)), -1, AndroidHUD.MaskType.Clear, new TimeSpan?(TimeSpan.FromSeconds(30)), null, true, null);
+                        AndroidHUD.AndHUD.Shared.Show(this, String.Format(Android.App.Application.Context.GetString(Resource.String.LoadingMsg)), -1, AndroidHUD.MaskType.Clear, TimeSpan.FromSeconds(30), null, true, null);
                     }
                     else
                     {
@@ -329,11 +329,11 @@ namespace BRIRENEX.Mobile.UI.Droid
                     StartActivity(typeof(BRIRENEX.Mobile.UI.Droid.Views.AccountView));
                 });
                 
-                Dialog d1 = invalidData.Create();
-                d1.Show();
+                Dialog dialog = invalidData.Create();
+                dialog.Show();
                 // The dialog cannot be closed by touching outside it, so the user has to use the
                 // sign-in button.
-                d1.SetCanceledOnTouchOutside(false);
+                dialog.SetCanceledOnTouchOutside(false);
             }
             catch (Exception e)
             {
@@ -466,9 +466,9 @@ namespace BRIRENEX.Mobile.UI.Droid
                 builder = new AndroidX.AppCompat.App.AlertDialog.Builder(this, Resource.Style.AvailabilityTheme);
                 View view = LayoutInflater.Inflate(Resource.Layout.Popup, null);
                 builder.SetView(view);
-                Dialog lp = new Dialog(this);
-                lp.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
-                lp.SetCanceledOnTouchOutside(false);
+                Dialog popupDialog = new Dialog(this);
+                popupDialog.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
+                popupDialog.SetCanceledOnTouchOutside(false);
 
                 var btnSave = view.FindViewById<Button>(Resource.Id.bt_save);
                 var btnCancel = view.FindViewById<Button>(Resource.Id.bt_cancel);
@@ -542,8 +542,8 @@ namespace BRIRENEX.Mobile.UI.Droid
                 {
                     return;
                 });
-                Dialog d1 = confirmDelete.Create();
-                d1.Show();
+                Dialog dialog = confirmDelete.Create();
+                dialog.Show();
 
             }
             catch (Exception ex)
@@ -616,8 +616,8 @@ namespace BRIRENEX.Mobile.UI.Droid
                 // day.
                 endDatepopup = objVendorEvent.EventStart;
 
-                DateTime myDate = DateTime.Now;
-                myDate = myDate.AddYears(Convert.ToInt32(1));
+                DateTime oneYearFromNow = DateTime.Now;
+                oneYearFromNow = oneYearFromNow.AddYears(1);
 
 
                 // A new entry has nothing to delete, so the button that showEventPopup made
@@ -627,7 +627,7 @@ namespace BRIRENEX.Mobile.UI.Droid
                 // A start more than one year from now marks both fields as invalid and shows the
                 // year-limit messages. The flags set here are separate from the ones the view
                 // model sets.
-                if (myDate < startDatepopup)
+                if (oneYearFromNow < startDatepopup)
                 {
                     tx_end.SetBackgroundResource(Resource.Drawable.edit_textgeneric_check);
                     end_validation.Text = "* " + TranslationManager.Translate(AvailabilityErrorMsgs.EndDateYearErrorMsg, cultureInfo);
@@ -782,11 +782,11 @@ namespace BRIRENEX.Mobile.UI.Droid
             public override Dialog OnCreateDialog(Bundle savedInstanceState)
             {
                 currently = DateTime.Now;
-                myCurrently = startDatepopup;
+                pickerDate = startDatepopup;
                 // DatePickerDialog takes a zero-based month, so a DateTime month of 3 (March) is
                 // passed as 2. Both the start and end pickers open on startDatepopup, not on the
                 // date already chosen for the end.
-                DatePickerDialog dialog = new DatePickerDialog(Activity, this, myCurrently.Year, myCurrently.Month - 1, myCurrently.Day);
+                DatePickerDialog dialog = new DatePickerDialog(Activity, this, pickerDate.Year, pickerDate.Month - 1, pickerDate.Day);
 
                 return dialog;
             }
