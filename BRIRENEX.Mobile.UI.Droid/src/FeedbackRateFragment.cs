@@ -31,28 +31,27 @@ namespace BRIRENEX.Mobile.UI.Droid
 		{
 			base.OnCreateView(inflater, container, savedInstanceState);
 
-			IMvxWebBrowserTask ics = new MvxWebBrowserTask();
+			IMvxWebBrowserTask webBrowserTask = new MvxWebBrowserTask();
 			// The browser is opened on every view creation, including when a retained instance is
 			// recreated.
-			ics.ShowWebPage("https://play.google.com/store/apps/details?id=garveno.brirenex.notification&hl=en");
+			webBrowserTask.ShowWebPage("https://play.google.com/store/apps/details?id=garveno.brirenex.notification&hl=en");
 
 			return base.OnCreateView(inflater, container, savedInstanceState);
 		}
 
 		public override void OnResume()
 		{
-			var vt2 = new FeedbackGeneralFragment();
-			vt2.ViewModel = ViewModel;
+			var feedbackGeneralFragment = new FeedbackGeneralFragment();
+			feedbackGeneralFragment.ViewModel = ViewModel;
 
 
 			// Replacing the fragment in OnResume means this screen is never left showing. The user
 			// returns to the general feedback view.
 			ft = FragmentManager.BeginTransaction();
-			ft.Replace(Resource.Id.feedback_container, vt2);
+			ft.Replace(Resource.Id.feedback_container, feedbackGeneralFragment);
 			ft.Commit();
 
-			var spinner = FeedbackView.spinner;
-			spinner.SetSelection(0);
+			FeedbackView.spinner.SetSelection(0);
 			base.OnResume();
 		}
 
