@@ -92,9 +92,9 @@ namespace BRIRENEX.Mobile.UI.Droid
 			var screenshotmsg = v.FindViewById<TextView>(Resource.Id.txt_screenshotmsg);
 			edittext = v.FindViewById<EditText>(Resource.Id.edDesc);
 
-			//getting current device language and country code
+			//getting current device language and its display name
 			var languageCode = Java.Util.Locale.Default.GetDisplayLanguage(Java.Util.Locale.Default);
-			var countryCode = Java.Util.Locale.Default.GetDisplayName(Java.Util.Locale.Default);
+			var displayName = Java.Util.Locale.Default.GetDisplayName(Java.Util.Locale.Default);
 
 			// Any language not listed falls back to English for the translated labels.
 			switch (languageCode)
@@ -122,7 +122,7 @@ namespace BRIRENEX.Mobile.UI.Droid
 				case "português":
 					// Portuguese is told apart only by the full display name, so only a Brazil
 					// region gives pt-BR.
-					if (countryCode == "português (Brasil)")
+					if (displayName == "português (Brasil)")
 						languageCode = "pt-BR";
 					else
 						languageCode = "pt";
@@ -229,8 +229,7 @@ namespace BRIRENEX.Mobile.UI.Droid
 				androidOS = Android.OS.Build.VERSION.Release;
 
 				//app version
-				Android.Content.Context context = Context;
-				Android.Content.PM.PackageManager manager = context.PackageManager;
+				Android.Content.PM.PackageManager manager = Context.PackageManager;
 				Android.Content.PM.PackageInfo info = manager.GetPackageInfo(Context.PackageName, 0);
 				version = info.VersionName;
 				versionCode = info.VersionCode;
@@ -308,8 +307,8 @@ namespace BRIRENEX.Mobile.UI.Droid
 						// or ones that would be enlarged, are left as they are.
 						if (ratio <= 0.9)
 						{
-							var width = (int)((float)ratio * bmp.GetBitmapInfo().Width);
-							var height = (int)((float)ratio * bmp.GetBitmapInfo().Height);
+							var width = (int)(ratio * bmp.GetBitmapInfo().Width);
+							var height = (int)(ratio * bmp.GetBitmapInfo().Height);
 							using (var resizedBmp = Android.Graphics.Bitmap.CreateScaledBitmap(bmp, width, height, true))
 							{
 								using (System.IO.Stream fs = System.IO.File.Create(imgPathTarget))

@@ -69,9 +69,9 @@ namespace BRIRENEX.Mobile.UI.Droid
 			var askdescriptionmsg = v.FindViewById<TextView>(Resource.Id.txt_description);
 			var screenshotmsg = v.FindViewById<TextView>(Resource.Id.txt_screenshotmsg);
 
-			//getting current device language and country code
+			//getting current device language and its display name
 			var languageCode = Java.Util.Locale.Default.GetDisplayLanguage(Java.Util.Locale.Default);
-			var countryCode = Java.Util.Locale.Default.GetDisplayName(Java.Util.Locale.Default);
+			var displayName = Java.Util.Locale.Default.GetDisplayName(Java.Util.Locale.Default);
 
 			// Same native-name mapping as the problem screen. Unlisted languages use English.
 			switch (languageCode)
@@ -97,7 +97,7 @@ namespace BRIRENEX.Mobile.UI.Droid
 					break;
 
 				case "português":
-					if (countryCode == "português (Brasil)")
+					if (displayName == "português (Brasil)")
 						languageCode = "pt-BR";
 					else
 						languageCode = "pt";
@@ -198,8 +198,8 @@ namespace BRIRENEX.Mobile.UI.Droid
 
 						if (ratio <= 0.9)
 						{
-							var width = (int)((float)ratio * bmp.GetBitmapInfo().Width);
-							var height = (int)((float)ratio * bmp.GetBitmapInfo().Height);
+							var width = (int)(ratio * bmp.GetBitmapInfo().Width);
+							var height = (int)(ratio * bmp.GetBitmapInfo().Height);
 							using (var resizedBmp = Android.Graphics.Bitmap.CreateScaledBitmap(bmp, width, height, true))
 							{
 								using (System.IO.Stream fs = System.IO.File.Create(imgPathTarget))

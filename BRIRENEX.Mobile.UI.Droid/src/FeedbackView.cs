@@ -54,8 +54,7 @@ namespace BRIRENEX.Mobile.UI.Droid
             {
                 RequestedOrientation = ScreenOrientation.Portrait;
             }
-            var title = string.Format(GetString(Resource.String.txt_title_feedback));
-            SupportActionBar.Title = title;
+            SupportActionBar.Title = string.Format(GetString(Resource.String.txt_title_feedback));
             SupportActionBar.SetIcon(Resource.Drawable.ic_menu_Feedback);
             SupportActionBar.SetBackgroundDrawable(new ColorDrawable(Color.ParseColor("#f78a15")));
             spinner = FindViewById<Spinner>(Resource.Id.spinner);
@@ -218,7 +217,7 @@ namespace BRIRENEX.Mobile.UI.Droid
             edittext = view.FindViewById<EditText>(Resource.Id.edtTxt_compliment);
 
             var selectedLanguage = Java.Util.Locale.Default.GetDisplayLanguage(Java.Util.Locale.Default);
-            var country = Java.Util.Locale.Default.GetDisplayName(Java.Util.Locale.Default);
+            var displayName = Java.Util.Locale.Default.GetDisplayName(Java.Util.Locale.Default);
 
             var culturecode = "en";
 
@@ -234,7 +233,7 @@ namespace BRIRENEX.Mobile.UI.Droid
                 case "português":
                     // Portuguese is split by the full display name, so only Brazil gets "pt-BR"
                     // and every other region gets "pt".
-                    if (country == "português (Brasil)")
+                    if (displayName == "português (Brasil)")
                     { culturecode = "pt-BR"; } else { culturecode = "pt"; }; break;
                 case "中文": culturecode = "zh"; break;
                 default: culturecode = "en"; break;
@@ -332,7 +331,7 @@ namespace BRIRENEX.Mobile.UI.Droid
                     // passed over without error.
                     if (originalImage != null)
                     {
-                        var ratio = (float)Math.Min(maxWidth / originalImage.GetBitmapInfo().Width, maxHeight / originalImage.GetBitmapInfo().Height);
+                        var ratio = Math.Min(maxWidth / originalImage.GetBitmapInfo().Width, maxHeight / originalImage.GetBitmapInfo().Height);
                         var directory = System.IO.Path.GetDirectoryName(imgPathTarget);
 
                         if (!Directory.Exists(directory))
@@ -384,7 +383,7 @@ namespace BRIRENEX.Mobile.UI.Droid
             StringBuilder messageText = new StringBuilder();
             messageText.Append(string.Format("BRIRENEX Tasks in-app feedback \nType: {0} \nCreated by: {1} \nCreated: {2}", FeedbackTypeEnum.Compliment.ToString(), username, DateTime.Now));
             messageText.Append("\n\nTime Zone: " + tz.GetDisplayName(false, Java.Util.TimeZoneStyle.Short) + "\n" + tz.DisplayName);
-            messageText.Append(string.Format("\n\nDescription:\n{0}", ((TextView)edittext).Text.ToString()));
+            messageText.Append(string.Format("\n\nDescription:\n{0}", edittext.Text.ToString()));
             email.PutExtra(Android.Content.Intent.ExtraText, messageText.ToString());
             // The image is attached only while the flag is set. Unticking the box after a pick
             // leaves the image out.
@@ -492,7 +491,7 @@ namespace BRIRENEX.Mobile.UI.Droid
             EditText edt_feedback = view.FindViewById<EditText>(Resource.Id.edtTxt_feedback);
 
             var selectedLanguage = Java.Util.Locale.Default.GetDisplayLanguage(Java.Util.Locale.Default);
-            var country = Java.Util.Locale.Default.GetDisplayName(Java.Util.Locale.Default);
+            var displayName = Java.Util.Locale.Default.GetDisplayName(Java.Util.Locale.Default);
 
             var culturecode = "en";
 
@@ -504,7 +503,7 @@ namespace BRIRENEX.Mobile.UI.Droid
                 case "français": culturecode = "fr"; break;
                 case "italiano": culturecode = "it"; break;
                 case "português":
-                    if (country == "português (Brasil)")
+                    if (displayName == "português (Brasil)")
                     { culturecode = "pt-BR"; } else { culturecode = "pt"; }; break;
                 case "中文": culturecode = "zh"; break;
                 default: culturecode = "en"; break;
@@ -544,7 +543,7 @@ namespace BRIRENEX.Mobile.UI.Droid
                 messageText.Append(string.Format("BRIRENEX Tasks in-app feedback \nType: {0} \nCreated by: {1} \nCreated: {2}", FeedbackTypeEnum.General.ToString(), username, DateTime.Now));
 
                 messageText.Append("\n\nTime Zone: " + tz.GetDisplayName(false, Java.Util.TimeZoneStyle.Short) + "\n" + tz.DisplayName);
-                messageText.Append(string.Format("\n\nDescription:\n{0}", ((TextView)edittext).Text.ToString()));
+                messageText.Append(string.Format("\n\nDescription:\n{0}", edittext.Text.ToString()));
                 email.PutExtra(Android.Content.Intent.ExtraText, messageText.ToString());
                 email.SetType("message/rfc822");
                 StartActivity(email);
