@@ -88,7 +88,7 @@ namespace BRIRENEX.Mobile.UI.Droid
             // The language is matched by its native display name, so only the listed names map to
             // a culture and any other language falls back to English.
             var language = Java.Util.Locale.Default.GetDisplayLanguage(Java.Util.Locale.Default);
-            var culture = Java.Util.Locale.Default.GetDisplayName(Java.Util.Locale.Default);
+            var displayName = Java.Util.Locale.Default.GetDisplayName(Java.Util.Locale.Default);
 
             switch (language)
             {
@@ -110,7 +110,7 @@ namespace BRIRENEX.Mobile.UI.Droid
                 case "português":
                     // Only the exact display name "português (Brasil)" selects pt-BR; every other
                     // Portuguese locale uses pt.
-                    if (culture == "português (Brasil)")
+                    if (displayName == "português (Brasil)")
                         language = "pt-BR";
                     else
                         language = "pt";
@@ -122,9 +122,9 @@ namespace BRIRENEX.Mobile.UI.Droid
                     language = "en";
                     break;
             }
-            var cs = System.Globalization.CultureInfo.GetCultureInfo(language);
-            dialog.SetTitle(BaseViewModel<object>.TranslationManager.Translate(message.Title, cs));
-            dialog.SetMessage(BaseViewModel<object>.TranslationManager.Translate(message.Text, cs));
+            var cultureInfo = System.Globalization.CultureInfo.GetCultureInfo(language);
+            dialog.SetTitle(BaseViewModel<object>.TranslationManager.Translate(message.Title, cultureInfo));
+            dialog.SetMessage(BaseViewModel<object>.TranslationManager.Translate(message.Text, cultureInfo));
             // The OK button only closes the dialog.
             dialog.SetPositiveButton(Resource.String.Ok, (s, e) => { });
             dialog.Show();
