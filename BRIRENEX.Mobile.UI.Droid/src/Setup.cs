@@ -48,9 +48,9 @@ namespace BRIRENEX.Mobile.UI.Droid
         {
             // The same instance is registered under its concrete type and returned to MvvmCross,
             // so anything resolving CustomDroidViewPresenter gets the active presenter.
-            var mMvxFragmentsPresenter = new CustomDroidViewPresenter(ApplicationContext, GetViewModelAssemblies());
-            Mvx.IoCProvider.RegisterSingleton<CustomDroidViewPresenter>(mMvxFragmentsPresenter);
-            return mMvxFragmentsPresenter;
+            var presenter = new CustomDroidViewPresenter(ApplicationContext, GetViewModelAssemblies());
+            Mvx.IoCProvider.RegisterSingleton<CustomDroidViewPresenter>(presenter);
+            return presenter;
         }
         protected override IMvxApplication CreateApp()
         {
