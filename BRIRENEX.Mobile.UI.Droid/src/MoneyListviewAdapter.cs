@@ -20,9 +20,9 @@ namespace BRIRENEX.Mobile.UI.Droid
 		List<string> mItems;
 		Context mContext;
 
-		public MoneyListviewAdapter(Context context, List<string> item)
+		public MoneyListviewAdapter(Context context, List<string> items)
 		{
-			mItems = item;
+			mItems = items;
 			mContext = context;
 		}
 
