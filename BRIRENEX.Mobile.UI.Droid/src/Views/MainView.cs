@@ -159,13 +159,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
         private void LoadFragmentsForPhone()
         {
             List<MvxViewPagerFragmentAdapter.FragmentInfo> fragmentList = new List<MvxViewPagerFragmentAdapter.FragmentInfo>();
-            var frag1 = new MvxViewPagerFragmentAdapter.FragmentInfo { FragmentType = typeof(AssignedTaskFragment), Title = newTab, ViewModel = ViewModel.TaskView };
-            fragmentList.Add(frag1);
-            var frag2 = new MvxViewPagerFragmentAdapter.FragmentInfo { FragmentType = typeof(AcceptedTaskFragment), Title = acceptedTab, ViewModel = ViewModel.TaskView };
-            fragmentList.Add(frag2);
-            var frag3 = new MvxViewPagerFragmentAdapter.FragmentInfo { FragmentType = typeof(RejectedTaskFragment), Title = rejectedTab, ViewModel = ViewModel.TaskView };
+            fragmentList.Add(new MvxViewPagerFragmentAdapter.FragmentInfo { FragmentType = typeof(AssignedTaskFragment), Title = newTab, ViewModel = ViewModel.TaskView });
+            fragmentList.Add(new MvxViewPagerFragmentAdapter.FragmentInfo { FragmentType = typeof(AcceptedTaskFragment), Title = acceptedTab, ViewModel = ViewModel.TaskView });
 
-            fragmentList.Add(frag3);
+            fragmentList.Add(new MvxViewPagerFragmentAdapter.FragmentInfo { FragmentType = typeof(RejectedTaskFragment), Title = rejectedTab, ViewModel = ViewModel.TaskView });
             viewPager = FindViewById<ViewPager>(Resource.Id.viewPager);
             viewPager.OffscreenPageLimit = 3;
             viewPagerAdapter = new MvxViewPagerFragmentAdapter(this, SupportFragmentManager, fragmentList);
