@@ -123,8 +123,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                 ActionBar.Title = title;
                 ActionBar.SetIcon(Resource.Drawable.ic_elogo);
                 ActionBar.SetBackgroundDrawable(new ColorDrawable(Color.ParseColor("#f78a15")));
-                var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
-                var TextViewTitle = (TextView)FindViewById(TitleView);
+                var titleViewId = Resources.GetIdentifier("action_bar_title", "id", "android");
+                var TextViewTitle = (TextView)FindViewById(titleViewId);
                 TextViewTitle?.SetTextColor(Color.White);
                 DroidConstants.NotifyCounter = 0;
                 newTab = string.Format(GetString(Resource.String.brirenex_newtab));
@@ -229,8 +229,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                 ActionBar.Title = title;
                 ActionBar.SetIcon(Resource.Drawable.ic_elogo);
                 ActionBar.SetBackgroundDrawable(new ColorDrawable(Color.ParseColor("#f78a15")));
-                var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
-                var TextViewTitle = (TextView)FindViewById(TitleView);
+                var titleViewId = Resources.GetIdentifier("action_bar_title", "id", "android");
+                var TextViewTitle = (TextView)FindViewById(titleViewId);
                 TextViewTitle?.SetTextColor(Color.White);
                 
 
@@ -391,8 +391,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                             ViewModel.IsLoading = true;
                             RefreshScreen();
                             ActionBar.Title = title;
-                            var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
-                            var TextViewTitle = (TextView)FindViewById(TitleView);
+                            var titleViewId = Resources.GetIdentifier("action_bar_title", "id", "android");
+                            var TextViewTitle = (TextView)FindViewById(titleViewId);
                             TextViewTitle?.SetTextColor(Color.White);
                             
                         }
@@ -413,8 +413,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                             ViewModel.IsLoading = true;
                             AcceptRefreshScreen();
                             ActionBar.Title = string.Format(Android.App.Application.Context.GetString(Resource.String.brirenex_tasktitle));
-                            var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
-                            var TextViewTitle = (TextView)FindViewById(TitleView);
+                            var titleViewId = Resources.GetIdentifier("action_bar_title", "id", "android");
+                            var TextViewTitle = (TextView)FindViewById(titleViewId);
                             TextViewTitle?.SetTextColor(Color.White);
                             
 
@@ -589,8 +589,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
         {
             try
             {
-                var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
-                var TextViewTitle = (TextView)FindViewById(TitleView);
+                var titleViewId = Resources.GetIdentifier("action_bar_title", "id", "android");
+                var TextViewTitle = (TextView)FindViewById(titleViewId);
                 TextViewTitle?.SetTextColor(Color.White);
                 if (Common.IsTablet(this))
                 {
@@ -688,8 +688,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
-            var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
-            var TextViewTitle = (TextView)FindViewById(TitleView);
+            var titleViewId = Resources.GetIdentifier("action_bar_title", "id", "android");
+            var TextViewTitle = (TextView)FindViewById(titleViewId);
             TextViewTitle?.SetTextColor(Color.White);
             MenuInflater.Inflate(Resource.Menu.account_menu, menu);
             return true;
