@@ -1054,7 +1054,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                         }
                         if (taskdetailviewmodel == null)
                         {
-                            LoadBankFragmentinDetail();
+                            LoadBlankFragmentInDetail();
                         }
                         else
                         {
@@ -1085,7 +1085,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                     }
                     else
                     {
-                        LoadBankFragmentinDetail();
+                        LoadBlankFragmentInDetail();
                     }
                 }
             }
@@ -1262,7 +1262,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                     Common.IsAccountViewOpen = false;
                     // Leaving the account page always clears the detail pane to the blank fragment
                     // before the list refreshes.
-                    LoadBankFragmentinDetail();
+                    LoadBlankFragmentInDetail();
 
                     if (!Common.rejectClick)
                     {
@@ -1282,7 +1282,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
         /// The blank fragment marks the detail pane as empty and, in portrait, reopens the task
         /// list drawer.
         /// </summary>
-        private void LoadBankFragmentinDetail()
+        private void LoadBlankFragmentInDetail()
         {
             if (Common.IsTablet(this))
             {
