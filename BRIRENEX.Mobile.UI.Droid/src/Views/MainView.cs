@@ -1130,7 +1130,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 
                     // Status 703 hides accept and cancel for new tasks; every other status shows
                     // them.
-                    if (vm.Task != null && vm.Task.StatusId == 703)
+                    if (vm.Task != null && vm.Task.StatusId == (int)Status.Emergency)
                     {
                         if (Common.newClick)
                         {

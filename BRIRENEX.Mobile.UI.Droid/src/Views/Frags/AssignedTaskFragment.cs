@@ -195,7 +195,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             // them.
             if (Common._TaskDetailViewModel != null && Common._TaskDetailViewModel.Task!=null)
             {
-                if ((Common._TaskDetailViewModel.Task != null) && (Common._TaskDetailViewModel.Task.StatusId == 703)) //For Open Task Case
+                if ((Common._TaskDetailViewModel.Task != null) && (Common._TaskDetailViewModel.Task.StatusId == (int)Status.Emergency)) //For Open Task Case
                 {
                     if (Common.newClick && (_menu!=null))
                     {
