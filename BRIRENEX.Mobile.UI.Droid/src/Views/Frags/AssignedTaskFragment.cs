@@ -482,8 +482,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             // the same task.
             if (Common.IsRejectConfirmPopupShow)
             {
-                Task _Task = Common._Task;
-                ShowRejectConfirmPopup(_Task);
+                ShowRejectConfirmPopup(Common._Task);
             }
             // The rating dialog is shown again after a rotation if it was open when the fragment
             // was detached, from the builder made above for the new activity.
