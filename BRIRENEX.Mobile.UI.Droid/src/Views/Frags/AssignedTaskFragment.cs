@@ -324,10 +324,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             View view = base.OnCreateView(inflater, container, savedInstanceState);
 
             // Inflate the layout for this fragment
-            View ignored = this.BindingInflate(Resource.Layout.fragment_tasks, null);
+            View root = this.BindingInflate(Resource.Layout.fragment_tasks, null);
 
             // Set listview empty state
-            emptyTextView = ignored.FindViewById<TextView>(Resource.Id.emptyTextView);
+            emptyTextView = root.FindViewById<TextView>(Resource.Id.emptyTextView);
 
             //Set App Rating Alert
             try
@@ -420,11 +420,11 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 Common.ErrorLogger(ex, "AssignTaskFragment_Create Reject Confirmation Popup");
             }
 
-            mvxSwipeListView = ignored.FindViewById<MvxSwipeListView>(Resource.Id.listView_frontview);
+            mvxSwipeListView = root.FindViewById<MvxSwipeListView>(Resource.Id.listView_frontview);
 
             // The empty-list refresher serves as the list's empty view, so pull-to-refresh keeps
             // working when there are no tasks.
-            mvxSwipeListView.EmptyView = ignored.FindViewById(Resource.Id.emptyRefresher);
+            mvxSwipeListView.EmptyView = root.FindViewById(Resource.Id.emptyRefresher);
 
             mvxSwipeListView.OnFrontViewClick += OnFrontViewClick;
             mvxSwipeListView.OnOpenedAction += OnOpenedAction;
@@ -436,7 +436,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             InitializeMvxSwipeListView();
 
             // Set up swipe refresher
-            refresher = ignored.FindViewById<SwipeRefreshLayout>(Resource.Id.refresher);
+            refresher = root.FindViewById<SwipeRefreshLayout>(Resource.Id.refresher);
             refresher.SetColorScheme(Resource.Color.dodger_blue,
                 Resource.Color.mediumseagreen,
                 Resource.Color.dodger_blue,
@@ -454,7 +454,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             };
 
             // Set up empty list UI
-            emptyListRefresher = ignored.FindViewById<SwipeRefreshLayout>(Resource.Id.emptyRefresher);
+            emptyListRefresher = root.FindViewById<SwipeRefreshLayout>(Resource.Id.emptyRefresher);
             emptyListRefresher.SetColorScheme(Resource.Color.dodger_blue,
                 Resource.Color.mediumseagreen,
                 Resource.Color.dodger_blue,
@@ -491,7 +491,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 builder.Create().Show();
                 Common.IsRatePopupShow = false;
             }
-            return ignored;
+            return root;
         }
 
         public override void OnDestroyView()
