@@ -65,7 +65,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
         private int t = 1;
         private Android.App.Activity parentActivity;
         public static int listposition;
-        private BRIRENEX.Mobile.Core.Models.Task _taskList;
+        private BRIRENEX.Mobile.Core.Models.Task _selectedTask;
         private Android.Widget.FrameLayout fragmentfocus;
         private Android.Widget.FrameLayout layoutLandscape;
         public static IMenu _menu;
@@ -770,7 +770,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 try
                 {
                     _clickedItemPosition = position;
-                    _taskList = ViewModel.TaskList[position];
+                    _selectedTask = ViewModel.TaskList[position];
                     bool isTablet = Resources.GetBoolean(Resource.Boolean.isTablet);
 
                     if (isTablet)
