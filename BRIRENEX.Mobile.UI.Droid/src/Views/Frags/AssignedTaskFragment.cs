@@ -41,7 +41,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
         /// Position of the row whose detail was last opened from the list; together with
         /// Common._mClicked it lets a repeated tap on the same row be ignored.
         /// </summary>
-        private int _counter;
+        private int _openedPosition;
 
         private MvxSwipeListView mvxSwipeListView;
 
@@ -785,10 +785,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                         }
                         else
                         {
-                            if (Common._mClicked == false || _counter != position)
+                            if (Common._mClicked == false || _openedPosition != position)
                             {
                                 HideActionBarButtons();
-                                _counter = position;
+                                _openedPosition = position;
                                 Common._mClicked = true;
                                 Common.closeDrawer = false;
                                 ViewModel.ShowDetailCommand.Execute(ViewModel.TaskList[position]);
@@ -805,10 +805,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                         }
                         else 
                         {
-                            if (Common._mClicked == false || _counter != position)
+                            if (Common._mClicked == false || _openedPosition != position)
                             {
                                 HideActionBarButtons();
-                                _counter = position;
+                                _openedPosition = position;
                                 Common._mClicked = true;
                                 Common.closeDrawer = false;
                                 ViewModel.ShowDetailCommand.Execute(ViewModel.TaskList[position]);
@@ -838,9 +838,9 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                     // clears the click flag, so the tap after that shows the error once more.
                     if (IsNetworkAvailable == false)
                     {
-                        if (Common._mClicked == false || _counter != position)
+                        if (Common._mClicked == false || _openedPosition != position)
                         {
-                            _counter = position;
+                            _openedPosition = position;
                             Common._mClicked = true;
                             Common.ShowErrorMessage(String.Format(Android.App.Application.Context.GetString(Resource.String.NetWorkErr)), String.Format(Android.App.Application.Context.GetString(Resource.String.NetWorkTxt)));
                         }
