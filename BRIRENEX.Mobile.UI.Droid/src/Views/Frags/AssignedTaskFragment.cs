@@ -165,7 +165,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                     }
                     else
                     {
-                        HideAcceptReject();
+                        ShowOrHideActionBarButtons();
                     }
                 }
                 else
@@ -188,7 +188,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             }
         }
 
-        private void HideAcceptReject()
+        private void ShowOrHideActionBarButtons()
         {
             // The task shown in the detail pane decides the buttons: for status 703 they are
             // hidden, but only on the new tab and only once a menu exists; any other status shows
