@@ -392,8 +392,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 // The confirmation message is translated into the app's language rather than the
                 // device locale. An invalid culture name makes CultureInfo throw, which is logged,
                 // and the reject builder is then left unset.
-                ILanguageDetail _services = Mvx.IoCProvider.Resolve<ILanguageDetail>();
-                string app_language = _services.GetAppLanguage();
+                ILanguageDetail service = Mvx.IoCProvider.Resolve<ILanguageDetail>();
+                string app_language = service.GetAppLanguage();
                 CultureInfo culture = new CultureInfo(app_language);
 
                 rejectConfirmBuilder = new AlertDialog.Builder(Context);
@@ -661,9 +661,9 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             mvxSwipeListView.SetSwipeCloseAllItemsWhenMoveList(true);
         }
 
-        private void OnIsPullEnabled(bool obj)
+        private void OnIsPullEnabled(bool isEnabled)
         {
-            refresher.Enabled = obj;
+            refresher.Enabled = isEnabled;
         }
 
         private void OnListViewScroll(object sender, AbsListView.ScrollStateChangedEventArgs e)
@@ -880,17 +880,17 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             ViewModel.ShowDetailCommand.Execute(ViewModel.TaskList[position]);
         }
 
-        private async System.Threading.Tasks.Task acceptTask(Task _Task)
+        private async System.Threading.Tasks.Task acceptTask(Task task)
         {
-            ViewModel.AcceptCommand.Execute(_Task);
+            ViewModel.AcceptCommand.Execute(task);
             // Awaiting a zero delay gives these methods an await; the command itself still runs
             // synchronously before the await.
             await System.Threading.Tasks.Task.Delay(0);
         }
 
-        private async System.Threading.Tasks.Task rejectTask(Task _Task)
+        private async System.Threading.Tasks.Task rejectTask(Task task)
         {
-            ViewModel.RejectCommand.Execute(_Task);
+            ViewModel.RejectCommand.Execute(task);
             await System.Threading.Tasks.Task.Delay(0);
         }
 
