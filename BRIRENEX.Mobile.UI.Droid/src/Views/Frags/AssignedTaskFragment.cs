@@ -363,7 +363,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
 
                 // The dismiss listener exists only above API level 16. On older versions the
                 // dialog cannot be cancelled, so the user has to press one of the three buttons.
-                if ((int)Build.VERSION.SdkInt > 16)
+                if (Build.VERSION.SdkInt > BuildVersionCodes.JellyBean)
                 {
                     builder.SetOnDismissListener(new OnDismissListener(() =>
                     {
@@ -400,7 +400,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 rejectConfirmBuilder.SetTitle(Resource.String.RejectTitle);
                 rejectConfirmBuilder.SetMessage(BaseViewModel<object>.TranslationManager.Translate("Do you want to reject this task?", culture));
 
-                if ((int)Build.VERSION.SdkInt > 16)
+                if (Build.VERSION.SdkInt > BuildVersionCodes.JellyBean)
                 {
                     // Closing the confirmation in any way clears the pending reject state, so a
                     // later rebuild of the view does not show it again.

@@ -153,7 +153,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 });
                 // The builder's dismiss listener needs API 17 or later. On older versions the
                 // dialog is made non-cancelable, so only Close, which resets the flag, can end it.
-                if ((int)Android.OS.Build.VERSION.SdkInt > 16)
+                if (Android.OS.Build.VERSION.SdkInt > BuildVersionCodes.JellyBean)
                 {
                     rejectAlertBuilder.SetOnDismissListener(new OnDismissListener(() =>
                     {
