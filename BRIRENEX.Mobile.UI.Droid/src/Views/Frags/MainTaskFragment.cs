@@ -70,13 +70,13 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 // below returns no view.
                 parentActivity = (Activity)container.Context;
 
-                ImageView ivLionNewsLinkButton = (ImageView)root.FindViewById<ImageView>(Resource.Id.lionLabel);
+                ImageView ivLionNewsLinkButton = root.FindViewById<ImageView>(Resource.Id.lionLabel);
                 ivLionNewsLinkButton.Click += (o, e) =>
                 {
                     MvxWebBrowserTask webPageManager = new MvxWebBrowserTask();
                     webPageManager.ShowWebPage("https://mobileapps.example/AndroidInstructionManual.html");
                 };
-                ImageView btnAccount = (ImageView)root.FindViewById<ImageView>(Resource.Id.accountT);
+                ImageView btnAccount = root.FindViewById<ImageView>(Resource.Id.accountT);
                 btnAccount.Click += (o, e) =>
                 {
                     ViewModel.AccountCommand.Execute(null);
