@@ -88,10 +88,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
               
             }
         }
-        private bool IsTablet(AcceptedTaskFragment context)
+        private bool IsTablet(AcceptedTaskFragment fragment)
         {
             // Large and xlarge screen layouts count as tablets.
-            return (context.Resources.Configuration.ScreenLayout & ScreenLayout.SizeMask) >= ScreenLayout.SizeLarge;
+            return (fragment.Resources.Configuration.ScreenLayout & ScreenLayout.SizeMask) >= ScreenLayout.SizeLarge;
         }
         public override bool OnOptionsItemSelected(IMenuItem item)
         {

@@ -67,9 +67,9 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
         /// <summary>
         /// Large and extra-large screen layouts count as tablets.
         /// </summary>
-        private bool IsTablet(RejectedTaskFragment context)
+        private bool IsTablet(RejectedTaskFragment fragment)
         {
-            return (context.Resources.Configuration.ScreenLayout &
+            return (fragment.Resources.Configuration.ScreenLayout &
                     global::Android.Content.Res.ScreenLayout.SizeMask) >= global::Android.Content.Res.ScreenLayout.SizeLarge;
         }
         public override bool OnOptionsItemSelected(IMenuItem item)
