@@ -70,8 +70,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.ViewPresenters
             // one of the listed codes.
             var langCulture = System.Globalization.CultureInfo.GetCultureInfo(languageCode);
             System.Text.StringBuilder culture = new System.Text.StringBuilder();
-            culture.Append(System.Convert.ToString(langCulture.Name + " - "));
-            culture.Append(System.Convert.ToString(langCulture.EnglishName));
+            culture.Append(langCulture.Name + " - ");
+            culture.Append(langCulture.EnglishName);
             return culture.ToString();
         }
 
@@ -127,8 +127,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.ViewPresenters
                     break;
             }
             var langCulture = System.Globalization.CultureInfo.GetCultureInfo(languageCode);
-            string appCulture = langCulture.ToString();
-            return appCulture;
+            return langCulture.ToString();
         }
     }
 }
