@@ -123,8 +123,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                 ActionBar.Title = title;
                 ActionBar.SetIcon(Resource.Drawable.ic_elogo);
                 ActionBar.SetBackgroundDrawable(new ColorDrawable(Color.ParseColor("#f78a15")));
-                var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
-                var TextViewTitle = (TextView)FindViewById(TitleView);
+                var titleViewId = Resources.GetIdentifier("action_bar_title", "id", "android");
+                var TextViewTitle = (TextView)FindViewById(titleViewId);
                 TextViewTitle?.SetTextColor(Color.White);
                 DroidConstants.NotifyCounter = 0;
                 newTab = string.Format(GetString(Resource.String.brirenex_newtab));
@@ -159,13 +159,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
         private void LoadFragmentsForPhone()
         {
             List<MvxViewPagerFragmentAdapter.FragmentInfo> fragmentList = new List<MvxViewPagerFragmentAdapter.FragmentInfo>();
-            var frag1 = new MvxViewPagerFragmentAdapter.FragmentInfo { FragmentType = typeof(AssignedTaskFragment), Title = newTab, ViewModel = ViewModel.TaskView };
-            fragmentList.Add(frag1);
-            var frag2 = new MvxViewPagerFragmentAdapter.FragmentInfo { FragmentType = typeof(AcceptedTaskFragment), Title = acceptedTab, ViewModel = ViewModel.TaskView };
-            fragmentList.Add(frag2);
-            var frag3 = new MvxViewPagerFragmentAdapter.FragmentInfo { FragmentType = typeof(RejectedTaskFragment), Title = rejectedTab, ViewModel = ViewModel.TaskView };
+            fragmentList.Add(new MvxViewPagerFragmentAdapter.FragmentInfo { FragmentType = typeof(AssignedTaskFragment), Title = newTab, ViewModel = ViewModel.TaskView });
+            fragmentList.Add(new MvxViewPagerFragmentAdapter.FragmentInfo { FragmentType = typeof(AcceptedTaskFragment), Title = acceptedTab, ViewModel = ViewModel.TaskView });
 
-            fragmentList.Add(frag3);
+            fragmentList.Add(new MvxViewPagerFragmentAdapter.FragmentInfo { FragmentType = typeof(RejectedTaskFragment), Title = rejectedTab, ViewModel = ViewModel.TaskView });
             viewPager = FindViewById<ViewPager>(Resource.Id.viewPager);
             viewPager.OffscreenPageLimit = 3;
             viewPagerAdapter = new MvxViewPagerFragmentAdapter(this, SupportFragmentManager, fragmentList);
@@ -232,8 +229,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                 ActionBar.Title = title;
                 ActionBar.SetIcon(Resource.Drawable.ic_elogo);
                 ActionBar.SetBackgroundDrawable(new ColorDrawable(Color.ParseColor("#f78a15")));
-                var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
-                var TextViewTitle = (TextView)FindViewById(TitleView);
+                var titleViewId = Resources.GetIdentifier("action_bar_title", "id", "android");
+                var TextViewTitle = (TextView)FindViewById(titleViewId);
                 TextViewTitle?.SetTextColor(Color.White);
                 
 
@@ -394,8 +391,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                             ViewModel.IsLoading = true;
                             RefreshScreen();
                             ActionBar.Title = title;
-                            var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
-                            var TextViewTitle = (TextView)FindViewById(TitleView);
+                            var titleViewId = Resources.GetIdentifier("action_bar_title", "id", "android");
+                            var TextViewTitle = (TextView)FindViewById(titleViewId);
                             TextViewTitle?.SetTextColor(Color.White);
                             
                         }
@@ -416,8 +413,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                             ViewModel.IsLoading = true;
                             AcceptRefreshScreen();
                             ActionBar.Title = string.Format(Android.App.Application.Context.GetString(Resource.String.brirenex_tasktitle));
-                            var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
-                            var TextViewTitle = (TextView)FindViewById(TitleView);
+                            var titleViewId = Resources.GetIdentifier("action_bar_title", "id", "android");
+                            var TextViewTitle = (TextView)FindViewById(titleViewId);
                             TextViewTitle?.SetTextColor(Color.White);
                             
 
@@ -592,8 +589,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
         {
             try
             {
-                var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
-                var TextViewTitle = (TextView)FindViewById(TitleView);
+                var titleViewId = Resources.GetIdentifier("action_bar_title", "id", "android");
+                var TextViewTitle = (TextView)FindViewById(titleViewId);
                 TextViewTitle?.SetTextColor(Color.White);
                 if (Common.IsTablet(this))
                 {
@@ -691,8 +688,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
-            var TitleView = Resources.GetIdentifier("action_bar_title", "id", "android");
-            var TextViewTitle = (TextView)FindViewById(TitleView);
+            var titleViewId = Resources.GetIdentifier("action_bar_title", "id", "android");
+            var TextViewTitle = (TextView)FindViewById(titleViewId);
             TextViewTitle?.SetTextColor(Color.White);
             MenuInflater.Inflate(Resource.Menu.account_menu, menu);
             return true;
@@ -1057,7 +1054,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                         }
                         if (taskdetailviewmodel == null)
                         {
-                            LoadBankFragmentinDetail();
+                            LoadBlankFragmentInDetail();
                         }
                         else
                         {
@@ -1088,7 +1085,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                     }
                     else
                     {
-                        LoadBankFragmentinDetail();
+                        LoadBlankFragmentInDetail();
                     }
                 }
             }
@@ -1133,7 +1130,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 
                     // Status 703 hides accept and cancel for new tasks; every other status shows
                     // them.
-                    if (vm.Task != null && vm.Task.StatusId == 703)
+                    if (vm.Task != null && vm.Task.StatusId == (int)Status.Emergency)
                     {
                         if (Common.newClick)
                         {
@@ -1265,7 +1262,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                     Common.IsAccountViewOpen = false;
                     // Leaving the account page always clears the detail pane to the blank fragment
                     // before the list refreshes.
-                    LoadBankFragmentinDetail();
+                    LoadBlankFragmentInDetail();
 
                     if (!Common.rejectClick)
                     {
@@ -1285,7 +1282,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
         /// The blank fragment marks the detail pane as empty and, in portrait, reopens the task
         /// list drawer.
         /// </summary>
-        private void LoadBankFragmentinDetail()
+        private void LoadBlankFragmentInDetail()
         {
             if (Common.IsTablet(this))
             {

@@ -41,7 +41,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
         /// Position of the row whose detail was last opened from the list; together with
         /// Common._mClicked it lets a repeated tap on the same row be ignored.
         /// </summary>
-        private int _counter;
+        private int _openedPosition;
 
         private MvxSwipeListView mvxSwipeListView;
 
@@ -65,7 +65,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
         private int t = 1;
         private Android.App.Activity parentActivity;
         public static int listposition;
-        private BRIRENEX.Mobile.Core.Models.Task _taskList;
+        private BRIRENEX.Mobile.Core.Models.Task _selectedTask;
         private Android.Widget.FrameLayout fragmentfocus;
         private Android.Widget.FrameLayout layoutLandscape;
         public static IMenu _menu;
@@ -165,7 +165,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                     }
                     else
                     {
-                        HideAcceptReject();
+                        ShowOrHideActionBarButtons();
                     }
                 }
                 else
@@ -188,14 +188,14 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             }
         }
 
-        private void HideAcceptReject()
+        private void ShowOrHideActionBarButtons()
         {
             // The task shown in the detail pane decides the buttons: for status 703 they are
             // hidden, but only on the new tab and only once a menu exists; any other status shows
             // them.
             if (Common._TaskDetailViewModel != null && Common._TaskDetailViewModel.Task!=null)
             {
-                if ((Common._TaskDetailViewModel.Task != null) && (Common._TaskDetailViewModel.Task.StatusId == 703)) //For Open Task Case
+                if ((Common._TaskDetailViewModel.Task != null) && (Common._TaskDetailViewModel.Task.StatusId == (int)Status.Emergency)) //For Open Task Case
                 {
                     if (Common.newClick && (_menu!=null))
                     {
@@ -324,10 +324,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             View view = base.OnCreateView(inflater, container, savedInstanceState);
 
             // Inflate the layout for this fragment
-            View ignored = this.BindingInflate(Resource.Layout.fragment_tasks, null);
+            View root = this.BindingInflate(Resource.Layout.fragment_tasks, null);
 
             // Set listview empty state
-            emptyTextView = ignored.FindViewById<TextView>(Resource.Id.emptyTextView);
+            emptyTextView = root.FindViewById<TextView>(Resource.Id.emptyTextView);
 
             //Set App Rating Alert
             try
@@ -363,7 +363,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
 
                 // The dismiss listener exists only above API level 16. On older versions the
                 // dialog cannot be cancelled, so the user has to press one of the three buttons.
-                if ((int)Build.VERSION.SdkInt > 16)
+                if (Build.VERSION.SdkInt > BuildVersionCodes.JellyBean)
                 {
                     builder.SetOnDismissListener(new OnDismissListener(() =>
                     {
@@ -392,15 +392,15 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 // The confirmation message is translated into the app's language rather than the
                 // device locale. An invalid culture name makes CultureInfo throw, which is logged,
                 // and the reject builder is then left unset.
-                ILanguageDetail _services = Mvx.IoCProvider.Resolve<ILanguageDetail>();
-                string app_language = _services.GetAppLanguage();
+                ILanguageDetail service = Mvx.IoCProvider.Resolve<ILanguageDetail>();
+                string app_language = service.GetAppLanguage();
                 CultureInfo culture = new CultureInfo(app_language);
 
                 rejectConfirmBuilder = new AlertDialog.Builder(Context);
                 rejectConfirmBuilder.SetTitle(Resource.String.RejectTitle);
                 rejectConfirmBuilder.SetMessage(BaseViewModel<object>.TranslationManager.Translate("Do you want to reject this task?", culture));
 
-                if ((int)Build.VERSION.SdkInt > 16)
+                if (Build.VERSION.SdkInt > BuildVersionCodes.JellyBean)
                 {
                     // Closing the confirmation in any way clears the pending reject state, so a
                     // later rebuild of the view does not show it again.
@@ -420,11 +420,11 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 Common.ErrorLogger(ex, "AssignTaskFragment_Create Reject Confirmation Popup");
             }
 
-            mvxSwipeListView = ignored.FindViewById<MvxSwipeListView>(Resource.Id.listView_frontview);
+            mvxSwipeListView = root.FindViewById<MvxSwipeListView>(Resource.Id.listView_frontview);
 
             // The empty-list refresher serves as the list's empty view, so pull-to-refresh keeps
             // working when there are no tasks.
-            mvxSwipeListView.EmptyView = ignored.FindViewById(Resource.Id.emptyRefresher);
+            mvxSwipeListView.EmptyView = root.FindViewById(Resource.Id.emptyRefresher);
 
             mvxSwipeListView.OnFrontViewClick += OnFrontViewClick;
             mvxSwipeListView.OnOpenedAction += OnOpenedAction;
@@ -436,7 +436,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             InitializeMvxSwipeListView();
 
             // Set up swipe refresher
-            refresher = ignored.FindViewById<SwipeRefreshLayout>(Resource.Id.refresher);
+            refresher = root.FindViewById<SwipeRefreshLayout>(Resource.Id.refresher);
             refresher.SetColorScheme(Resource.Color.dodger_blue,
                 Resource.Color.mediumseagreen,
                 Resource.Color.dodger_blue,
@@ -454,7 +454,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             };
 
             // Set up empty list UI
-            emptyListRefresher = ignored.FindViewById<SwipeRefreshLayout>(Resource.Id.emptyRefresher);
+            emptyListRefresher = root.FindViewById<SwipeRefreshLayout>(Resource.Id.emptyRefresher);
             emptyListRefresher.SetColorScheme(Resource.Color.dodger_blue,
                 Resource.Color.mediumseagreen,
                 Resource.Color.dodger_blue,
@@ -482,8 +482,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             // the same task.
             if (Common.IsRejectConfirmPopupShow)
             {
-                Task _Task = Common._Task;
-                ShowRejectConfirmPopup(_Task);
+                ShowRejectConfirmPopup(Common._Task);
             }
             // The rating dialog is shown again after a rotation if it was open when the fragment
             // was detached, from the builder made above for the new activity.
@@ -492,7 +491,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 builder.Create().Show();
                 Common.IsRatePopupShow = false;
             }
-            return ignored;
+            return root;
         }
 
         public override void OnDestroyView()
@@ -662,9 +661,9 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             mvxSwipeListView.SetSwipeCloseAllItemsWhenMoveList(true);
         }
 
-        private void OnIsPullEnabled(bool obj)
+        private void OnIsPullEnabled(bool isEnabled)
         {
-            refresher.Enabled = obj;
+            refresher.Enabled = isEnabled;
         }
 
         private void OnListViewScroll(object sender, AbsListView.ScrollStateChangedEventArgs e)
@@ -771,7 +770,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 try
                 {
                     _clickedItemPosition = position;
-                    _taskList = ViewModel.TaskList[position];
+                    _selectedTask = ViewModel.TaskList[position];
                     bool isTablet = Resources.GetBoolean(Resource.Boolean.isTablet);
 
                     if (isTablet)
@@ -786,10 +785,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                         }
                         else
                         {
-                            if (Common._mClicked == false || _counter != position)
+                            if (Common._mClicked == false || _openedPosition != position)
                             {
                                 HideActionBarButtons();
-                                _counter = position;
+                                _openedPosition = position;
                                 Common._mClicked = true;
                                 Common.closeDrawer = false;
                                 ViewModel.ShowDetailCommand.Execute(ViewModel.TaskList[position]);
@@ -806,10 +805,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                         }
                         else 
                         {
-                            if (Common._mClicked == false || _counter != position)
+                            if (Common._mClicked == false || _openedPosition != position)
                             {
                                 HideActionBarButtons();
-                                _counter = position;
+                                _openedPosition = position;
                                 Common._mClicked = true;
                                 Common.closeDrawer = false;
                                 ViewModel.ShowDetailCommand.Execute(ViewModel.TaskList[position]);
@@ -839,9 +838,9 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                     // clears the click flag, so the tap after that shows the error once more.
                     if (IsNetworkAvailable == false)
                     {
-                        if (Common._mClicked == false || _counter != position)
+                        if (Common._mClicked == false || _openedPosition != position)
                         {
-                            _counter = position;
+                            _openedPosition = position;
                             Common._mClicked = true;
                             Common.ShowErrorMessage(String.Format(Android.App.Application.Context.GetString(Resource.String.NetWorkErr)), String.Format(Android.App.Application.Context.GetString(Resource.String.NetWorkTxt)));
                         }
@@ -881,17 +880,17 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             ViewModel.ShowDetailCommand.Execute(ViewModel.TaskList[position]);
         }
 
-        private async System.Threading.Tasks.Task acceptTask(Task _Task)
+        private async System.Threading.Tasks.Task acceptTask(Task task)
         {
-            ViewModel.AcceptCommand.Execute(_Task);
+            ViewModel.AcceptCommand.Execute(task);
             // Awaiting a zero delay gives these methods an await; the command itself still runs
             // synchronously before the await.
             await System.Threading.Tasks.Task.Delay(0);
         }
 
-        private async System.Threading.Tasks.Task rejectTask(Task _Task)
+        private async System.Threading.Tasks.Task rejectTask(Task task)
         {
-            ViewModel.RejectCommand.Execute(_Task);
+            ViewModel.RejectCommand.Execute(task);
             await System.Threading.Tasks.Task.Delay(0);
         }
 

@@ -67,9 +67,9 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
         /// <summary>
         /// Large and extra-large screen layouts count as tablets.
         /// </summary>
-        private bool IsTablet(RejectedTaskFragment context)
+        private bool IsTablet(RejectedTaskFragment fragment)
         {
-            return (context.Resources.Configuration.ScreenLayout &
+            return (fragment.Resources.Configuration.ScreenLayout &
                     global::Android.Content.Res.ScreenLayout.SizeMask) >= global::Android.Content.Res.ScreenLayout.SizeLarge;
         }
         public override bool OnOptionsItemSelected(IMenuItem item)
@@ -153,7 +153,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
                 });
                 // The builder's dismiss listener needs API 17 or later. On older versions the
                 // dialog is made non-cancelable, so only Close, which resets the flag, can end it.
-                if ((int)Android.OS.Build.VERSION.SdkInt > 16)
+                if (Android.OS.Build.VERSION.SdkInt > BuildVersionCodes.JellyBean)
                 {
                     rejectAlertBuilder.SetOnDismissListener(new OnDismissListener(() =>
                     {
