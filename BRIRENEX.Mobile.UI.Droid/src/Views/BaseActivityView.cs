@@ -19,13 +19,12 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 		public new TViewModel ViewModel
 		{
 			get { return (TViewModel)base.ViewModel; }
-			set { base.ViewModel = (TViewModel)value; }
+			set { base.ViewModel = value; }
 		}
 
 		public override View OnCreateView(string name, Context context, IAttributeSet attrs)
 		{
-			var view = base.OnCreateView(name, context, attrs);
-			return view;
+			return base.OnCreateView(name, context, attrs);
 		}
 	}
 }
