@@ -164,14 +164,14 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 
             string clickableText = Android.App.Application.Context.GetString(Resource.String.ClickHereText);
             var spannableString = new SpannableStringBuilder(clickableText);
-            var clickableSpan = new ForegroundColorSpan(Color.Blue);
+            var colorSpan = new ForegroundColorSpan(Color.Blue);
             var underlineSpan = new UnderlineSpan();
             // The tappable span covers the whole "click here" text and runs ClickHereCommand.
             // LinkMovementMethod, set further down, is needed for the span to receive taps.
             var customClick = new CustomClickAbleSpan(ViewModel.ClickHereCommand);
-            var boldText = new StyleSpan(TypefaceStyle.Bold);
-            spannableString.SetSpan(clickableSpan, 0, clickableText.Length, SpanTypes.ExclusiveExclusive);
-            spannableString.SetSpan(boldText, 0, clickableText.Length, SpanTypes.ExclusiveExclusive);
+            var boldSpan = new StyleSpan(TypefaceStyle.Bold);
+            spannableString.SetSpan(colorSpan, 0, clickableText.Length, SpanTypes.ExclusiveExclusive);
+            spannableString.SetSpan(boldSpan, 0, clickableText.Length, SpanTypes.ExclusiveExclusive);
             spannableString.SetSpan(underlineSpan, 0, clickableText.Length, SpanTypes.ExclusiveExclusive);
             spannableString.SetSpan(customClick, 0, clickableText.Length, SpanTypes.ExclusiveExclusive);
 
@@ -201,22 +201,22 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             //таблетки
             if (IsTablet(this))
             {
-                TextView txtcredentials2 = FindViewById<TextView>(Resource.Id.txtUsername);
-                TextView txtcredentials3 = FindViewById<TextView>(Resource.Id.txtPassword);
-                TextView txtcredentials4 = FindViewById<TextView>(Resource.Id.txtInstruction);
-                TextView txtcredentials5 = FindViewById<TextView>(Resource.Id.txtClickHere);
-                TextView txtcredentials6 = FindViewById<TextView>(Resource.Id.txtcredentialssave);
-                Button buttonfont2 = FindViewById<Button>(Resource.Id.btnSignIn);
+                TextView userNameView = FindViewById<TextView>(Resource.Id.txtUsername);
+                TextView passwordView = FindViewById<TextView>(Resource.Id.txtPassword);
+                TextView instructionView = FindViewById<TextView>(Resource.Id.txtInstruction);
+                TextView clickHereView = FindViewById<TextView>(Resource.Id.txtClickHere);
+                TextView credentialsSaveView = FindViewById<TextView>(Resource.Id.txtcredentialssave);
+                Button signInButton = FindViewById<Button>(Resource.Id.btnSignIn);
 
-                Typeface customTypeface = Typeface.CreateFromAsset(Assets, "font/RobotoBlack.ttf");
-                buttonfont2.SetTypeface(customTypeface, TypefaceStyle.Normal);
-                txtcredentials4.SetTypeface(customTypeface, TypefaceStyle.Normal);
+                Typeface robotoBlackTypeface = Typeface.CreateFromAsset(Assets, "font/RobotoBlack.ttf");
+                signInButton.SetTypeface(robotoBlackTypeface, TypefaceStyle.Normal);
+                instructionView.SetTypeface(robotoBlackTypeface, TypefaceStyle.Normal);
 
-                Typeface customTypeface2 = Typeface.CreateFromAsset(Assets, "font/RobotoLight.ttf");
-                txtcredentials6.SetTypeface(customTypeface2, TypefaceStyle.Normal);
-                txtcredentials5.SetTypeface(customTypeface2, TypefaceStyle.Normal);
-                txtcredentials3.SetTypeface(customTypeface2, TypefaceStyle.Normal);
-                txtcredentials2.SetTypeface(customTypeface2, TypefaceStyle.Normal);
+                Typeface robotoLightTypeface = Typeface.CreateFromAsset(Assets, "font/RobotoLight.ttf");
+                credentialsSaveView.SetTypeface(robotoLightTypeface, TypefaceStyle.Normal);
+                clickHereView.SetTypeface(robotoLightTypeface, TypefaceStyle.Normal);
+                passwordView.SetTypeface(robotoLightTypeface, TypefaceStyle.Normal);
+                userNameView.SetTypeface(robotoLightTypeface, TypefaceStyle.Normal);
             }
             //таблетки
             savePassword = FindViewById<CheckBox>(Resource.Id.cbSavePassword);
