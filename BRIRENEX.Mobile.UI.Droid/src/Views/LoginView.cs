@@ -593,8 +593,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                     {
                         ViewModel.IsLoading = true;
 
-                        int kindleVersion = (int)Build.VERSION.SdkInt;
-                        if (kindleVersion <= 26)
+                        int sdkVersion = (int)Build.VERSION.SdkInt;
+                        if (sdkVersion <= (int)BuildVersionCodes.O)
                         {
                             if (AndHUD.Shared.CurrentDialog != null && !AndHUD.Shared.CurrentDialog.IsShowing)
                             {
@@ -831,9 +831,9 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             notificationIntent.AddFlags(ActivityFlags.SingleTop | ActivityFlags.ClearTop);
             var pendingIntent = PendingIntent.GetActivity(this, 0, notificationIntent, PendingIntentFlags.OneShot | PendingIntentFlags.Mutable);
             
-            int kindleVersion = (int)Build.VERSION.SdkInt;
+            int sdkVersion = (int)Build.VERSION.SdkInt;
             // API levels below 11 take the legacy Notification constructor path.
-            if (kindleVersion < 11)
+            if (sdkVersion < (int)BuildVersionCodes.Honeycomb)
             {
                 Notification notification = new Notification(Resource.Drawable.icon, title);
                 notification.Flags = NotificationFlags.AutoCancel;
@@ -854,7 +854,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             {
                 // From API 26 on, the builder needs the channel id, and the channel must already
                 // exist through CreateNotificationChannel.
-                if (kindleVersion >= 26)
+                if (sdkVersion >= (int)BuildVersionCodes.O)
                 {
                     Bitmap largeIcon = BitmapFactory.DecodeResource(Resources, Resource.Drawable.ic_launcher);
                     var notification = new AndroidX.Core.App.NotificationCompat.Builder(this, CHANNEL_ID)
