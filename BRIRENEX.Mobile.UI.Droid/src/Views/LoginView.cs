@@ -122,7 +122,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 
             base.OnCreate(bundle);
 
-            var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+            var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
             var editor = prefAppData.Edit();
             editor.PutBoolean("IsUserLoggedIn", false);
            
@@ -398,7 +398,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                     AndHUD.Shared.Dismiss(this);
                 }
 
-                var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+                var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
                 var editor = prefAppData.Edit();
                 editor.PutBoolean("IsOrientationChange", true);
                 editor.Commit();
@@ -640,7 +640,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             {
                 Task.Factory.StartNew(() =>
                 {
-                    var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+                    var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
                     if (string.IsNullOrEmpty(deviceId))
                     {
                         var editor = prefAppData.Edit();
@@ -676,7 +676,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
         private void HandleDelay()
         {
             var timeStarted = DateTime.UtcNow;
-            var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+            var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
             while (true)
             {
                 try
@@ -720,7 +720,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             string strRegisterID = MyFirebaseMessagingService.RegistrationID;
             System.Console.WriteLine("FCMRegId : " + strRegisterID);
             
-            var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+            var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
             string deviceId = prefAppData.GetString("DeviceId", string.Empty);
 
             if (string.IsNullOrEmpty(deviceId) && string.IsNullOrEmpty(strRegisterID))
@@ -738,7 +738,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 
         private void AuthenticateUserFCM()
         {
-            var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+            var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
             ViewModel.CurrentUserCredential.PushIdentifier = string.IsNullOrEmpty(MyFirebaseMessagingService.RegistrationID) ? prefAppData.GetString("DeviceId", string.Empty) : MyFirebaseMessagingService.RegistrationID;
             ViewModel.CurrentUserCredential.IsSavePassword = savePassword.Checked;
             ViewModel.AuthenticateCommand.Execute(null);
@@ -757,7 +757,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
         public bool IsPlayServicesAvailable()
         {
             int resultCode = GoogleApiAvailability.Instance.IsGooglePlayServicesAvailable(this);
-            var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+            var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
             // When the error cannot be resolved by the user, the screen is finished. In every
             // failure case the push flag is set to false.
             if (resultCode != ConnectionResult.Success)
@@ -866,10 +866,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                    .SetAutoCancel(true)
                    .SetContentTitle(title)
                    .SetNumber(DroidConstants.NotifyCounter)
-                   .SetDefaults(-1)
+                   .SetDefaults(NotificationCompat.DefaultAll)
                    .SetLargeIcon(largeIcon)
                    .SetChannelId(CHANNEL_ID)
-                   .SetPriority(0)
+                   .SetPriority(NotificationCompat.PriorityDefault)
                    .SetContentText(message)
                    .Build();
                 
@@ -892,7 +892,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                     .SetAutoCancel(true)
                     .SetContentTitle(title)
                     .SetNumber(DroidConstants.NotifyCounter)
-                    .SetDefaults(-1)
+                    .SetDefaults(NotificationCompat.DefaultAll)
                     .SetContentText(message)
                     .Build();
                     notifyManager.Notify(uniqueNotificationNumber, notification);
