@@ -137,7 +137,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 				//Condition for Data Found
 				Eproc eprocData = ViewModel.EprocData;
 				bool IsEprocAccess = ViewModel.IsEprocAccess;
-				// Row height in dp. PixelsToDp turns it into device pixels, so a list of 3 rows
+				// Row height in dp. DpToPixels turns it into device pixels, so a list of 3 rows
 				// gets 37 * 3 = 111 dp.
 				int listitemHeight = 37;
 				if (eprocData is not null)
@@ -151,26 +151,26 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 					// An empty list still keeps two rows of height, which leaves room for its "no
 					// data" text; a list with rows is sized to its own count.
 					if (unpaidlistCount == 0)
-						layoutParamsListView_owed.Height = PixelsToDp(listitemHeight * 2);
+						layoutParamsListView_owed.Height = DpToPixels(listitemHeight * 2);
 					else
-						layoutParamsListView_owed.Height = PixelsToDp(listitemHeight * unpaidlistCount);
+						layoutParamsListView_owed.Height = DpToPixels(listitemHeight * unpaidlistCount);
 					if (monthtodatelistCount == 0)
-						layoutParamsListView_paidmonthtodate.Height = PixelsToDp(listitemHeight * 2);
+						layoutParamsListView_paidmonthtodate.Height = DpToPixels(listitemHeight * 2);
 					else
-						layoutParamsListView_paidmonthtodate.Height = PixelsToDp(listitemHeight * monthtodatelistCount);
+						layoutParamsListView_paidmonthtodate.Height = DpToPixels(listitemHeight * monthtodatelistCount);
 					if (lastmonthlistCount == 0)
-						layoutParamsListView_paidlastmonth.Height = PixelsToDp(listitemHeight * 2);
+						layoutParamsListView_paidlastmonth.Height = DpToPixels(listitemHeight * 2);
 					else
-						layoutParamsListView_paidlastmonth.Height = PixelsToDp(listitemHeight * lastmonthlistCount);
+						layoutParamsListView_paidlastmonth.Height = DpToPixels(listitemHeight * lastmonthlistCount);
 					if (yeartodatelistCount == 0)
-						layoutParamsListView_paidyeartodate.Height = PixelsToDp(listitemHeight * 2);
+						layoutParamsListView_paidyeartodate.Height = DpToPixels(listitemHeight * 2);
 					else
-						layoutParamsListView_paidyeartodate.Height = PixelsToDp(listitemHeight * yeartodatelistCount);
+						layoutParamsListView_paidyeartodate.Height = DpToPixels(listitemHeight * yeartodatelistCount);
 					if (lastyearlistCount == 0)
-						layoutParamsListView_paidlastyear.Height = PixelsToDp(listitemHeight * 2);
+						layoutParamsListView_paidlastyear.Height = DpToPixels(listitemHeight * 2);
 					else
 					{
-						layoutParamsListView_paidlastyear.Height = PixelsToDp(listitemHeight * lastyearlistCount);
+						layoutParamsListView_paidlastyear.Height = DpToPixels(listitemHeight * lastyearlistCount);
 					}
 				}
 				else
@@ -201,9 +201,9 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 							if (EprocCount >= 5)
 							{
 								if (EprocCount < 6)
-								{ llEproc1.LayoutParameters.Height = PixelsToDp(listitemHeight * EprocCount); llEproc2.LayoutParameters.Height = PixelsToDp(listitemHeight * EprocCount); }
+								{ llEproc1.LayoutParameters.Height = DpToPixels(listitemHeight * EprocCount); llEproc2.LayoutParameters.Height = DpToPixels(listitemHeight * EprocCount); }
 								else
-								{ llEproc1.LayoutParameters.Height = PixelsToDp(listitemHeight * 6); llEproc2.LayoutParameters.Height = PixelsToDp(listitemHeight * 6); }
+								{ llEproc1.LayoutParameters.Height = DpToPixels(listitemHeight * 6); llEproc2.LayoutParameters.Height = DpToPixels(listitemHeight * 6); }
 							}
 						}
 						else
@@ -211,9 +211,9 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 							if (EprocCount >= 5)
 							{
 								if (EprocCount < 7)
-								{ llEproc1.LayoutParameters.Height = PixelsToDp(listitemHeight * EprocCount); llEproc2.LayoutParameters.Height = PixelsToDp(listitemHeight * EprocCount); }
+								{ llEproc1.LayoutParameters.Height = DpToPixels(listitemHeight * EprocCount); llEproc2.LayoutParameters.Height = DpToPixels(listitemHeight * EprocCount); }
 								else
-								{ llEproc1.LayoutParameters.Height = PixelsToDp(listitemHeight * 7); llEproc2.LayoutParameters.Height = PixelsToDp(listitemHeight * 7); }
+								{ llEproc1.LayoutParameters.Height = DpToPixels(listitemHeight * 7); llEproc2.LayoutParameters.Height = DpToPixels(listitemHeight * 7); }
 							}
 						}
 					}
@@ -334,12 +334,11 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 		}
 
 		/// <summary>
-		/// Despite its name, this converts a value in dp into device pixels for the current screen
-		/// density.
+		/// Converts a value in dp into device pixels for the current screen density.
 		/// </summary>
-		private int PixelsToDp(int pixels)
+		private int DpToPixels(int dp)
 		{
-			return (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, pixels, Resources.DisplayMetrics); ;
+			return (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, dp, Resources.DisplayMetrics);
 		}
 		/// <summary>
 		/// Signs out by clearing the logged-in flag, then restarting at the login screen.
