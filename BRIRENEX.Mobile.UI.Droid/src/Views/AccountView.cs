@@ -56,8 +56,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 				// The setup singleton is made ready before base.OnCreate, which is where the
 				// MvvmCross activity attaches its ViewModel. Moving this after the base call would
 				// run that step before setup exists.
-				var x = MvvmCross.Platforms.Android.Core.MvxAndroidSetupSingleton.EnsureSingletonAvailable(ApplicationContext);
-				x.EnsureInitialized();
+				var setupSingleton = MvvmCross.Platforms.Android.Core.MvxAndroidSetupSingleton.EnsureSingletonAvailable(ApplicationContext);
+				setupSingleton.EnsureInitialized();
 
 				base.OnCreate(bundle);
 
