@@ -404,10 +404,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             // Both sides are converted to UTC so a difference in time zone or Kind does not skew
             // the day count.
             TimeSpan endDateTimeLeft = plannedEndDate.ToUniversalTime() - DateTime.Now.ToUniversalTime();
-            double startTimeLeft = endDateTimeLeft.TotalDays;
+            double totalDaysLeft = endDateTimeLeft.TotalDays;
             // Partial days are rounded away from zero: 0.2 days left gives 1, -0.2 days gives -1.
             // Zero occurs only when the end time is exactly now.
-            dateLeft = (startTimeLeft > 0 ? (int)Math.Ceiling(startTimeLeft) : (int)Math.Floor(startTimeLeft));
+            dateLeft = (totalDaysLeft > 0 ? (int)Math.Ceiling(totalDaysLeft) : (int)Math.Floor(totalDaysLeft));
 
             // Overdue is shown inactive, 0 or 1 days is orange, and more than one day is red.
             if (dateLeft < 0)
