@@ -539,8 +539,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             {
                 // The confirmation text is translated with the app's chosen language and not with
                 // the device locale.
-                var _languageDetails = Mvx.IoCProvider.Resolve<ILanguageDetail>();
-                string lang = _languageDetails.GetAppLanguage();
+                var languageDetail = Mvx.IoCProvider.Resolve<ILanguageDetail>();
+                string lang = languageDetail.GetAppLanguage();
 
                 var appCultureInfo = new CultureInfo(lang);
 
