@@ -122,7 +122,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 
             base.OnCreate(bundle);
 
-            var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+            var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
             var editor = prefAppData.Edit();
             editor.PutBoolean("IsUserLoggedIn", false);
            
@@ -164,14 +164,14 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 
             string clickableText = Android.App.Application.Context.GetString(Resource.String.ClickHereText);
             var spannableString = new SpannableStringBuilder(clickableText);
-            var clickableSpan = new ForegroundColorSpan(Color.Blue);
+            var colorSpan = new ForegroundColorSpan(Color.Blue);
             var underlineSpan = new UnderlineSpan();
             // The tappable span covers the whole "click here" text and runs ClickHereCommand.
             // LinkMovementMethod, set further down, is needed for the span to receive taps.
             var customClick = new CustomClickAbleSpan(ViewModel.ClickHereCommand);
-            var boldText = new StyleSpan(TypefaceStyle.Bold);
-            spannableString.SetSpan(clickableSpan, 0, clickableText.Length, SpanTypes.ExclusiveExclusive);
-            spannableString.SetSpan(boldText, 0, clickableText.Length, SpanTypes.ExclusiveExclusive);
+            var boldSpan = new StyleSpan(TypefaceStyle.Bold);
+            spannableString.SetSpan(colorSpan, 0, clickableText.Length, SpanTypes.ExclusiveExclusive);
+            spannableString.SetSpan(boldSpan, 0, clickableText.Length, SpanTypes.ExclusiveExclusive);
             spannableString.SetSpan(underlineSpan, 0, clickableText.Length, SpanTypes.ExclusiveExclusive);
             spannableString.SetSpan(customClick, 0, clickableText.Length, SpanTypes.ExclusiveExclusive);
 
@@ -201,22 +201,22 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             //таблетки
             if (IsTablet(this))
             {
-                TextView txtcredentials2 = FindViewById<TextView>(Resource.Id.txtUsername);
-                TextView txtcredentials3 = FindViewById<TextView>(Resource.Id.txtPassword);
-                TextView txtcredentials4 = FindViewById<TextView>(Resource.Id.txtInstruction);
-                TextView txtcredentials5 = FindViewById<TextView>(Resource.Id.txtClickHere);
-                TextView txtcredentials6 = FindViewById<TextView>(Resource.Id.txtcredentialssave);
-                Button buttonfont2 = FindViewById<Button>(Resource.Id.btnSignIn);
+                TextView userNameView = FindViewById<TextView>(Resource.Id.txtUsername);
+                TextView passwordView = FindViewById<TextView>(Resource.Id.txtPassword);
+                TextView instructionView = FindViewById<TextView>(Resource.Id.txtInstruction);
+                TextView clickHereView = FindViewById<TextView>(Resource.Id.txtClickHere);
+                TextView credentialsSaveView = FindViewById<TextView>(Resource.Id.txtcredentialssave);
+                Button signInButton = FindViewById<Button>(Resource.Id.btnSignIn);
 
-                Typeface customTypeface = Typeface.CreateFromAsset(Assets, "font/RobotoBlack.ttf");
-                buttonfont2.SetTypeface(customTypeface, TypefaceStyle.Normal);
-                txtcredentials4.SetTypeface(customTypeface, TypefaceStyle.Normal);
+                Typeface robotoBlackTypeface = Typeface.CreateFromAsset(Assets, "font/RobotoBlack.ttf");
+                signInButton.SetTypeface(robotoBlackTypeface, TypefaceStyle.Normal);
+                instructionView.SetTypeface(robotoBlackTypeface, TypefaceStyle.Normal);
 
-                Typeface customTypeface2 = Typeface.CreateFromAsset(Assets, "font/RobotoLight.ttf");
-                txtcredentials6.SetTypeface(customTypeface2, TypefaceStyle.Normal);
-                txtcredentials5.SetTypeface(customTypeface2, TypefaceStyle.Normal);
-                txtcredentials3.SetTypeface(customTypeface2, TypefaceStyle.Normal);
-                txtcredentials2.SetTypeface(customTypeface2, TypefaceStyle.Normal);
+                Typeface robotoLightTypeface = Typeface.CreateFromAsset(Assets, "font/RobotoLight.ttf");
+                credentialsSaveView.SetTypeface(robotoLightTypeface, TypefaceStyle.Normal);
+                clickHereView.SetTypeface(robotoLightTypeface, TypefaceStyle.Normal);
+                passwordView.SetTypeface(robotoLightTypeface, TypefaceStyle.Normal);
+                userNameView.SetTypeface(robotoLightTypeface, TypefaceStyle.Normal);
             }
             //таблетки
             savePassword = FindViewById<CheckBox>(Resource.Id.cbSavePassword);
@@ -398,7 +398,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                     AndHUD.Shared.Dismiss(this);
                 }
 
-                var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+                var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
                 var editor = prefAppData.Edit();
                 editor.PutBoolean("IsOrientationChange", true);
                 editor.Commit();
@@ -593,8 +593,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                     {
                         ViewModel.IsLoading = true;
 
-                        int kindleVersion = (int)Build.VERSION.SdkInt;
-                        if (kindleVersion <= 26)
+                        int sdkVersion = (int)Build.VERSION.SdkInt;
+                        if (sdkVersion <= (int)BuildVersionCodes.O)
                         {
                             if (AndHUD.Shared.CurrentDialog != null && !AndHUD.Shared.CurrentDialog.IsShowing)
                             {
@@ -640,7 +640,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             {
                 Task.Factory.StartNew(() =>
                 {
-                    var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+                    var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
                     if (string.IsNullOrEmpty(deviceId))
                     {
                         var editor = prefAppData.Edit();
@@ -676,7 +676,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
         private void HandleDelay()
         {
             var timeStarted = DateTime.UtcNow;
-            var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+            var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
             while (true)
             {
                 try
@@ -720,7 +720,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             string strRegisterID = MyFirebaseMessagingService.RegistrationID;
             System.Console.WriteLine("FCMRegId : " + strRegisterID);
             
-            var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+            var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
             string deviceId = prefAppData.GetString("DeviceId", string.Empty);
 
             if (string.IsNullOrEmpty(deviceId) && string.IsNullOrEmpty(strRegisterID))
@@ -738,7 +738,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 
         private void AuthenticateUserFCM()
         {
-            var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+            var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
             ViewModel.CurrentUserCredential.PushIdentifier = string.IsNullOrEmpty(MyFirebaseMessagingService.RegistrationID) ? prefAppData.GetString("DeviceId", string.Empty) : MyFirebaseMessagingService.RegistrationID;
             ViewModel.CurrentUserCredential.IsSavePassword = savePassword.Checked;
             ViewModel.AuthenticateCommand.Execute(null);
@@ -757,7 +757,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
         public bool IsPlayServicesAvailable()
         {
             int resultCode = GoogleApiAvailability.Instance.IsGooglePlayServicesAvailable(this);
-            var prefAppData = GetSharedPreferences("BrirenexAppData", 0);
+            var prefAppData = GetSharedPreferences("BrirenexAppData", FileCreationMode.Private);
             // When the error cannot be resolved by the user, the screen is finished. In every
             // failure case the push flag is set to false.
             if (resultCode != ConnectionResult.Success)
@@ -831,9 +831,9 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             notificationIntent.AddFlags(ActivityFlags.SingleTop | ActivityFlags.ClearTop);
             var pendingIntent = PendingIntent.GetActivity(this, 0, notificationIntent, PendingIntentFlags.OneShot | PendingIntentFlags.Mutable);
             
-            int kindleVersion = (int)Build.VERSION.SdkInt;
+            int sdkVersion = (int)Build.VERSION.SdkInt;
             // API levels below 11 take the legacy Notification constructor path.
-            if (kindleVersion < 11)
+            if (sdkVersion < (int)BuildVersionCodes.Honeycomb)
             {
                 Notification notification = new Notification(Resource.Drawable.icon, title);
                 notification.Flags = NotificationFlags.AutoCancel;
@@ -854,7 +854,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             {
                 // From API 26 on, the builder needs the channel id, and the channel must already
                 // exist through CreateNotificationChannel.
-                if (kindleVersion >= 26)
+                if (sdkVersion >= (int)BuildVersionCodes.O)
                 {
                     Bitmap largeIcon = BitmapFactory.DecodeResource(Resources, Resource.Drawable.ic_launcher);
                     var notification = new AndroidX.Core.App.NotificationCompat.Builder(this, CHANNEL_ID)
@@ -866,10 +866,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                    .SetAutoCancel(true)
                    .SetContentTitle(title)
                    .SetNumber(DroidConstants.NotifyCounter)
-                   .SetDefaults(-1)
+                   .SetDefaults(NotificationCompat.DefaultAll)
                    .SetLargeIcon(largeIcon)
                    .SetChannelId(CHANNEL_ID)
-                   .SetPriority(0)
+                   .SetPriority(NotificationCompat.PriorityDefault)
                    .SetContentText(message)
                    .Build();
                 
@@ -892,7 +892,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                     .SetAutoCancel(true)
                     .SetContentTitle(title)
                     .SetNumber(DroidConstants.NotifyCounter)
-                    .SetDefaults(-1)
+                    .SetDefaults(NotificationCompat.DefaultAll)
                     .SetContentText(message)
                     .Build();
                     notifyManager.Notify(uniqueNotificationNumber, notification);

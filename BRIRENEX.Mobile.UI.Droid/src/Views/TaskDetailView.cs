@@ -166,7 +166,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                 actionBarTitleTextView?.SetTextColor(Color.White);
 
                 // The custom up arrow is set only above API level 17.
-                if ((int)Common.currentapiVersion > 17)
+                if ((int)Common.currentapiVersion > (int)BuildVersionCodes.JellyBeanMr1)
                 {
                     this.ActionBar.SetHomeAsUpIndicator(Resource.Drawable.backarrow);
                 }
@@ -404,10 +404,10 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             // Both sides are converted to UTC so a difference in time zone or Kind does not skew
             // the day count.
             TimeSpan endDateTimeLeft = plannedEndDate.ToUniversalTime() - DateTime.Now.ToUniversalTime();
-            double startTimeLeft = endDateTimeLeft.TotalDays;
+            double totalDaysLeft = endDateTimeLeft.TotalDays;
             // Partial days are rounded away from zero: 0.2 days left gives 1, -0.2 days gives -1.
             // Zero occurs only when the end time is exactly now.
-            dateLeft = (startTimeLeft > 0 ? (int)Math.Ceiling(startTimeLeft) : (int)Math.Floor(startTimeLeft));
+            dateLeft = (totalDaysLeft > 0 ? (int)Math.Ceiling(totalDaysLeft) : (int)Math.Floor(totalDaysLeft));
 
             // Overdue is shown inactive, 0 or 1 days is orange, and more than one day is red.
             if (dateLeft < 0)
@@ -539,8 +539,8 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
             {
                 // The confirmation text is translated with the app's chosen language and not with
                 // the device locale.
-                var _languageDetails = Mvx.IoCProvider.Resolve<ILanguageDetail>();
-                string lang = _languageDetails.GetAppLanguage();
+                var languageDetail = Mvx.IoCProvider.Resolve<ILanguageDetail>();
+                string lang = languageDetail.GetAppLanguage();
 
                 var appCultureInfo = new CultureInfo(lang);
 
