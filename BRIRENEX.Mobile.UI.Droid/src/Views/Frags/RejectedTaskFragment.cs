@@ -127,7 +127,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views.Frags
             // nodatareject is shown while the list has no items.
             mvxListView.EmptyView = root.FindViewById(Resource.Id.nodatareject);
             mvxListView.Clickable = true;
-            mvxListView.SetSelector(Resource.Color.common_google_sign_in_btn_text_dark_pressed);
+            mvxListView.SetSelector(Resource.Color.common_google_signin_btn_text_dark_pressed);
             mvxListView.Selector.SetAlpha(20);
 
             var bindingSet = this.CreateBindingSet<RejectedTaskFragment, TaskViewModel>();            
