@@ -23,14 +23,14 @@ namespace BRIRENEX.Mobile.UI.Droid.Bindings
         /// </summary>
         protected override void SetValueImpl(object target, object value)
         {            
-            var value1 = (DateTime)value;
+            var dueDate = (DateTime)value;
             int days;
-            TimeSpan time = value1.ToUniversalTime() - DateTime.Now.ToUniversalTime();
+            TimeSpan time = dueDate.ToUniversalTime() - DateTime.Now.ToUniversalTime();
             days = (int)Math.Ceiling(time.TotalDays);
 
             // An unset date alternates through the shared hitCount. The first call keeps the fixed
             // resource; the next switches to orangered and resets the counter.
-            if (default(DateTime) == value1)
+            if (default(DateTime) == dueDate)
             {
                 _linearLayout.SetBackgroundResource(Resource.Drawable.capsule_orange);
 
