@@ -15,7 +15,7 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
         {
             Color color = Color.Gray;
             var ts = value;
-            if (ts != new TimeSpan(00, 00, 00))
+            if (ts != TimeSpan.Zero)
             {
 
                 color = Color.ParseColor("#2A874B");

@@ -17,7 +17,7 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
             var imageName = string.Empty;
             var ts = value;
             imageName = "@drawable/calnotime";
-            if (ts != new TimeSpan(00, 00, 00))
+            if (ts != TimeSpan.Zero)
             {
                 imageName = "@drawable/calnotime";
                 if (ts.TotalSeconds > 0)

@@ -18,7 +18,7 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
         protected override MvxVisibility Convert(Core.Models.Task value, Type targetType, object parameter, CultureInfo culture)
         {
             var ts = value.TaskRemainingTime;
-            if (ts != new TimeSpan(00, 00, 00))
+            if (ts != TimeSpan.Zero)
             {
                 if (ts.TotalSeconds > 0)
                 {
