@@ -13,8 +13,7 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
         protected override object Convert(int value, Type targetType, object parameter, CultureInfo culture)
         {
             var imageName = string.Empty;
-            var ApiCode = value;
-            switch (ApiCode)
+            switch (value)
             {
                 case 1:
                     imageName = "@drawable/greenstriponlist";

@@ -14,9 +14,7 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
     {
         protected override string Convert(DateTime value, Type targetType, object parameter, CultureInfo culture)
         {
-            String formatedString = string.Empty;
-            formatedString = String.Format("{0:MM/dd/yyyy hh:mm:ss tt}", value);
-            return formatedString;
+            return String.Format("{0:MM/dd/yyyy hh:mm:ss tt}", value);
         }
     }
 }

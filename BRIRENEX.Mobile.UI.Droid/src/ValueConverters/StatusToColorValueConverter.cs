@@ -16,8 +16,7 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
         protected override Color Convert(int value, Type targetType, object parameter, CultureInfo culture)
         {
             Color color = Color.Gray;
-            var ApiCode = value;
-            switch (ApiCode)
+            switch (value)
             {
                 case 1:
                     color = Color.Gray;
