@@ -17,7 +17,7 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
             //30/85
             String formatedString = string.Empty;
 
-            var task = value as Core.Models.Task;
+            var task = value;
             if (task != null)
             {
                 formatedString = System.Convert.ToString(task.TotalWords) + "/" + System.Convert.ToString(task.EffortWords);
