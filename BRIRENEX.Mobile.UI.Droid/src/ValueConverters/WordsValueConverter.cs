@@ -15,13 +15,11 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
     {
         protected override string Convert(int value, Type targetType, object parameter, CultureInfo culture)
         {
-            String formatedString = "{0}\n{1}";
+            String format = "{0}\n{1}";
 
             var words = string.Format(Application.Context.GetString(Resource.String.words));
 
-            formatedString = String.Format(formatedString, value, words);
-
-            return formatedString;
+            return String.Format(format, value, words);
         }
     }
 }
