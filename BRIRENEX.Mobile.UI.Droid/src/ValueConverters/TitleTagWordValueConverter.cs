@@ -19,7 +19,7 @@ namespace BRIRENEX.Mobile.UI.Droid.ValueConverters
             String formatedString = string.Empty;
             if (value != null)
             {
-                if (value.StatusId == 703)
+                if (value.StatusId == (int)Status.Emergency)
                 {
 					formatedString = string.Format(Application.Context.GetString(Resource.String.totalwords)) + "  >  " + value.JobName;
                 }
