@@ -34,7 +34,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Utilities
 
         public static int NotifyCounter { get; set; }
 
-		public static MainViewModel _MainViewModel { get; set; }
+		public static MainViewModel MainViewModel { get; set; }
 
 		public static bool IsUserLoggedIn { get; set; }
 
