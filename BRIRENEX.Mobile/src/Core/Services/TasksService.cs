@@ -81,35 +81,35 @@ namespace BRIRENEX.Mobile.Core.Services
 				}
 			}
 			catch (System.Net.WebException  wex) {
-				var dictionary1 = new Dictionary<string, string>
+				var properties = new Dictionary<string, string>
 				{
 				 {"Source file", wex.InnerException+"-"+wex.Message+"-"+wex.StackTrace },
 				 { "Method name", "public async Task GetTaskListAsync(string securityToken, Pager pager,Action<TaskListResult> successAction,Action<Exception> errorAction)" },
 				};
 				// The custom properties sent with the crash report carry the exception details and
 				// the method signature, to identify where the failure came from.
-				Crashes.TrackError(wex, dictionary1);
+				Crashes.TrackError(wex, properties);
 				errorAction(new Exception($"Network Error: when try to retrieve the tasks list."));
 			}
 			catch (HttpRequestException hre){
-				var dictionary1 = new Dictionary<string, string>
+				var properties = new Dictionary<string, string>
 				{
 				 {"Source file", hre.InnerException+"-"+hre.Message+"-"+hre.StackTrace },
 				 { "Method name", "public async Task GetTaskListAsync(string securityToken, Pager pager,Action<TaskListResult> successAction,Action<Exception> errorAction)" },
 				};
-				Crashes.TrackError(hre, dictionary1);
+				Crashes.TrackError(hre, properties);
 				// Every HttpRequestException is reported with this same message, whatever its
 				// inner cause.
 				errorAction(new Exception("Error: NameResolutionFailure"));
 			}
 			catch (Exception ex)
 			{
-				var dictionary1 = new Dictionary<string, string>
+				var properties = new Dictionary<string, string>
 				{
 				 {"Source file", ex.InnerException+"-"+ex.Message+"-"+ex.StackTrace },
 				 { "Method name", "public async Task GetTaskListAsync(string securityToken, Pager pager,Action<TaskListResult> successAction,Action<Exception> errorAction)" },
 				};
-				Crashes.TrackError(ex, dictionary1);
+				Crashes.TrackError(ex, properties);
 				errorAction(new Exception(string.Format("Service Error: The connection to service failed", ex.Message, "")));
 			}
 		}
@@ -152,33 +152,33 @@ namespace BRIRENEX.Mobile.Core.Services
 			}
 			catch (System.Net.WebException wex)
 			{
-				var dictionary1 = new Dictionary<string, string>
+				var properties = new Dictionary<string, string>
 				{
 				 {"Source file", wex.StackTrace },
 				 { "Method name", "public async Task GetAcceptTaskListAsync(string securityToken, Pager pager,Action<TaskListResult> successAction,Action<Exception> errorAction)" },
 				};
-				Crashes.TrackError(wex, dictionary1);
+				Crashes.TrackError(wex, properties);
 
 				errorAction(new Exception(string.Format("Network Error: when try to retrieve the tasks list.", wex.Message)));
 			}
 			catch (HttpRequestException hre)
 			{
-				var dictionary1 = new Dictionary<string, string>
+				var properties = new Dictionary<string, string>
 				{
 				 {"Source file", hre.StackTrace },
 				 { "Method name", "public async Task GetAcceptTaskListAsync(string securityToken, Pager pager,Action<TaskListResult> successAction,Action<Exception> errorAction)" },
 				};
-				Crashes.TrackError(hre, dictionary1);
+				Crashes.TrackError(hre, properties);
 				errorAction(new Exception("Error: NameResolutionFailure"));
 			}
 			catch (Exception ex)
 			{
-				var dictionary1 = new Dictionary<string, string>
+				var properties = new Dictionary<string, string>
 				{
 				 {"Source file", ex.StackTrace },
 				 { "Method name", "public async Task GetAcceptTaskListAsync(string securityToken, Pager pager,Action<TaskListResult> successAction,Action<Exception> errorAction)" },
 				};
-				Crashes.TrackError(ex, dictionary1);
+				Crashes.TrackError(ex, properties);
 				errorAction(new Exception(string.Format("Service Error: The connection to service failed", ex.Message, "")));
 			}
 		}
@@ -221,22 +221,22 @@ namespace BRIRENEX.Mobile.Core.Services
 			}
 			catch (System.Net.WebException wex)
 			{
-				var dictionary1 = new Dictionary<string, string>
+				var properties = new Dictionary<string, string>
 				{
 				 {"Source file", wex.StackTrace },
 				 { "Method name", "public async Task GetTaskAsync(long id, string securityToken, Action<Models.Task> successAction,Action<Exception> errorAction)" },
 				};
-				Crashes.TrackError(wex, dictionary1);
+				Crashes.TrackError(wex, properties);
 				errorAction(new Exception(string.Format("Network Error: when try to display task.", wex.Message, id)));
 			}
 			catch (Exception ex)
 			{
-				var dictionary1 = new Dictionary<string, string>
+				var properties = new Dictionary<string, string>
 				{
 				 {"Source file", ex.StackTrace },
 				 { "Method name", "public async Task GetTaskAsync(long id, string securityToken, Action<Models.Task> successAction,Action<Exception> errorAction)" },
 				};
-				Crashes.TrackError(ex, dictionary1);
+				Crashes.TrackError(ex, properties);
 				errorAction(new Exception(string.Format("Service Error: The connection to service failed", ex.Message, id)));
 			}
 		}
@@ -288,22 +288,22 @@ namespace BRIRENEX.Mobile.Core.Services
 			}
 			catch (System.Net.WebException wex)
 			{
-				var dictionary1 = new Dictionary<string, string>
+				var properties = new Dictionary<string, string>
 				{
 				 {"Source file", wex.StackTrace },
 				 { "Method name", "public async Task RejectTaskAsync(long id, string subscriberId, Action<TaskRejectedResult> successAction,Action<Exception> errorAction)" },
 				};
-				Crashes.TrackError(wex, dictionary1);
+				Crashes.TrackError(wex, properties);
 				errorAction(new Exception(string.Format("Network Error: when try to reject the task.", wex.Message, id)));
 			}
 			catch (Exception ex)
 			{
-				var dictionary1 = new Dictionary<string, string>
+				var properties = new Dictionary<string, string>
 				{
 				 {"Source file", ex.StackTrace },
 				 { "Method name", "public async Task RejectTaskAsync(long id, string subscriberId, Action<TaskRejectedResult> successAction,Action<Exception> errorAction)" },
 				};
-				Crashes.TrackError(ex, dictionary1);
+				Crashes.TrackError(ex, properties);
 				errorAction(new Exception(string.Format("Service Error: The connection to service failed", ex.Message, id)));
 			}
 		}
@@ -351,22 +351,22 @@ namespace BRIRENEX.Mobile.Core.Services
 			}
 			catch (System.Net.WebException wex)
 			{
-				var dictionary1 = new Dictionary<string, string>
+				var properties = new Dictionary<string, string>
 				{
 				 {"Source file", wex.StackTrace },
 				 { "Method name", "public async Task AcceptTaskAsync(long id, string subscriberId, Action<TaskAcceptedResult> successAction,Action<Exception> errorAction)" },
 				};
-				Crashes.TrackError(wex, dictionary1);
+				Crashes.TrackError(wex, properties);
 				errorAction(new Exception(string.Format("Network Error: when try to accept the task.", wex.Message, id)));
 			}
 			catch (Exception ex)
 			{
-				var dictionary1 = new Dictionary<string, string>
+				var properties = new Dictionary<string, string>
 				{
 				 {"Source file", ex.StackTrace },
 				 { "Method name", "public async Task AcceptTaskAsync(long id, string subscriberId, Action<TaskAcceptedResult> successAction,Action<Exception> errorAction)" },
 				};
-				Crashes.TrackError(ex, dictionary1);
+				Crashes.TrackError(ex, properties);
 				errorAction(new Exception(string.Format("Service Error: The connection to service failed", ex.Message, id)));
 			}
 		}
