@@ -37,10 +37,10 @@ namespace BRIRENEX.Mobile.Core.Services
 					UseCookies = false
 				};
 
-				var _ourClient = new HttpClient(httpClientHandler);
-				_ourClient.BaseAddress = new Uri(ApplicationSettings.BaseServiceUrl);
-				_ourClient.Timeout = TimeSpan.FromMilliseconds(30000);
-				return _client = _ourClient;
+				var client = new HttpClient(httpClientHandler);
+				client.BaseAddress = new Uri(ApplicationSettings.BaseServiceUrl);
+				client.Timeout = TimeSpan.FromMilliseconds(30000);
+				return _client = client;
 			}
 		}
 
@@ -61,10 +61,10 @@ namespace BRIRENEX.Mobile.Core.Services
 					
 				};
 
-				var _ourClient = new HttpClient(httpClientHandler);
-				_ourClient.BaseAddress = new Uri(ApplicationSettings.BaseServiceUrl);
-				_ourClient.Timeout = TimeSpan.FromMilliseconds(30000);
-				return _clientPreAuthenticated = _ourClient;
+				var client = new HttpClient(httpClientHandler);
+				client.BaseAddress = new Uri(ApplicationSettings.BaseServiceUrl);
+				client.Timeout = TimeSpan.FromMilliseconds(30000);
+				return _clientPreAuthenticated = client;
 			}
 		}
 
@@ -82,11 +82,11 @@ namespace BRIRENEX.Mobile.Core.Services
 					UseCookies = false
 				};
 
-				var _ourClient = new HttpClient(httpClientHandler);
-				_ourClient.BaseAddress = new Uri(ApplicationSettings.BaseVDBCalendarServiceUrl);
-				_ourClient.Timeout = TimeSpan.FromMilliseconds(30000);
-				_ourClient.DefaultRequestHeaders.Add("Accept", "application/json");
-				return _azureclient = _ourClient;
+				var client = new HttpClient(httpClientHandler);
+				client.BaseAddress = new Uri(ApplicationSettings.BaseVDBCalendarServiceUrl);
+				client.Timeout = TimeSpan.FromMilliseconds(30000);
+				client.DefaultRequestHeaders.Add("Accept", "application/json");
+				return _azureclient = client;
 			}
 		}
 
@@ -104,13 +104,12 @@ namespace BRIRENEX.Mobile.Core.Services
 					UseCookies = false
 				};
 
-				var _ourClient = new HttpClient(httpClientHandler);
-				_ourClient.BaseAddress = new Uri(ApplicationSettings.BaseVDBCalendarServiceUrl);
-				_ourClient.Timeout = TimeSpan.FromMilliseconds(30000);
-				_ourClient.DefaultRequestHeaders.Add("Accept", "application/json");
-				string param = "application/json";
-				_ourClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue(param));
-				return _cteclient = _ourClient;
+				var client = new HttpClient(httpClientHandler);
+				client.BaseAddress = new Uri(ApplicationSettings.BaseVDBCalendarServiceUrl);
+				client.Timeout = TimeSpan.FromMilliseconds(30000);
+				client.DefaultRequestHeaders.Add("Accept", "application/json");
+				client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+				return _cteclient = client;
 			}
 		}
 
