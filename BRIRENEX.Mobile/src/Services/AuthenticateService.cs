@@ -160,13 +160,13 @@ namespace BRIRENEX.Mobile.Services
                         // their earlier values.
                         if (result.StartsWith("{"))
                         {
-                            var profileJson = JsonConvert.DeserializeObject<User>(result);
+                            var profile = JsonConvert.DeserializeObject<User>(result);
 
                             //pass GUID to userCredential
-                            userCredential.UserId = profileJson.UserId;
-                            userCredential.AccountGuid = profileJson.AccountGuid;
-                            userCredential.Email = profileJson.Email;
-                            userCredential.MobilePushNotification = profileJson.MobilePushNotification;
+                            userCredential.UserId = profile.UserId;
+                            userCredential.AccountGuid = profile.AccountGuid;
+                            userCredential.Email = profile.Email;
+                            userCredential.MobilePushNotification = profile.MobilePushNotification;
                         }
                         else
                         {
@@ -262,7 +262,7 @@ namespace BRIRENEX.Mobile.Services
                                         .Request(userCredentialToken, true)
                                         .GetAsync(Identify);
                 
-                var Result = settingResponse.Content.ReadAsStringAsync().Result;
+                var result = settingResponse.Content.ReadAsStringAsync().Result;
 
                 if (settingResponse.StatusCode == HttpStatusCode.NotFound || settingResponse.StatusCode == HttpStatusCode.RequestTimeout || settingResponse.StatusCode == HttpStatusCode.InternalServerError)
                 {
@@ -279,11 +279,11 @@ namespace BRIRENEX.Mobile.Services
                 else
                 {
                     // A body that is not a JSON object is reported as the settings network error.
-                    if (Result.StartsWith("{"))
+                    if (result.StartsWith("{"))
                     {
-                        var isMobilePushNotification = JsonConvert.DeserializeObject<User>(Result);
+                        var profile = JsonConvert.DeserializeObject<User>(result);
                         // successAction must be non-null here as well.
-                        successAction.Invoke(isMobilePushNotification.MobilePushNotification);
+                        successAction.Invoke(profile.MobilePushNotification);
                     }
                     else
                         errorAction?.Invoke(new Exception(ErrorMessage.SettingsNetworkErrorMessage));
