@@ -50,14 +50,14 @@ namespace BRIRENEX.Mobile.Services
         {
             try
             {
-                var version = Mvx.IoCProvider.Resolve<IVersionDetail>();
-                var DeviceDetails = Mvx.IoCProvider.Resolve<IDeviceDetails>();
+                var versionDetail = Mvx.IoCProvider.Resolve<IVersionDetail>();
+                var deviceDetails = Mvx.IoCProvider.Resolve<IDeviceDetails>();
                 
-                string[] u = userName.Split('\\');
+                string[] userParts = userName.Split('\\');
                 string usrName = "";
-                if (u.Length >=2)
+                if (userParts.Length >=2)
                 {
-                    usrName = u[1];
+                    usrName = userParts[1];
                 }
                 else
                 {
@@ -70,7 +70,7 @@ namespace BRIRENEX.Mobile.Services
                     Platform = platform,
                     Tag = "AllUsers",
                     UserName = usrName,
-                    Version = version.GetAppVersion(),
+                    Version = versionDetail.GetAppVersion(),
                     UserId = userId
 				};
                 
@@ -90,7 +90,7 @@ namespace BRIRENEX.Mobile.Services
                     // one.
                     Analytics.TrackEvent("Notification Registration", new System.Collections.Generic.Dictionary<String, String>
                     {
-                         { "User Name", userName },{ "Platform", platform },{"DeviceType",DeviceDetails.DeviceType.ToString() }
+                         { "User Name", userName },{ "Platform", platform },{"DeviceType",deviceDetails.DeviceType.ToString() }
                     });
                     successAction?.Invoke(RegistrationId);
                 }
