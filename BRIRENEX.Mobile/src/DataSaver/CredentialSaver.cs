@@ -59,8 +59,7 @@ namespace BRIRENEX.Mobile.DataSaver
                     return;
                 }
 
-                var saveData = jsonConverter.DeserializeObject<UserCredential>(serializeData);
-                toLoad = saveData; 
+                toLoad = jsonConverter.DeserializeObject<UserCredential>(serializeData);
 
             }
             catch (Exception ex)

@@ -66,8 +66,7 @@ namespace BRIRENEX.Mobile.DataSaver
                     return;
                 }
 
-                var saveData = jsonConverter.DeserializeObject<Eproc>(serializeData);
-                toLoad = saveData;
+                toLoad = jsonConverter.DeserializeObject<Eproc>(serializeData);
             }
             catch (Exception ex)
             {
