@@ -39,12 +39,12 @@ namespace BRIRENEX.Mobile.Helpers
         /// Saves an empty record marked unavailable under the subscriber id, so a later load can
         /// tell access was denied and when.
         /// </summary>
-        internal static void SaveCurrentTimeForDeniedUser(EprocDataSaver _eprocDataSaver, Core.Models.UserCredential CurrentUserCredential)
+        internal static void SaveCurrentTimeForDeniedUser(EprocDataSaver eprocDataSaver, Core.Models.UserCredential currentUserCredential)
         {
             Eproc eprocData = new Eproc();
             eprocData.IsEprocDataAvailable = false;
             eprocData.RefreshDate = CurrentUTCTime;
-            _eprocDataSaver.RequestAsyncSave(eprocData, CurrentUserCredential.SubscriberId);
+            eprocDataSaver.RequestAsyncSave(eprocData, currentUserCredential.SubscriberId);
         }
     }
 }
