@@ -9,9 +9,9 @@ namespace BRIRENEX.Mobile.Helpers
         public static void AddRange<T>(this IList<T> list, IEnumerable<T> collection)
         {
 
-            foreach (T obj in collection)
+            foreach (T item in collection)
             {
-                list.Add(obj);
+                list.Add(item);
             }
         }
     }
