@@ -28,13 +28,13 @@ namespace BRIRENEX.Mobile.Services
             _simpleRestService = simpleRestService;
         }
 
-        public HttpContent GetCTEHttpContent(CTEHelpers obj)
+        public HttpContent GetCTEHttpContent(CTEHelpers request)
         {
             var jsonConverter = new MvxJsonConverter();
             string type = "application/json";
             // Only method and parameters are serialized. StringContent's default text/plain type
             // is then replaced with a bare application/json, which has no charset.
-            HttpContent content = new StringContent(jsonConverter.SerializeObject(new { method = obj.method, parameters = obj.parameters }));
+            HttpContent content = new StringContent(jsonConverter.SerializeObject(new { method = request.method, parameters = request.parameters }));
           
             content.Headers.ContentType = new MediaTypeHeaderValue(type);
 

@@ -8,6 +8,6 @@ namespace BRIRENEX.Mobile.Services
     /// </summary>
     public interface ICTEService
     {
-        HttpContent GetCTEHttpContent(CTEHelpers obj);
+        HttpContent GetCTEHttpContent(CTEHelpers request);
     }
 }
