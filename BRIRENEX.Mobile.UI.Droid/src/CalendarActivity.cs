@@ -558,7 +558,7 @@ namespace BRIRENEX.Mobile.UI.Droid
             SupportActionBar.SetDisplayHomeAsUpEnabled(true);
             // The custom back arrow is only set above API level 17. Older devices keep the default
             // indicator.
-            if ((int)Common.currentapiVersion > 17)
+            if (Common.currentapiVersion > BuildVersionCodes.JellyBeanMr1)
                 SupportActionBar.SetHomeAsUpIndicator(Resource.Drawable.back);
 
             MenuInflater.Inflate(Resource.Menu.MainMenu, menu);

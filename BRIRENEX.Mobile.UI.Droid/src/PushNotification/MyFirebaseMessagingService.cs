@@ -63,7 +63,7 @@ namespace BRIRENEX.Mobile.UI.Droid.PushNotification
 
                 // SdkInt is the API level, so the branches below compare against API numbers.
                 var osVersion = (int)Build.VERSION.SdkInt;
-                if (osVersion < 11)
+                if (osVersion < (int)BuildVersionCodes.Honeycomb)
                 {
                     var notification = new Notification(Resource.Drawable.BRIRENEXSignUp, title);
                     notification.Flags = NotificationFlags.AutoCancel;
@@ -82,9 +82,9 @@ namespace BRIRENEX.Mobile.UI.Droid.PushNotification
                     Notification notification;
                     // Below API 26 the builder takes no channel ID. From API 21 an orange accent
                     // color is added.
-                    if ((int)Build.VERSION.SdkInt < 26)
+                    if (Build.VERSION.SdkInt < BuildVersionCodes.O)
                     {
-                        if ((int)Build.VERSION.SdkInt >= 21)
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                         {
                             builder = new NotificationCompat.Builder(this);
                             // The later SetContentTitle replaces "Default notification", so the
@@ -164,7 +164,7 @@ namespace BRIRENEX.Mobile.UI.Droid.PushNotification
         public void CreateNotificationChannel()
         {
             string NOTIFICATION_CHANNEL_ID = "garveno.brirenex.notification";
-            if ((int)Android.OS.Build.VERSION.SdkInt < 26)
+            if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.O)
                 return;
 
             try
@@ -202,7 +202,7 @@ namespace BRIRENEX.Mobile.UI.Droid.PushNotification
             System.Threading.Tasks.Task.Delay(100000).Wait();
 
             var osVersion = (int)Build.VERSION.SdkInt;
-            if (osVersion < 11)
+            if (osVersion < (int)BuildVersionCodes.Honeycomb)
             {
                 var notification = new Notification(Resource.Drawable.BRIRENEXSignUp, title);
                 notification.Flags = NotificationFlags.AutoCancel;
@@ -219,7 +219,7 @@ namespace BRIRENEX.Mobile.UI.Droid.PushNotification
             {
                 NotificationCompat.Builder builder;
                 Notification notification;
-                if ((int)Build.VERSION.SdkInt < 26)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.O)
                 {
                     builder = new NotificationCompat.Builder(this);
                     notification = builder.SetContentIntent(pendingIntent)

@@ -485,7 +485,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
 		{
 			SupportActionBar.SetDisplayShowHomeEnabled(true);
 			SupportActionBar.SetDisplayHomeAsUpEnabled(true);
-			if ((int)currentapiVersion > (int)BuildVersionCodes.JellyBeanMr1)
+			if (currentapiVersion > BuildVersionCodes.JellyBeanMr1)
 			{
 				SupportActionBar.SetHomeAsUpIndicator(Resource.Drawable.abc_ic_ab_back_holo_dark_am);
 			}

@@ -166,7 +166,7 @@ namespace BRIRENEX.Mobile.UI.Droid.Views
                 actionBarTitleTextView?.SetTextColor(Color.White);
 
                 // The custom up arrow is set only above API level 17.
-                if ((int)Common.currentapiVersion > (int)BuildVersionCodes.JellyBeanMr1)
+                if (Common.currentapiVersion > BuildVersionCodes.JellyBeanMr1)
                 {
                     this.ActionBar.SetHomeAsUpIndicator(Resource.Drawable.backarrow);
                 }
