@@ -6,7 +6,7 @@ namespace BRIRENEX.Mobile.Helpers
 {
     public static class UserCredentialHelper
     {
-        public static UserCredential userCredentialHelper { get; set; }
+        public static UserCredential CurrentUserCredential { get; set; }
 
         internal static string GetUsername(this string username)
         {

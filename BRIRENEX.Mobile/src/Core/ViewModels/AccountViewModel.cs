@@ -128,9 +128,9 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             NavigationService = navigationService;
             // Uses the shared credential only when it holds a token; otherwise the credential
             // stays unset until Initialize.
-            if (!string.IsNullOrEmpty(UserCredentialHelper.userCredentialHelper.Token))
+            if (!string.IsNullOrEmpty(UserCredentialHelper.CurrentUserCredential.Token))
             {
-                CurrentUserCredential = UserCredentialHelper.userCredentialHelper;
+                CurrentUserCredential = UserCredentialHelper.CurrentUserCredential;
             }
         }
 

@@ -59,9 +59,9 @@ namespace BRIRENEX.Mobile.Core.ViewModels
 
             // For the "ws" platform the shared helper credential is used from the start, before
             // Initialize runs.
-            if (UserCredentialHelper.userCredentialHelper.PlatformType == "ws")
+            if (UserCredentialHelper.CurrentUserCredential.PlatformType == "ws")
             {
-                CurrentUserCredential = UserCredentialHelper.userCredentialHelper;
+                CurrentUserCredential = UserCredentialHelper.CurrentUserCredential;
             }
         }
 

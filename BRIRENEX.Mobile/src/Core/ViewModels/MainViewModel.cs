@@ -139,7 +139,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
                 {
                     CurrentUserCredential = userCredential;
                     TaskView = new TaskViewModel(TaskService, CurrentUserCredential, Messenger, AuthenticateService, VDBCalendarService, EprocService, NavigationService);
-                    BRIRENEX.Mobile.Helpers.UserCredentialHelper.userCredentialHelper = CurrentUserCredential;
+                    BRIRENEX.Mobile.Helpers.UserCredentialHelper.CurrentUserCredential = CurrentUserCredential;
                     AccountView = new AccountViewModel(AuthenticateService, VDBCalendarService, EprocService, NavigationService);
                     SettingsView = new SettingsViewModel(AuthenticateService, NavigationService);
                     FeedbackView = new FeedbackViewModel(NavigationService);

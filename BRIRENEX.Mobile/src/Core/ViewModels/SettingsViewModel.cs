@@ -34,9 +34,9 @@ namespace BRIRENEX.Mobile.Core.ViewModels
 
             // The stored credential is used up front only for the "ws" platform. Initialize may
             // replace it with the one passed in through navigation.
-            if (UserCredentialHelper.userCredentialHelper.PlatformType == "ws")
+            if (UserCredentialHelper.CurrentUserCredential.PlatformType == "ws")
             {
-                CurrentUserCredential = UserCredentialHelper.userCredentialHelper;
+                CurrentUserCredential = UserCredentialHelper.CurrentUserCredential;
             }
         }
         public bool IsPushNotificationEnabled

@@ -122,7 +122,7 @@ namespace BRIRENEX.Mobile.Core.ViewModels
             if (!string.IsNullOrEmpty(currentUserCredential.Token))
             {
                 CurrentUserCredential = currentUserCredential;
-                UserCredentialHelper.userCredentialHelper = CurrentUserCredential;
+                UserCredentialHelper.CurrentUserCredential = CurrentUserCredential;
                 // The rows are added with zero counts so the screen shows all three task types
                 // before any load returns.
                 TaskTypeList = new ObservableCollection<TaskType>();
